@@ -1,0 +1,187 @@
+using UnityEngine;
+using WorldGenerationEngine;
+using WorldGenerationEngine.Utils;
+
+namespace LibNoise
+{
+    //Block Stamp Module
+    public class BiomeStamp : NoiseFromStamp
+    {
+        /// <summary>
+        /// This hides the base property, so only this class's code reads the generated map.
+        /// Inherited base code still uses the base heightMap.
+        /// </summary>
+        float[,] heightMap
+        {
+            get
+            {
+                return cachedHeightMap;
+            }
+        }
+
+
+        public override void InitNoCoroutine(bool _force = false)
+        {
+            if (isDirty || _force)
+            {
+                Initializing = true;
+                isDirty = false;
+                if (!supportsComputeShaders)
+                {
+                    // The biome map is regenerated at 1024x1024 on every dirty init, from the
+                    // current seed.
+                    cachedHeightMap = new float[1024, 1024];
+
+                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+
+                    for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
+                    {
+                        for (int y = 0; y < cachedHeightMap.GetLength(1); y++)
+                        {
+                            cachedHeightMap[x, y] = p[x, y];
+                        }
+                    }
+                    // The blur runs only when the radius differs from the last one. A later reinit
+                    // with the same radius leaves the fresh map unblurred.
+                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))
+                    {
+                        lastBlurRadius = BlurRadius;
+                        for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
+                        {
+                            for (int z = 0; z < cachedHeightMap.GetLength(1); z++)
+                            {
+                                int cnt = 1;
+                                if (x + BlurRadius < cachedHeightMap.GetLength(0))
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x + BlurRadius, z];
+                                    cnt++;
+                                }
+                                if (x - BlurRadius >= 0)
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x - BlurRadius, z];
+                                    cnt++;
+                                }
+                                if (z + BlurRadius < cachedHeightMap.GetLength(1))
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x, z + BlurRadius];
+                                    cnt++;
+                                }
+                                if (z - BlurRadius >= 0)
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x, z - BlurRadius];
+                                    cnt++;
+                                }
+                                if (x - BlurRadius / 2 >= 0)
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x - BlurRadius / 2, z];
+                                    cnt++;
+                                }
+                                if (x + BlurRadius / 2 < cachedHeightMap.GetLength(0))
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x + BlurRadius / 2, z];
+                                    cnt++;
+                                }
+                                if (z - BlurRadius / 2 >= 0)
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x, z - BlurRadius / 2];
+                                    cnt++;
+                                }
+                                if (z + BlurRadius / 2 < cachedHeightMap.GetLength(1))
+                                {
+                                    cachedHeightMap[x, z] += cachedHeightMap[x, z + BlurRadius / 2];
+                                    cnt++;
+                                }
+                                cachedHeightMap[x, z] /= cnt;
+                            }
+                        }
+                    }
+
+
+                    Initializing = false;
+                }
+                else
+                {
+
+                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+
+                    stampDataGPU = new float[p.GetLength(0) * p.GetLength(1)];
+                    int index = 0;
+                    for (int y = 0; y < (p.GetLength(1)); y++)
+                    {
+                        for (int x = 0; x < (p.GetLength(0)); x++)
+                        {
+
+                            stampDataGPU[index] = ((p[x, y]));
+                            index++;
+
+                        }
+                    }
+
+                    if (ThreadManager.IsMainThread())
+                    {
+                        PreprocessNoCoroutine();
+                    }
+                    else
+                    {
+                        ThreadManager.AddSingleTaskMainThread("silent_computeShaderHM", (ThreadManager.TaskInfo tInfo) =>
+                        {
+                            //This is called on Main Thread
+                            PreprocessNoCoroutine();
+                        }, null);
+                    }
+
+
+                    // With a queued main-thread task this is cleared before the GPU work has run.
+                    // PreprocessNoCoroutine clears it again when it finishes.
+                    Initializing = false;
+
+                }
+
+
+            }
+        }
+
+
+        public override void SetSeed(int _seed)
+        {
+            base.SetSeed(_seed);
+        }
+
+        private float GetValue(int _x, int _y)
+        {
+            return cachedHeightOutput[_x + _y * WorldSize];
+        }
+
+        protected override float GetValue(float _x, float _y)
+        {
+            if (supportsComputeShaders && cachedHeightOutput != null && (int)_y < WorldSize && (int)_x < WorldSize)
+            {
+                return GetValue((int)(_x), (int)(_y));
+            }
+
+            float finalOutput = float.NaN;
+            Vector2 QueryPosition;
+            // The biome map is only scaled by MinScale. It has no tiling, rotation, offset or
+            // flipping, and MinScale 0 would give infinite coordinates.
+            QueryPosition.x = _x/MinScale;
+            QueryPosition.y = _y / MinScale;
+            if (WorldSize != heightMap.GetLength(0) || WorldSize != heightMap.GetLength(1))
+            {
+                QueryPosition /= 8192;
+                QueryPosition.x *= heightMap.GetLength(0)-1;
+                QueryPosition.y *= heightMap.GetLength(1)-1;
+            }
+            if (QueryPosition.x >= 0 && QueryPosition.y >= 0 && QueryPosition.x < heightMap.GetLength(0) && QueryPosition.y < heightMap.GetLength(1))
+            {
+
+                QueryPosition.x = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.x), 0, heightMap.GetLength(0) - 1);
+                QueryPosition.y = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.y), 0, heightMap.GetLength(1) - 1);
+                finalOutput = heightMap[(int)QueryPosition.x, (int)QueryPosition.y];
+            }
+
+            // Points outside the map return NaN rather than 0, unlike the base class.
+            return finalOutput;
+        }
+
+    }
+}

@@ -1,0 +1,118 @@
+using UnityEngine;
+using XNode;
+
+[CreateNodeMenu("Utils/Seed Input Node")]
+public class SeedInputNode : BaseRWGNode
+{
+	[Output(ShowBackingValue.Never, ConnectionType.Multiple)]
+	public int Output;
+	public static SeedInputNode Instance { get; private set; }
+	public string Seed = "";
+
+	protected override void Init()
+	{
+		base.Init();
+		Instance = this;
+	}
+
+	/// <summary>
+	/// Output is the absolute value of the string hash; on Mono it is stable for equal strings, but
+	/// another runtime may give other numbers.
+	/// </summary>
+	public override object GetValue(NodePort port)
+	{
+		if (Seed != null)
+		{
+			// Mathf.Abs of int.MinValue stays negative, so Output can still be negative in that
+			// one case.
+			Output = Mathf.Abs(Seed.GetHashCode());
+		}
+		return Output;
+	}
+
+	public override void OnValueChange()
+	{
+		base.OnValueChange();
+		Output = Mathf.Abs(Seed.GetHashCode());
+	}
+}
+
+[CreateNodeMenu("Utils/Sockets Node")]
+public class SocketGridNode : BaseRWGNode
+{
+	[Input(ShowBackingValue.Unconnected, ConnectionType.Override)]
+	public int WorldSize = 8192;
+	[Input(ShowBackingValue.Always, ConnectionType.Multiple)]
+	public BaseLibNoiseModuleNode TerrainInput;
+	[Output(ShowBackingValue.Never, ConnectionType.Multiple)]
+	public SocketGridNode Output;
+	public WorldGenerationEngine.Socket[,] SocketData { get; private set; }
+
+	public bool HasData => SocketData != null;
+
+	public WorldGenerationEngine.Socket GetSocketByWorldPosition(int x, int y)
+	{
+		// World coordinates map to 8x8-unit sockets; negative inputs truncate toward zero before
+		// the bounds check.
+		return GetSocketByGridPos(x / 8, y / 8);
+	}
+
+	/// <summary>
+	/// Returns null for out-of-range positions or before the grid exists.
+	/// </summary>
+	public WorldGenerationEngine.Socket GetSocketByGridPos(int x, int y)
+	{
+		if (SocketData == null)
+		{
+			return null;
+		}
+		if (x < 0 || x >= SocketData.GetLength(0))
+		{
+			return null;
+		}
+		if (y < 0 || y >= SocketData.GetLength(1))
+		{
+			return null;
+		}
+		return SocketData[x, y];
+	}
+
+	protected override void Init()
+	{
+		base.Init();
+		Output = this;
+		// The grid size uses WorldSize at init; a later WorldSize change through a connection does
+		// not resize it.
+		SocketData = new WorldGenerationEngine.Socket[WorldSize / 8, WorldSize / 8];
+	}
+
+	public override void OnCreateConnection(NodePort from, NodePort to)
+	{
+		base.OnCreateConnection(from, to);
+		UpdateValues();
+	}
+
+	public override void UpdateValues()
+	{
+		base.UpdateValues();
+		foreach (NodePort input in base.Inputs)
+		{
+			if (input.Connection != null)
+			{
+				if (input.fieldName == "WorldSize")
+				{
+					WorldSize = (int)(object)input.Connection.node.GetValue(input.Connection);
+				}
+				else if (input.fieldName == "TerrainInput")
+				{
+					TerrainInput = input.Connection.node as BaseLibNoiseModuleNode;
+				}
+			}
+		}
+	}
+
+	[ContextMenu("Update Socket Terrain Data")]
+	public void UpdateSocketData()
+	{
+	}
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
+
+public static class TypeLoader
+{
+	/// <summary>
+	/// Returns one new instance of every concrete class assignable to T. Classes from this assembly
+	/// come first, then those from mod assemblies. Returns null only if the outer setup throws.
+	/// </summary>
+	public static List<T> GetTypes<T>()
+	{
+		try
+		{
+			List<T> objs = new List<T>();
+			Type type = typeof(T);
+			List<Assembly> loadedAssemblies = ModManager.GetLoadedAssemblies();
+			// Putting the executing assembly at index 0 makes built-in classes precede mod classes
+			// in the result.
+			loadedAssemblies.Insert(0, Assembly.GetExecutingAssembly());
+			for (int i = 0; i < loadedAssemblies.Count; i++)
+			{
+				Assembly assem = loadedAssemblies[i];
+				try
+				{
+					Type[] types = assem.GetTypes();
+					for (int j = 0; j < (int)types.Length; j++)
+					{
+						Type type1 = types[j];
+						// Interfaces, value types and abstract classes are excluded because they
+						// cannot be constructed here.
+						if ((!type1.IsClass || type1.IsAbstract ? false : type.IsAssignableFrom(type1)))
+						{
+							// A constructor that throws only skips its own class. Other classes
+							// and assemblies still load.
+							try
+							{
+                                ConstructorInfo constructor = type1.GetConstructor(new Type[0]);
+                                if (constructor != null)
+								{
+									object obj = constructor.Invoke(new object[0]);
+									objs.Add((T)obj);
+								}
+								else
+								{
+									Log.Warning(string.Concat("Class ", type1.FullName, " does not contain a parameterless constructor, skipping"));
+								}
+							}
+							catch (Exception exception)
+							{
+								Log.Error(string.Concat("Could not load class \"", type1.FullName, "\""));
+								Log.Exception(exception);
+							}
+						}
+					}
+				}
+				catch (ReflectionTypeLoadException reflectionTypeLoadException)
+				{
+					// GetTypes failed for the whole assembly, so none of its classes are
+					// instantiated. The partial type list and loader exceptions are printed to the
+					// console for diagnosis.
+					Log.Error(string.Concat("Error registering class from assembly ", assem.FullName, " (", assem.Location, ")"));
+					Log.Exception(reflectionTypeLoadException);
+                    System.Console.WriteLine();
+					System.Console.WriteLine("Successfully loaded Types:");
+					int num1 = 1;
+					Type[] types1 = reflectionTypeLoadException.Types;
+					for (int j = 0; j < (int)types1.Length; j++)
+					{
+						Type type2 = types1[j];
+						object[] objArray = new object[] { null, null, null };
+						int num2 = num1;
+						num1 = num2 + 1;
+						objArray[0] = num2;
+						objArray[1] = ". ";
+                        // Types that failed to load appear as null entries in the partial list.
+                        object obj1 = (type2 == null ? "NULL" : type2.FullName);
+						objArray[2] = obj1;
+                        System.Console.WriteLine(string.Concat(objArray));
+					}
+                    System.Console.WriteLine();
+					System.Console.WriteLine("Exceptions:");
+					num1 = 1;
+					Exception[] loaderExceptions = reflectionTypeLoadException.LoaderExceptions;
+					for (int j = 0; j < (int)loaderExceptions.Length; j++)
+					{
+						Exception exception1 = loaderExceptions[j];
+						if (exception1 == null)
+						{
+                            System.Console.WriteLine(string.Concat(new object[] { num1++, ". NULL" }));
+						}
+						else
+						{
+                            System.Console.WriteLine(string.Concat(new object[] { num1++, ". ", exception1.Message }));
+						}
+					}
+                    System.Console.WriteLine();
+				}
+				catch (Exception exception2)
+				{
+					// Any other failure skips only this assembly.
+					Log.Error(string.Concat("Error registering classes from assembly ", assem.Location));
+					Log.Exception(exception2);
+				}
+			}
+			return objs;
+		}
+		catch (Exception exception)
+		{
+			Log.Error("Error registering classes");
+			Log.Exception(exception);
+		}
+		return null;
+	}
+}

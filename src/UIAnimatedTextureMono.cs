@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class UIAnimatedTextureMono : MonoBehaviour
+{
+    protected void Start()
+    {
+        output = base.GetComponent<UITexture>();
+        // Integer division drops partial frames, and a zero frame size throws. A 256-pixel-wide
+        // sheet with 64-pixel frames gives 4 columns.
+        uvAnimationTileX = output.mainTexture.width / SingleFrameWidth;
+        uvAnimationTileY = output.mainTexture.height / SingleFrameHeight;
+    }
+
+    protected void Update()
+    {
+        // The animation advances 16 frames per second and wraps at the frame count. On a 4x2
+        // sheet, index 5.5 gives column 1 and row 1, which is uvRect (0.25, 0.5, 0.25, 0.5).
+        index += 16f * Time.deltaTime;
+        index %= uvAnimationTileX * uvAnimationTileY;
+        Vector2 v = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
+        int num = (int)(index % uvAnimationTileX);
+        int num2 = (int)(index / uvAnimationTileX);
+        Vector2 vector = new Vector2((float)num * v.x, (float)num2 * v.y);
+        Rect r = new Rect(vector.x, vector.y, v.x, v.y);
+        output.uvRect = r;
+        output.material.mainTextureOffset = Vector2.zero;
+        output.material.mainTextureScale = Vector2.one;
+        output.SetDirty();
+        output.InternalUpdate();
+    }
+
+    public int SingleFrameWidth;
+
+    public int SingleFrameHeight;
+
+    public Texture2D inputTexture;
+
+    private UITexture output;
+
+    private float uvAnimationTileX;
+
+    private float uvAnimationTileY;
+
+    private float index;
+}

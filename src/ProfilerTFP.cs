@@ -131,12 +131,20 @@ public class ProfilerTFP
 	public static List<ProfilerEntry> GetProfilesReset()
 	{
 		List<ProfilerEntry> list = new List<ProfilerEntry>();
+		lock (profiles)
+		{
+			list.AddRange(profiles.Values);
+		}
 		return list;
 	}
 
 	public static List<ProfilerEntry> GetProfilesTotal()
 	{
 		List<ProfilerEntry> list = new List<ProfilerEntry>();
+		lock (profiles)
+		{
+			list.AddRange(profilesTotal.Values);
+		}
 		return list;
 	}
 

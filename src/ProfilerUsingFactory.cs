@@ -21,11 +21,13 @@ public static class ProfilerUsingFactory
 
 		public void Dispose()
 		{
+			ProfilerTFP.StopTimer(name);
 		}
 	}
 
 	public static ProfilerUsing Profile(string _name)
 	{
-		return null;
+		ProfilerTFP.StartTimer(_name);
+		return new ProfilerUsing(_name);
 	}
 }

@@ -200,7 +200,7 @@ public static class SdtdLog
                 var _line = (XmlElement)node;
                 try
                 {
-
+                    SetChannelLevel(_line.GetAttribute("name"), _line.GetAttribute("level"));
                 }
                 catch (Exception)
                 {

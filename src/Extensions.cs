@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+public static class Extensions
+{
+	public static void RemoveAll<TKey, TValue>(this Dictionary<TKey, TValue> _dict, Predicate<TValue> _match)
+	{
+		List<TKey> keys = new List<TKey>();
+		foreach (KeyValuePair<TKey, TValue> pair in _dict)
+		{
+			if (_match(pair.Value))
+			{
+				keys.Add(pair.Key);
+			}
+		}
+		foreach (TKey key in keys)
+		{
+			_dict.Remove(key);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+public interface IMemoryPoolableObject : IDisposable
+{
+	void Reset();
+
+	void Cleanup();
+}

@@ -1,0 +1,168 @@
+// Stand-in for the engine's UnityEngine.GameObject: a named node holding a Transform and
+// components; AddComponent wakes the component as the engine does (Awake, then OnEnable).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+
+		private bool activeSelfFlag = true;
+
+		public string tag = "Untagged";
+
+		public int layer;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string _name, params Type[] _components)
+		{
+			name = _name;
+			Transform t = new Transform();
+			t.owner = this;
+			components.Add(t);
+			foreach (Type type in _components)
+			{
+				AddComponent(type);
+			}
+		}
+
+		public Transform transform
+		{
+			get { return (Transform)components[0]; }
+		}
+
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
+		public bool activeSelf
+		{
+			get { return activeSelfFlag; }
+		}
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				Transform parent = transform.parent;
+				return activeSelfFlag && (parent == null || parent.gameObject.activeInHierarchy);
+			}
+		}
+
+		public void SetActive(bool _active)
+		{
+			if (activeSelfFlag == _active)
+			{
+				return;
+			}
+			bool wasActive = activeInHierarchy;
+			activeSelfFlag = _active;
+			if (wasActive != activeInHierarchy)
+			{
+				EngineLoop.ActiveChanged(this, _active);
+			}
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type _type)
+		{
+			Component c = (Component)Activator.CreateInstance(_type, true);
+			c.owner = this;
+			components.Add(c);
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null)
+			{
+				EngineLoop.Register(mb);
+			}
+			return c;
+		}
+
+		public T GetComponent<T>() where T : class
+		{
+			foreach (Component c in components)
+			{
+				T t = c as T;
+				if (t != null && !c.destroyed)
+				{
+					return t;
+				}
+			}
+			return null;
+		}
+
+		public Component GetComponent(Type _type)
+		{
+			foreach (Component c in components)
+			{
+				if (_type.IsInstanceOfType(c) && !c.destroyed)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
+		public T[] GetComponents<T>() where T : class
+		{
+			List<T> list = new List<T>();
+			foreach (Component c in components)
+			{
+				T t = c as T;
+				if (t != null && !c.destroyed)
+				{
+					list.Add(t);
+				}
+			}
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>(bool _includeInactive = false) where T : class
+		{
+			T[] all = GetComponentsInChildren<T>(_includeInactive);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public T[] GetComponentsInChildren<T>(bool _includeInactive = false) where T : class
+		{
+			List<T> list = new List<T>();
+			CollectInChildren(this, _includeInactive, list);
+			return list.ToArray();
+		}
+
+		private static void CollectInChildren<T>(GameObject _go, bool _includeInactive, List<T> _list) where T : class
+		{
+			if (!_includeInactive && !_go.activeInHierarchy)
+			{
+				return;
+			}
+			_list.AddRange(_go.GetComponents<T>());
+			for (int i = 0; i < _go.transform.childCount; i++)
+			{
+				CollectInChildren(_go.transform.GetChild(i).gameObject, _includeInactive, _list);
+			}
+		}
+
+		public T GetComponentInParent<T>() where T : class
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				T c = t.gameObject.GetComponent<T>();
+				if (c != null)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+	}
+}

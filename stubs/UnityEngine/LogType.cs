@@ -1,0 +1,12 @@
+// Stand-in for the engine's UnityEngine.LogType.
+namespace UnityEngine
+{
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception
+	}
+}

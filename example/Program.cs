@@ -28,8 +28,10 @@ public static class Program
 				return RunTypes();
 			case "stream":
 				return RunStream();
+			case "creative":
+				return CreativeCommands.Run(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text]");
 		return 1;
 	}
 

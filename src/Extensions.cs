@@ -18,4 +18,9 @@ public static class Extensions
 			_dict.Remove(key);
 		}
 	}
+
+	public static bool ContainsCaseInsensitive(this string _s, string _value)
+	{
+		return _s.IndexOf(_value, StringComparison.OrdinalIgnoreCase) >= 0;
+	}
 }

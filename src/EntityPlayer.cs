@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class EntityPlayer : EntityAlive
+{
+	// The item types the player marked as favourites in the creative menu.
+	public HashSet<ushort> favoriteCreativeStacks = new HashSet<ushort>();
+}

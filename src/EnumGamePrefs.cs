@@ -1,0 +1,5 @@
+public enum EnumGamePrefs
+{
+	GameMode,
+	CreativeMenuEnabled
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+// The running game: its world and mode.
+public class GameManager : MonoBehaviour
+{
+	public static GameManager Instance;
+
+	public World World;
+
+	private void Awake()
+	{
+		GameManager.Instance = this;
+	}
+
+	private void OnDestroy()
+	{
+		if (GameManager.Instance == this)
+		{
+			GameManager.Instance = null;
+		}
+	}
+
+	// The world editor is the edit mode.
+	public bool IsEditMode()
+	{
+		return GamePrefs.GetString(EnumGamePrefs.GameMode) == "GameModeEditWorld";
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+public class OnHoverEventArgs : EventArgs
+{
+	public bool IsOver;
+
+	public OnHoverEventArgs(bool _isOver)
+	{
+		this.IsOver = _isOver;
+	}
+}

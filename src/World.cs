@@ -1,0 +1,4 @@
+// The running game's world.
+public class World
+{
+}

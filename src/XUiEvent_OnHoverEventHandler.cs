@@ -1,0 +1,1 @@
+public delegate void XUiEvent_OnHoverEventHandler(XUiController _sender, OnHoverEventArgs _e);

@@ -1,0 +1,1 @@
+public delegate void XUiEvent_PageNumberChangedEventHandler(int _pageNumber);

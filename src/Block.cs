@@ -5,8 +5,6 @@ public class Block
 
 	public static Block[] list = new Block[Block.ItemsStartHere];
 
-	public int blockID;
-
 	public string Name;
 
 	public EnumCreativeMode CreativeMode = EnumCreativeMode.Player;

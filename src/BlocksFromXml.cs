@@ -23,7 +23,6 @@ public static class BlocksFromXml
 				break;
 			}
 			Block block = new Block();
-			block.blockID = id;
 			block.Name = element.GetAttribute("name");
 			block.CreativeMode = ItemClassesFromXml.ParseCreativeMode(element);
 			string tags = element.GetAttribute("tags");

@@ -7,8 +7,6 @@ public class GUIWindow
 
 	public bool isShowing;
 
-	public bool isModal;
-
 	public GUIWindow(string _id)
 	{
 		this.Id = _id;

@@ -34,7 +34,6 @@ public class GUIWindowManager : MonoBehaviour
 		{
 			this.CloseAllOpenWindows(null, false);
 		}
-		window.isModal = _bModal;
 		window.isShowing = true;
 		this.openWindows.Add(window);
 		window.OnOpen();

@@ -25,8 +25,6 @@ public class XUiC_ItemStack : XUiController
 	public enum StackLocationTypes
 	{
 		Backpack,
-		ToolBelt,
-		LootContainer,
 		Creative
 	}
 }

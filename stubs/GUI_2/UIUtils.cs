@@ -5,7 +5,6 @@ namespace GUI_2
 	{
 		public enum ButtonIcon
 		{
-			None,
 			LeftTrigger,
 			RightTrigger,
 			RightStickLeftRight

@@ -1,17 +1,11 @@
-// Stand-in for the input library's (InControl) PlayerActionSet: a named set of actions.
-using System.Collections.Generic;
-
+// Stand-in for the input library's (InControl) PlayerActionSet: creates the actions of a set.
 namespace InControl
 {
 	public abstract class PlayerActionSet
 	{
-		public readonly List<PlayerAction> Actions = new List<PlayerAction>();
-
 		protected PlayerAction CreatePlayerAction(string _name)
 		{
-			PlayerAction action = new PlayerAction(_name);
-			Actions.Add(action);
-			return action;
+			return new PlayerAction(_name);
 		}
 	}
 }

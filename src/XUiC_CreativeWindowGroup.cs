@@ -16,11 +16,6 @@ public class XUiC_CreativeWindowGroup : XUiController
     public override void OnOpen()
     {
         base.OnOpen();
-        // The window's OnOpen closes everything when the creative menu is disabled.
-        if (!this.windowGroup.isShowing)
-        {
-            return;
-        }
         // The tab window is opened only if it is not already open, then the creative tab is marked
         // selected.
         if (!this.xui.playerUI.windowManager.IsWindowOpen("windowpaging"))

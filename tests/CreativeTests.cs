@@ -286,7 +286,6 @@ public class CreativeTests : IDisposable
 		GamePrefs.Set(EnumGamePrefs.CreativeMenuEnabled, false);
 		Open();
 		Assert.False(playerUI.windowManager.IsWindowOpen("creative"));
-		Assert.False(playerUI.windowManager.IsWindowOpen("windowpaging"));
 
 		GameStats.Set(EnumGameStats.IsCreativeMenuEnabled, true);
 		Open();

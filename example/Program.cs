@@ -30,8 +30,10 @@ public static class Program
 				return RunStream();
 			case "creative":
 				return CreativeCommands.Run(_args);
+			case "net":
+				return NetCommands.RunNet();
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text]");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net");
 		return 1;
 	}
 

@@ -1,5 +1,6 @@
 public enum EnumGamePrefs
 {
 	GameMode,
-	CreativeMenuEnabled
+	CreativeMenuEnabled,
+	EACEnabled
 }

@@ -23,4 +23,14 @@ public static class Extensions
 	{
 		return _s.IndexOf(_value, StringComparison.OrdinalIgnoreCase) >= 0;
 	}
+
+	public static bool EqualsCaseInsensitive(this string _a, string _b)
+	{
+		return string.Equals(_a, _b, StringComparison.OrdinalIgnoreCase);
+	}
+
+	public static string ToCultureInvariantString(this float _value)
+	{
+		return _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
 }

@@ -25,4 +25,6 @@ public class GameManager : MonoBehaviour
 	{
 		return GamePrefs.GetString(EnumGamePrefs.GameMode) == "GameModeEditWorld";
 	}
+
+	public static bool IsDedicatedServer;
 }

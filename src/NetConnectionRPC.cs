@@ -403,6 +403,7 @@ public class NetConnectionRPC: INetConnection
 		// move data to bufsToSend
 		lock (bufsToSend) {
 			var buf = new ArrayListMP<byte>(MemoryPools.poolByte, (int)writerStream.Length);
+			writerStream.Position = 0;
 			writerStream.Read(buf.Items, 0, (int)writerStream.Length);
 			buf.Count = (int)writerStream.Length;
 			bufsToSend.AddLast(buf);

@@ -1,0 +1,1 @@
+public delegate void AuthenticationSuccessfulCallbackDelegate(ClientInfo _cInfo);

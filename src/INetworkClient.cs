@@ -1,0 +1,6 @@
+using UnityEngine.Networking;
+
+public interface INetworkClient
+{
+	NetworkError SendData(int _channel, ArrayListMP<byte> _data);
+}

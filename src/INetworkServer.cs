@@ -1,0 +1,6 @@
+using UnityEngine.Networking;
+
+public interface INetworkServer
+{
+	NetworkError SendData(ClientInfo _cInfo, int _channel, ArrayListMP<byte> _data);
+}

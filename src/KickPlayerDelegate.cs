@@ -1,0 +1,1 @@
+public delegate void KickPlayerDelegate(ClientInfo _cInfo, GameUtils.KickPlayerData _kickData);

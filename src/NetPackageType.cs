@@ -1,0 +1,4 @@
+public enum NetPackageType : byte
+{
+	EAC
+}

@@ -8,20 +8,17 @@ namespace EasyAntiCheat.Client
 {
 	public enum LoadResult
 	{
-		Success,
-		Failed
+		Success
 	}
 
 	public enum StateChangeType
 	{
 		Success,
-		Integrity,
-		Unknown
+		Integrity
 	}
 
 	public class LoadProgressEventArgs : EventArgs
 	{
-		public float Progress;
 	}
 
 	public class LoadCompletedEventArgs : EventArgs

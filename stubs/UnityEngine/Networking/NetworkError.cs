@@ -4,17 +4,7 @@ namespace UnityEngine.Networking
 	public enum NetworkError
 	{
 		Ok,
-		WrongHost,
 		WrongConnection,
-		WrongChannel,
-		NoResources,
-		BadMessage,
-		Timeout,
-		MessageToLong,
-		WrongOperation,
-		VersionMismatch,
-		CRCMismatch,
-		DNSFailure,
-		UsageError
+		NoResources
 	}
 }

@@ -28,8 +28,10 @@ public static class Program
 				return RunTypes();
 			case "stream":
 				return RunStream();
+			case "archetypes":
+				return ArchetypeCommands.RunArchetypes();
 		}
-		Console.WriteLine("Commands: log | profile | types | stream");
+		Console.WriteLine("Commands: log | profile | types | stream | archetypes");
 		return 1;
 	}
 

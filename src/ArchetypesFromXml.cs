@@ -175,11 +175,10 @@ public class ArchetypesFromXml
         if (node.NodeType == XmlNodeType.Element)
         {
           XmlElement childElement = (XmlElement) node;
-          // alt_overlay is read from the child element, not from alt_hair itself, while Save
-          // writes it on alt_hair, so a saved overlay is not read back by this loop.
-          if (childElement.HasAttribute("alt_overlay"))
+          // alt_overlay is read from alt_hair itself, where Save writes it.
+          if (element.HasAttribute("alt_overlay"))
           {
-            altSlot.AltOverlay = childElement.GetAttribute("alt_overlay");
+            altSlot.AltOverlay = element.GetAttribute("alt_overlay");
           }
           UMASlot slot = parseAltSlot(node);
           if (slot != null)

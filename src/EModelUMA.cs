@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UMA;
-using Noemax.GZip;
 using UMA.PoseTools;
 
 /// <summary>

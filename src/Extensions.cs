@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
 
 public static class Extensions
 {
@@ -17,5 +19,29 @@ public static class Extensions
 		{
 			_dict.Remove(key);
 		}
+	}
+
+	public static string ToCultureInvariantString(this float _value)
+	{
+		return _value.ToString(CultureInfo.InvariantCulture);
+	}
+
+	// Finds the transform named _name among all of _parent's descendants, depth first.
+	public static Transform FindInChilds(this Transform _parent, string _name)
+	{
+		for (int i = 0; i < _parent.childCount; i++)
+		{
+			Transform child = _parent.GetChild(i);
+			if (child.name == _name)
+			{
+				return child;
+			}
+			Transform found = child.FindInChilds(_name);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
 	}
 }

@@ -1,0 +1,6 @@
+public enum ArchetypeType
+{
+	None,
+	Player,
+	Zombie
+}

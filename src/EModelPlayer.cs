@@ -1,0 +1,4 @@
+// The model component of a player.
+public abstract class EModelPlayer : EModelStandard
+{
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+public class EntityPlayer : EntityAlive
+{
+	// The profile the player's looks come from.
+	public PlayerProfile playerProfile;
+}

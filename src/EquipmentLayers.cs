@@ -1,0 +1,7 @@
+public enum EquipmentLayers
+{
+	Inner,
+	Middle,
+	Outer,
+	Armor
+}

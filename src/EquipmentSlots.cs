@@ -1,0 +1,14 @@
+public enum EquipmentSlots
+{
+	None,
+	Headgear,
+	Eyewear,
+	Face,
+	Shirt,
+	Jacket,
+	ChestArmor,
+	Hands,
+	Legs,
+	Feet,
+	LegArmor
+}

@@ -1,0 +1,7 @@
+public class NPCInfo
+{
+	public enum StanceTypes
+	{
+		Like
+	}
+}

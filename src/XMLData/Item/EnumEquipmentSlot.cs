@@ -1,0 +1,14 @@
+namespace XMLData.Item
+{
+	public enum EnumEquipmentSlot
+	{
+		Head,
+		Eyes,
+		Face,
+		Chest,
+		Hands,
+		Legs,
+		Feet,
+		Count
+	}
+}

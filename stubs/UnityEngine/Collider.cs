@@ -1,0 +1,7 @@
+// Stand-in for the engine's UnityEngine.Collider: a physics shape on a bone; collides with nothing.
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+	}
+}

@@ -131,7 +131,7 @@ public static class ArchetypeCommands
 				list.Add(_dna.Names[i] + "=" + _dna.Values[i].ToCultureInvariantString());
 			}
 		}
-		return string.Join(" ", list) + " (others 0.5)";
+		return list.Count == 0 ? "all 0.5" : string.Join(" ", list) + " (others 0.5)";
 	}
 
 	private static string Rgb(Color _c)

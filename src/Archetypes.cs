@@ -37,13 +37,10 @@ public class Archetypes
 		return archetypes.ConvertAll(a => a.Name);
 	}
 
-	/// <summary>
-	/// Fills the avatar's recipe with the archetype's parts (its base or preview parts) at their slot index, drops
-	/// the parts other parts mask, and sets the DNA; then marks the avatar dirty so its generator rebuilds it.
-	/// Where the archetype can be customised, the profile (or the player entity's own) gives the DNA and,
-	/// unless its skin is black, the colours; _useColors makes the given colours win. A known _altHairName
-	/// puts that alternative hair in place of the hair part.
-	/// </summary>
+	// Fills the recipe with the archetype's base (or preview) parts at their slot index, drops the parts others
+	// mask, sets the DNA and marks the avatar dirty for its generator. Where the archetype can be customised, the
+	// profile (or the player entity's) gives the DNA and, unless its skin is black, the colours; _useColors makes
+	// the given colours win. A known _altHairName puts that alternative hair in place of the hair part.
 	public static void BuildUMA(Archetype _archetype, UMAData _umaData, SlotLibrary _slotLibrary, OverlayLibrary _overlayLibrary, Entity _entity, string _altHairName, bool _usePreviewSlots, bool _useColors, Color _hairColor, Color _eyeColor, Color _skinColor, PlayerProfile _profile)
 	{
 		PlayerProfile profile = null;
@@ -58,7 +55,7 @@ public class Archetypes
 			_eyeColor = profileColors ? profile.EyeColor : _archetype.EyeColor;
 			_skinColor = profileColors ? profile.SkinColor : _archetype.SkinColor;
 		}
-		_umaData.umaRecipe.AddDna(profile != null && profile.Dna != null ? profile.Dna : _archetype.Dna);
+		_umaData.umaRecipe.AddDna(profile != null ? profile.Dna : _archetype.Dna);
 
 		List<UMASlot> parts = _usePreviewSlots ? _archetype.PreviewSlots : _archetype.BaseSlots;
 		SlotData[] slots = new SlotData[8 * EModelUMA.MAX_LAYERS];

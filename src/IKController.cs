@@ -6,7 +6,6 @@ public class IKController : MonoBehaviour
 {
 	public class Target
 	{
-		public Transform transform;
 	}
 
 	public List<Target> targets = new List<Target>();

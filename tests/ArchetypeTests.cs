@@ -275,4 +275,20 @@ public class ArchetypeTests : IDisposable
 		Assert.Contains(otherData.umaRecipe.umaDna, Archetypes.Instance.GetArchetypeNames().ConvertAll(n => Archetypes.Instance.GetArchetype(n).Dna));
 		Assert.False(otherData.dirty);
 	}
+
+	[Fact]
+	public void BuildUMATakesPreviewPartsAltHairAndGivenColoursWhenAsked()
+	{
+		loadRepoFiles();
+		UMADynamicAvatar avatar = new GameObject("avatar").AddComponent<UMADynamicAvatar>();
+		avatar.Initialize();
+		Archetype male = Archetypes.Instance.GetArchetype("BaseMale");
+		male.PreviewSlots.Add(male.BaseSlots[1]);
+
+		Archetypes.BuildUMA(male, avatar.umaData, SlotLibrary.Instance, OverlayLibrary.Instance, null, "Male_Hair_Long", true, true, Color.blue, Color.green, Color.red, null);
+
+		Assert.Equal("8:male_hair_long_short(male_hair_long_short RGBA(0, 0, 255, 255),hair_under_hat RGBA(0, 0, 255, 255)) 11:male_shirt(shirt_plain RGBA(200, 200, 200, 255))", slotsOf(avatar.umaData));
+		Assert.True(avatar.umaData.dirty);
+		UnityEngine.Object.DestroyImmediate(avatar.gameObject);
+	}
 }

@@ -1,5 +1,4 @@
-// Stand-in for the avatar library's UMAData: the avatar's recipe, its built parts (root bone, animator,
-// renderer) and the events its generator raises once a dirty avatar is built.
+// Stand-in for the avatar library's UMAData: an avatar's recipe, its built parts and the events raised when it is built.
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
-// Stand-in for the avatar library's UMADynamicAvatar: the component that owns an avatar's UMAData and
-// hands it to its generator.
+// Stand-in for the avatar library's UMADynamicAvatar: owns an avatar's UMAData and hands it to its generator.
 using UnityEngine;
 
 namespace UMA

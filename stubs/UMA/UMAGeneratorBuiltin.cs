@@ -1,6 +1,4 @@
-// Stand-in for the avatar library's UMAGeneratorBuiltin: each frame it builds the queued avatars: the first
-// build adds a root bone (Root/Global/Position), an animator and a renderer with a blank mesh; then it raises
-// OnCharacterCreated (first build only) and OnCharacterUpdated.
+// Stand-in for the avatar library's UMAGeneratorBuiltin: builds the queued avatars each frame and raises their events.
 using System.Collections.Generic;
 using UnityEngine;
 using UMA.PoseTools;
@@ -52,6 +50,7 @@ namespace UMA
 			}
 		}
 
+		// The first build adds a root bone (Root/Global/Position), an animator and a renderer; each build gives a blank mesh.
 		private void build(UMAData _umaData)
 		{
 			bool created = _umaData.umaRoot == null;

@@ -1,5 +1,4 @@
-// Stand-in for the avatar library's UMAExpressionPlayer: the expression player of an avatar, with its blink,
-// eye and head settings.
+// Stand-in for the avatar library's UMAExpressionPlayer: an avatar's expression player with its blink, eye and head settings.
 namespace UMA.PoseTools
 {
 	public class UMAExpressionPlayer : ExpressionPlayer

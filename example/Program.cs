@@ -32,8 +32,10 @@ public static class Program
 				return CreativeCommands.Run(_args);
 			case "net":
 				return NetCommands.RunNet();
+			case "archetypes":
+				return ArchetypeCommands.RunArchetypes();
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes");
 		return 1;
 	}
 

@@ -36,6 +36,11 @@ public static class Extensions
 		return _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
+	public static string ToCultureInvariantString(this Color _value)
+	{
+		return _value.ToString();
+	}
+
 	// Finds the transform named _name among all of _parent's descendants, depth first.
 	public static Transform FindInChilds(this Transform _parent, string _name)
 	{

@@ -27,4 +27,14 @@ public class GameManager : MonoBehaviour
 	}
 
 	public static bool IsDedicatedServer;
+
+	// The colour the cameras clear to where the sky and background are hidden (for screenshots).
+	public Color backgroundColor = Color.black;
+
+	public bool bShowBackground = true;
+
+	public bool ShowBackground()
+	{
+		return this.bShowBackground;
+	}
 }

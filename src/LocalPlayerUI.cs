@@ -13,6 +13,8 @@ public class LocalPlayerUI : MonoBehaviour
 
 	public PlayerActionsLocal playerInput;
 
+	public UICamera uiCamera;
+
 	public static LocalPlayerUI GetUIForPrimaryPlayer()
 	{
 		return LocalPlayerUI.primaryUI;
@@ -27,6 +29,7 @@ public class LocalPlayerUI : MonoBehaviour
 		this.windowManager = base.gameObject.AddComponent<GUIWindowManager>();
 		this.xui = base.gameObject.AddComponent<XUi>();
 		this.xui.playerUI = this;
+		this.uiCamera = base.gameObject.AddComponent<UICamera>();
 		this.playerInput = new PlayerActionsLocal();
 	}
 

@@ -16,6 +16,11 @@ public class PlayerProfile
 
 	public Color EyeColor = Color.black;
 
+	// The chosen hair and beard slots; empty for none.
+	public string HairName = "";
+
+	public string BeardName = "";
+
 	// No profile is stored yet, so the local player starts with the first-start profile.
 	public static PlayerProfile LoadLocalProfile()
 	{

@@ -8,6 +8,12 @@ public class World
 
 	private int nextEntityId = 1;
 
+	// The local player, the first EntityPlayerLocal among the entities.
+	public EntityPlayerLocal GetPrimaryPlayer()
+	{
+		return (EntityPlayerLocal)Entities.Find(e => e is EntityPlayerLocal);
+	}
+
 	// This world is the game's own, not a client's copy of a server's.
 	public bool IsRemote()
 	{

@@ -88,6 +88,10 @@ public class XUi : MonoBehaviour
 			case "button":
 				view = new XUiV_Button(id) { DefaultSpriteName = _element.GetAttribute("sprite") };
 				break;
+			case "texture":
+				string[] size = _element.GetAttribute("size").Split(',');
+				view = new XUiV_Texture(id) { Size = new Vector2i(int.Parse(size[0]), int.Parse(size[1])) };
+				break;
 			case "sprite":
 				view = new XUiV_Sprite(id) { SpriteName = _element.GetAttribute("sprite") };
 				break;

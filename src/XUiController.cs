@@ -158,4 +158,20 @@ public class XUiController
 			this.OnScroll(this, _e);
 		}
 	}
+
+	// The mouse dragged over the view by _delta pixels.
+	public void Dragged(UnityEngine.Vector2 _delta)
+	{
+		this.OnDragged(new OnDragEventArgs(_delta));
+	}
+
+	protected virtual void OnDragged(OnDragEventArgs _e)
+	{
+	}
+
+	// A controller that answers true is updated while its window group is hidden too.
+	public virtual bool AlwaysUpdate()
+	{
+		return false;
+	}
 }

@@ -14,5 +14,14 @@ namespace UMA
 			overlayName = _overlayName;
 			color = _color;
 		}
+
+		// One colour channel is kept: channel 0 tints the overlay.
+		public void SetColor(int _channel, Color _color)
+		{
+			if (_channel == 0)
+			{
+				color = _color;
+			}
+		}
 	}
 }

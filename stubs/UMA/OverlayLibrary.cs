@@ -1,4 +1,5 @@
 // Stand-in for the avatar library's OverlayLibrary (a scene component): no art ships, so every overlay name gives a blank overlay.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace UMA
@@ -15,6 +16,19 @@ namespace UMA
 		public OverlayData InstantiateOverlay(string _name, Color _color)
 		{
 			return new OverlayData(_name, _color);
+		}
+
+		// The overlay names the scene gives the library.
+		public List<string> overlayElementList = new List<string>();
+
+		public bool ContainsOverlay(string _name)
+		{
+			return overlayElementList.Contains(_name);
+		}
+
+		public OverlayData InstantiateOverlay(string _name)
+		{
+			return new OverlayData(_name, Color.white);
 		}
 	}
 }

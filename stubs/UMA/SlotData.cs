@@ -14,6 +14,14 @@ namespace UMA
 			slotName = _slotName;
 		}
 
+		// The slot's asset: its name and the overlays it is tagged with.
+		public SlotDataAsset asset;
+
+		public SlotData(SlotDataAsset _asset) : this(_asset.slotName)
+		{
+			asset = _asset;
+		}
+
 		public void AddOverlay(OverlayData _overlay)
 		{
 			overlays.Add(_overlay);

@@ -49,6 +49,11 @@ namespace UMA
 			Dirty();
 		}
 
+		public T GetDna<T>() where T : UMADnaHumanoid
+		{
+			return umaRecipe.GetDna<T>();
+		}
+
 		public SlotData GetSlot(int _index)
 		{
 			return _index < umaRecipe.slotDataList.Length ? umaRecipe.slotDataList[_index] : null;
@@ -89,6 +94,16 @@ namespace UMA
 			public void SetSlot(int _index, SlotData _slot)
 			{
 				slotDataList[_index] = _slot;
+			}
+
+			public void ClearDna()
+			{
+				umaDna = null;
+			}
+
+			public T GetDna<T>() where T : UMADnaHumanoid
+			{
+				return umaDna as T;
 			}
 		}
 	}

@@ -6,5 +6,7 @@ namespace UMA
 	public abstract class UMAGeneratorBase : MonoBehaviour
 	{
 		public abstract void addDirtyUMA(UMAData _umaData);
+
+		public bool IsDedicatedServer;
 	}
 }

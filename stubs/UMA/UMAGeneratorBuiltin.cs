@@ -15,8 +15,6 @@ namespace UMA
 
 		public UMAExpressionSet FemaleExpressionSet;
 
-		public bool IsDedicatedServer;
-
 		private readonly List<UMAData> dirtyList = new List<UMAData>();
 
 		protected virtual void Awake()

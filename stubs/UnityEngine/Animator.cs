@@ -23,5 +23,7 @@ namespace UnityEngine
 		public void Rebind()
 		{
 		}
+
+		public bool applyRootMotion;
 	}
 }

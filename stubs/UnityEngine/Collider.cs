@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
+		public bool enabled = true;
 	}
 }

@@ -44,6 +44,19 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
+		// The component whose class has the given name.
+		public Component GetComponent(string _type)
+		{
+			foreach (Component c in owner.components)
+			{
+				if (c.GetType().Name == _type && !c.destroyed)
+				{
+					return c;
+				}
+			}
+			return null;
+		}
+
 		public T GetComponentInChildren<T>(bool _includeInactive = false) where T : class
 		{
 			return owner.GetComponentInChildren<T>(_includeInactive);

@@ -58,6 +58,14 @@ namespace UnityEngine
 				}
 			}
 			StepRoutines(true);
+			GUI.labels.Clear();
+			foreach (MonoBehaviour mb in live)
+			{
+				if (!mb.destroyed && mb.isActiveAndEnabled)
+				{
+					Send(mb, "OnGUI");
+				}
+			}
 			List<Object> toDestroy = new List<Object>(pendingDestroy);
 			pendingDestroy.Clear();
 			foreach (Object o in toDestroy)

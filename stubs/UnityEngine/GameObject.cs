@@ -152,6 +152,85 @@ namespace UnityEngine
 			}
 		}
 
+		internal static GameObject CopyTree(GameObject _source, Dictionary<Object, Object> _copies)
+		{
+			GameObject go = new GameObject(_source.name);
+			go.activeSelfFlag = _source.activeSelfFlag;
+			go.tag = _source.tag;
+			go.layer = _source.layer;
+			go.transform.localPosition = _source.transform.localPosition;
+			go.transform.localRotation = _source.transform.localRotation;
+			go.transform.localScale = _source.transform.localScale;
+			_copies[_source] = go;
+			_copies[_source.transform] = go.transform;
+			foreach (Component c in _source.components)
+			{
+				if (c is Transform || c.destroyed)
+				{
+					continue;
+				}
+				Component copy = (Component)c.CloneObject();
+				copy.owner = go;
+				MonoBehaviour mb = copy as MonoBehaviour;
+				if (mb != null)
+				{
+					mb.awoken = false;
+					mb.started = false;
+				}
+				go.components.Add(copy);
+				_copies[c] = copy;
+			}
+			for (int i = 0; i < _source.transform.childCount; i++)
+			{
+				CopyTree(_source.transform.GetChild(i).gameObject, _copies).transform.SetParent(go.transform, false);
+			}
+			return go;
+		}
+
+		// Points the copied components' references to copied objects at the copies, gives each its own lists
+		// and arrays, then wakes the copied behaviours.
+		internal static void LinkCopies(Dictionary<Object, Object> _copies)
+		{
+			List<MonoBehaviour> woken = new List<MonoBehaviour>();
+			foreach (KeyValuePair<Object, Object> pair in _copies)
+			{
+				Component copy = pair.Value as Component;
+				if (copy == null || copy is Transform)
+				{
+					continue;
+				}
+				for (Type t = copy.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+				{
+					foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					{
+						object value = f.GetValue(copy);
+						Object o = value as Object;
+						Object mapped;
+						if (!ReferenceEquals(o, null) && _copies.TryGetValue(o, out mapped))
+						{
+							f.SetValue(copy, mapped);
+						}
+						else if (value is Array)
+						{
+							f.SetValue(copy, ((Array)value).Clone());
+						}
+						else if (value is System.Collections.IList && value.GetType().IsGenericType)
+						{
+							f.SetValue(copy, Activator.CreateInstance(value.GetType(), value));
+						}
+					}
+				}
+				if (copy is MonoBehaviour)
+				{
+					woken.Add((MonoBehaviour)copy);
+				}
+			}
+			foreach (MonoBehaviour mb in woken)
+			{
+				EngineLoop.Register(mb);
+			}
+		}
+
 		public T GetComponentInParent<T>() where T : class
 		{
 			for (Transform t = transform; t != null; t = t.parent)

@@ -4,5 +4,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
+
+		public Material[] materials = new Material[0];
 	}
 }

@@ -3,5 +3,6 @@ namespace UnityEngine
 {
 	public class Rigidbody : Component
 	{
+		public bool isKinematic;
 	}
 }

@@ -127,5 +127,21 @@ namespace UnityEngine
 			p = Quaternion.Inverse(localRotation) * (p - localPosition);
 			return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
 		}
+
+		public void RotateAround(Vector3 _point, Vector3 _axis, float _angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(_angle, _axis);
+			position = _point + q * (position - _point);
+			rotation = q * rotation;
+		}
+
+		public void LookAt(Transform _target)
+		{
+			Vector3 forward = _target.position - position;
+			if (forward != Vector3.zero)
+			{
+				rotation = Quaternion.LookRotation(forward);
+			}
+		}
 	}
 }

@@ -1,0 +1,6 @@
+// Stand-in for the UI toolkit's (NGUI) UICheckbox: a toggle widget.
+using UnityEngine;
+
+public class UICheckbox : MonoBehaviour
+{
+}

@@ -34,8 +34,16 @@ public static class Program
 				return NetCommands.RunNet();
 			case "archetypes":
 				return ArchetypeCommands.RunArchetypes();
+			case "archetype-preview":
+				return CharacterCommands.RunArchetypePreview(_args);
+			case "character-creator":
+				return CharacterCommands.RunCharacterCreator();
+			case "preview-helpers":
+				return CharacterCommands.RunPreviewHelpers();
+			case "screenshot-anim":
+				return CharacterCommands.RunScreenshotAnim();
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim");
 		return 1;
 	}
 

@@ -20,7 +20,7 @@ public class ArchetypePreviewUtility
 	// The avatar's middle, which the camera looks at and orbits.
 	public Vector3 targetPosition = new Vector3(0f, 0.9f, 0f);
 
-	// Clothing is the archetype's preview parts; without it the avatar wears its base parts.
+	// Clothing is the archetype's preview parts, worn over its base parts.
 	public bool ShowClothing = true;
 
 	public ArchetypePreviewUtility(Vector2i _size)
@@ -77,7 +77,32 @@ public class ArchetypePreviewUtility
 		}
 		UMAData umaData = this.umaDynamicAvatar.umaData;
 		umaData.umaRecipe.SetRace(RaceLibrary.Instance.GetRace(_archetype.IsMale ? "HumanMale" : "HumanFemale"));
-		Archetypes.BuildUMA(_archetype, umaData, SlotLibrary.Instance, OverlayLibrary.Instance, null, "", this.ShowClothing, false, Color.white, Color.white, Color.white, _profile);
+		Archetypes.BuildUMA(_archetype, umaData, SlotLibrary.Instance, OverlayLibrary.Instance, null, "", false, false, Color.white, Color.white, Color.white, _profile);
+		if (!this.ShowClothing)
+		{
+			return;
+		}
+		// The base parts fill the places the clothing leaves free, unless a piece of clothing masks them.
+		SlotData[] body = umaData.umaRecipe.slotDataList;
+		Archetypes.BuildUMA(_archetype, umaData, SlotLibrary.Instance, OverlayLibrary.Instance, null, "", true, false, Color.white, Color.white, Color.white, _profile);
+		SlotData[] slots = umaData.umaRecipe.slotDataList;
+		foreach (UMASlot part in _archetype.PreviewSlots)
+		{
+			foreach (UMASlot.Mask mask in part.Masks)
+			{
+				if (mask.Index < body.Length)
+				{
+					body[mask.Index] = null;
+				}
+			}
+		}
+		for (int i = 0; i < slots.Length; i++)
+		{
+			if (slots[i] == null)
+			{
+				slots[i] = body[i];
+			}
+		}
 	}
 
 	// Removes the avatar; the rig stays for the next preview.

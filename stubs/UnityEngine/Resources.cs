@@ -1,12 +1,16 @@
 // Stand-in for the engine's UnityEngine.Resources: there are no built-in assets, so Load finds
-// nothing.
+// only what the host put in assets.
 namespace UnityEngine
 {
 	public static class Resources
 	{
+		public static readonly System.Collections.Generic.Dictionary<string, Object> assets = new System.Collections.Generic.Dictionary<string, Object>();
+
 		public static Object Load(string _path)
 		{
-			return null;
+			Object asset;
+			assets.TryGetValue(_path, out asset);
+			return asset;
 		}
 
 		public static void UnloadAsset(Object _asset)

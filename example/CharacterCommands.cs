@@ -83,6 +83,10 @@ public static class CharacterCommands
 		playerUI.windowManager.Close("archetypes");
 		EngineLoop.RunFrame();
 		Console.WriteLine("closed: avatar removed {0}, rig active {1}", avatar == null, rig.RenderTextureSystem.ParentGO.activeSelf);
+		playerUI.windowManager.Open("archetypeEditor", true);
+		EngineLoop.RunFrame();
+		XUiC_ArchetypePreviewWindow editor = playerUI.xui.FindWindowGroupByName("archetypeEditor").GetChildByType<XUiC_ArchetypePreviewWindow>();
+		PrintRecipe("archetype editor (" + editor.GetType().Name + ") opened with profile Ann", editor.archetypePreview.umaDynamicAvatar.umaData);
 		UnityEngine.Object.DestroyImmediate(playerUI.gameObject);
 		UnityEngine.Object.DestroyImmediate(scene);
 		return 0;

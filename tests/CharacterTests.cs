@@ -117,6 +117,13 @@ public class CharacterTests : IDisposable
 		Assert.True(avatar == null);
 		Assert.Null(preview.archetypePreview.umaDynamicAvatar);
 		Assert.False(preview.archetypePreview.RenderTextureSystem.ParentGO.activeSelf);
+
+		// The editor's group is the same preview under its own controller.
+		playerUI.windowManager.Open("archetypeEditor", true);
+		EngineLoop.RunFrame();
+		XUiC_ArchetypePreviewWindow editor = playerUI.xui.FindWindowGroupByName("archetypeEditor").GetChildByType<XUiC_ArchetypePreviewWindow>();
+		Assert.Equal("XUiC_ArchetypeEditorPreviewWindow", editor.GetType().Name);
+		Assert.Equal("male_head", slotName(editor.archetypePreview.umaDynamicAvatar.umaData, 0));
 	}
 
 	[Fact]

@@ -169,7 +169,7 @@ public class XUiController
 	{
 	}
 
-	// A controller that answers true is updated while its window group is hidden too.
+	// Whether the controller asks to be updated even while its window group is closed.
 	public virtual bool AlwaysUpdate()
 	{
 		return false;

@@ -1,4 +1,4 @@
-// Stand-in for the avatar library's OverlayLibrary (a scene component): no art ships, so every overlay name gives a blank overlay.
+// Stand-in for the avatar library's OverlayLibrary (a scene component): no art ships, so every overlay name gives a blank overlay; ContainsOverlay knows the overlay names the scene gives it.
 using System.Collections.Generic;
 using UnityEngine;
 

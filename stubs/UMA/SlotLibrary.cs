@@ -1,4 +1,4 @@
-// Stand-in for the avatar library's SlotLibrary (a scene component): no art ships, so every slot name gives a blank slot.
+// Stand-in for the avatar library's SlotLibrary (a scene component): no art ships, so every slot name gives a blank slot; ContainsSlot knows the slot assets the scene gives it.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -3,17 +3,10 @@ namespace UnityEngine
 {
 	public class RenderTexture : Texture
 	{
-		public int depth;
-
 		public RenderTexture(int _width, int _height, int _depth)
 		{
 			width = _width;
 			height = _height;
-			depth = _depth;
-		}
-
-		public void Release()
-		{
 		}
 	}
 }

@@ -22,7 +22,7 @@ public class NoiseFromStampNode : BaseLibNoiseModuleNode
 
     public int SeedAdditive = 0;
 
-    public NoiseFromStamp.StampIntersectBlendMode BlendMode = NoiseFromStamp.StampIntersectBlendMode.Blend;
+    public NoiseFromStamp.StampIntersectBlendMode BlendMode = NoiseFromStamp.StampIntersectBlendMode.Average;
 
     public float MinRotation = 0;
     public float MaxRotation = 0;

@@ -24,8 +24,7 @@ public class TurbulenceNode : BaseLibNoiseModuleNode
 
     public override void UpdateValues()
     {
-        // Only the SourceModule link is read here. The Seed field is used as typed, even when its
-        // port is linked.
+        // Each linked port overrides its backing field.
         foreach (NodePort input in Inputs)
         {
             if (input.Connection != null)
@@ -33,6 +32,10 @@ public class TurbulenceNode : BaseLibNoiseModuleNode
                 if (input.fieldName == "SourceModule")
                 {
                     SourceModule = (BaseLibNoiseModuleNode)input.Connection.node.GetValue(input.Connection);
+                }
+                else if (input.fieldName == "Seed")
+                {
+                    Seed = (int)input.Connection.node.GetValue(input.Connection);
                 }
             }
         }

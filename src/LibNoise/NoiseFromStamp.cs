@@ -429,7 +429,7 @@ namespace LibNoise
                         // cell's values depend only on its coordinates and the seed, never on
                         // visiting order. This field layout and these offsets must stay identical
                         // to the CPU path in GetValue(float, float).
-                        StampGridPosData[index] = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range<float>(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed+1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed+2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount: (rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed+4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range<float>(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range<float>(0f, 1f) > 0.5f) ? 1 : 0 };
+                        StampGridPosData[index] = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed+1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed+2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount: (rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed+4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
 
                         index++;
 
@@ -702,9 +702,9 @@ namespace LibNoise
 
             if (StampNames.Length > 0)
             {
-                // The upper bound is Length - 1. If Range is exclusive at the top, the last name
-                // is never chosen. With a single name the index is always 0.
-                stampName = StampNames[rngTemp.SetState(seed).Range(0, StampNames.Length - 1)];
+                // Range's top is exclusive, so Length lets every name be chosen. With a single
+                // name the index is always 0.
+                stampName = StampNames[rngTemp.SetState(seed).Range(0, StampNames.Length)];
             }
             else
             {
@@ -775,7 +775,7 @@ namespace LibNoise
                     {
                         var rngTemp = new WorldGenerationEngine.Utils.RandomNumberGenerator();
                         int hash = new Vector2i(x, y).GetHashCode();
-                        sgpd = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range<float>(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed + 1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed + 2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount : (rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed + 4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range<float>(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range<float>(0f, 1f) > 0.5f) ? 1 : 0 };
+                        sgpd = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed + 1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed + 2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount : (rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed + 4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
 
                         if (x >= 0 && x < stampGridData.GetLength(0) && y >= 0 && y < stampGridData.GetLength(1))
                         {

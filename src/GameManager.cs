@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GameManager : MonoBehaviour
+{
+	public static bool IsDedicatedServer;
+}

@@ -28,8 +28,16 @@ public static class Program
 				return RunTypes();
 			case "stream":
 				return RunStream();
+			case "graph":
+				return TerrainGraphCommands.RunGraph(_args);
+			case "png":
+				return TerrainGraphCommands.RunPng(_args);
+			case "xml":
+				return TerrainGraphCommands.RunXml(_args);
+			case "stamps":
+				return TerrainGraphCommands.RunStamps(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream");
+		Console.WriteLine("Commands: log | profile | types | stream | graph <seed> | png <file> | xml <file> | stamps");
 		return 1;
 	}
 

@@ -29,9 +29,10 @@ namespace LibNoise
 					for (int i = cx - 1; i <= cx + 1; i++)
 					{
 						// Each cell's point lies somewhere inside the cell, placed by the seed.
-						double sx = i + (NoiseMath.CellValue(i, j, k, Seed) + 1) * 0.5;
-						double sy = j + (NoiseMath.CellValue(i, j, k, Seed + 1) + 1) * 0.5;
-						double sz = k + (NoiseMath.CellValue(i, j, k, Seed + 2) + 1) * 0.5;
+						uint h = NoiseMath.Hash(i, j, k, Seed);
+						double sx = i + (h & 1023) / 1024.0;
+						double sy = j + ((h >> 10) & 1023) / 1024.0;
+						double sz = k + ((h >> 20) & 1023) / 1024.0;
 						double d = (sx - x) * (sx - x) + (sy - y) * (sy - y) + (sz - z) * (sz - z);
 						if (d < best)
 						{

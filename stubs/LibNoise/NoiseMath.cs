@@ -169,5 +169,15 @@ namespace LibNoise
 			}
 			return total > 0 ? value / total * 2 - 1 : 0;
 		}
+
+		// Samples _source at the point moved by three fractal noises (Roughness octaves at
+		// _frequency, seeds _seed.._seed+2) scaled by _power.
+		public static double Turbulent(IModule _source, double _x, double _y, double _z, double _frequency, double _power, int _roughness, int _seed, int[] _perm)
+		{
+			double dx = Fractal(_x + 0.19, _y + 0.31, _z + 0.53, _frequency, 2, 0.5, _roughness, _seed, NoiseQuality.Standard, _perm, false);
+			double dy = Fractal(_x + 0.67, _y + 0.23, _z + 0.41, _frequency, 2, 0.5, _roughness, _seed + 1, NoiseQuality.Standard, _perm, false);
+			double dz = Fractal(_x + 0.29, _y + 0.71, _z + 0.13, _frequency, 2, 0.5, _roughness, _seed + 2, NoiseQuality.Standard, _perm, false);
+			return _source.GetValue(_x + dx * _power, _y + dy * _power, _z + dz * _power);
+		}
 	}
 }

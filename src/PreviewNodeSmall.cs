@@ -62,7 +62,7 @@ public class PreviewNodeSmall : BaseRWGNode
         int size = PreviewTextureSize;
         float step = (float)WorldSize / size;
         Color32[] pixels = new Color32[size * size];
-        int bands = Math.Max(1, Math.Min(Environment.ProcessorCount, size));
+        int bands = Math.Min(size, 4 * Environment.ProcessorCount);
         int bandsLeft = bands;
         bool cancelled = false;
         for (int b = 0; b < bands; b++)

@@ -9,13 +9,7 @@ namespace UnityEngine
 
 		public ComputeBuffer(int _count, int _stride)
 		{
-			count = _count;
-			stride = _stride;
 		}
-
-		public int count { get; private set; }
-
-		public int stride { get; private set; }
 
 		public void SetData(Array _data)
 		{

@@ -11,11 +11,7 @@ namespace XNode
 	{
 		public NodeGraph graph;
 
-		public Vector2 position;
-
 		private readonly List<NodePort> ports = new List<NodePort>();
-
-		public IEnumerable<NodePort> Ports => ports;
 
 		public IEnumerable<NodePort> Inputs => ports.FindAll(p => p.IsInput);
 
@@ -35,10 +31,6 @@ namespace XNode
 		{
 		}
 
-		public virtual void OnRemoveConnection(NodePort port)
-		{
-		}
-
 		public virtual void OnRemoveNode()
 		{
 		}
@@ -46,11 +38,6 @@ namespace XNode
 		public virtual string GetTooltip()
 		{
 			return null;
-		}
-
-		public NodePort GetPort(string _fieldName)
-		{
-			return ports.Find(p => p.fieldName == _fieldName);
 		}
 
 		public NodePort GetInputPort(string _fieldName)
@@ -80,12 +67,12 @@ namespace XNode
 				InputAttribute input = field.GetCustomAttribute<InputAttribute>(true);
 				if (input != null)
 				{
-					ports.Add(new NodePort(field.Name, field.FieldType, NodePort.IO.Input, input.connectionType, this));
+					ports.Add(new NodePort(field.Name, NodePort.IO.Input, input.connectionType, this));
 				}
 				OutputAttribute output = field.GetCustomAttribute<OutputAttribute>(true);
 				if (output != null)
 				{
-					ports.Add(new NodePort(field.Name, field.FieldType, NodePort.IO.Output, output.connectionType, this));
+					ports.Add(new NodePort(field.Name, NodePort.IO.Output, output.connectionType, this));
 				}
 			}
 			Init();

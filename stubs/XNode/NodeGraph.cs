@@ -30,13 +30,5 @@ namespace XNode
 			nodes.Remove(_node);
 			_node.OnRemoveNode();
 		}
-
-		public virtual void Clear()
-		{
-			foreach (Node node in nodes.ToArray())
-			{
-				RemoveNode(node);
-			}
-		}
 	}
 }

@@ -15,18 +15,15 @@ namespace XNode
 
 		private readonly List<NodePort> connections = new List<NodePort>();
 
-		public NodePort(string _fieldName, Type _valueType, IO _direction, ConnectionType _connectionType, Node _node)
+		public NodePort(string _fieldName, IO _direction, ConnectionType _connectionType, Node _node)
 		{
 			fieldName = _fieldName;
-			ValueType = _valueType;
 			direction = _direction;
 			connectionType = _connectionType;
 			node = _node;
 		}
 
 		public string fieldName { get; private set; }
-
-		public Type ValueType { get; private set; }
 
 		public IO direction { get; private set; }
 
@@ -40,19 +37,12 @@ namespace XNode
 
 		public int ConnectionCount => connections.Count;
 
-		public bool IsConnected => connections.Count != 0;
-
 		// The first connected port, or null.
 		public NodePort Connection => connections.Count > 0 ? connections[0] : null;
 
 		public NodePort GetConnection(int _index)
 		{
 			return connections[_index];
-		}
-
-		public bool IsConnectedTo(NodePort _port)
-		{
-			return connections.Contains(_port);
 		}
 
 		// Links an output to an input (either side may call it); an Override port drops its old
@@ -90,8 +80,6 @@ namespace XNode
 				return;
 			}
 			_port.connections.Remove(this);
-			node.OnRemoveConnection(this);
-			_port.node.OnRemoveConnection(_port);
 		}
 
 		public void ClearConnections()

@@ -15,18 +15,9 @@ namespace LibNoise.Modifiers
 			SetAngles(_xAngle, _yAngle, _zAngle);
 		}
 
-		public double XAngle { get; private set; }
-
-		public double YAngle { get; private set; }
-
-		public double ZAngle { get; private set; }
-
 		// The rotation is Rz * Ry * Rx.
 		public void SetAngles(double _xAngle, double _yAngle, double _zAngle)
 		{
-			XAngle = _xAngle;
-			YAngle = _yAngle;
-			ZAngle = _zAngle;
 			double cx = Math.Cos(_xAngle * Math.PI / 180), sx = Math.Sin(_xAngle * Math.PI / 180);
 			double cy = Math.Cos(_yAngle * Math.PI / 180), sy = Math.Sin(_yAngle * Math.PI / 180);
 			double cz = Math.Cos(_zAngle * Math.PI / 180), sz = Math.Sin(_zAngle * Math.PI / 180);

@@ -111,6 +111,7 @@ public static class TerrainGraphCommands
 		string seedText = _args.Length > 1 ? _args[1] : "example";
 		Graph g = BuildGraph(seedText);
 		PreviewNodeSmall preview = AddPreview<PreviewNodeSmall>(g, 64);
+		PreviewNodeSmall unconnected = g.graph.AddNode<PreviewNodeSmall>();
 		g.graph.UpdateValues();
 		if (!Render(preview))
 		{
@@ -124,6 +125,7 @@ public static class TerrainGraphCommands
 			Console.WriteLine("  value at ({0}, 0, {0}): {1:0.######}", p, output.GetValue(p, 0, p));
 		}
 		PrintPreview("graph", preview);
+		Console.WriteLine("unconnected preview: {0}", unconnected.PreviewTexture == null ? "empty" : "rendered");
 
 		// An inspector edit on the Perlin node rebuilds everything downstream.
 		g.perlin.Frequency *= 4f;

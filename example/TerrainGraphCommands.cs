@@ -166,8 +166,6 @@ public static class TerrainGraphCommands
 		XMLOutputNode xml = g.graph.AddNode<XMLOutputNode>();
 		xml.FileName = Path.GetFileNameWithoutExtension(file);
 		Connect(g.clamp, "Output", xml, "Input");
-		// The perlin node feeds the blend twice over (directly and through nothing else here), and
-		// every module is still written once.
 		string path = xml.ExportXML();
 		Console.WriteLine("--- " + path);
 		Console.Write(File.ReadAllText(path));

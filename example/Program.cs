@@ -42,8 +42,16 @@ public static class Program
 				return CharacterCommands.RunPreviewHelpers();
 			case "screenshot-anim":
 				return CharacterCommands.RunScreenshotAnim();
+			case "graph":
+				return TerrainGraphCommands.RunGraph(_args);
+			case "png":
+				return TerrainGraphCommands.RunPng(_args);
+			case "xml":
+				return TerrainGraphCommands.RunXml(_args);
+			case "stamps":
+				return TerrainGraphCommands.RunStamps(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim | graph <seed> | png <file> | xml <file> | stamps");
 		return 1;
 	}
 

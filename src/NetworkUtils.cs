@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 
 // Little-endian numbers read from and written to a raw stream (the batch headers).
 public static class NetworkUtils
@@ -35,5 +36,17 @@ public static class NetworkUtils
 		_stream.WriteByte((byte)(_value >> 8));
 		_stream.WriteByte((byte)(_value >> 16));
 		_stream.WriteByte((byte)(_value >> 24));
+	}
+
+	public static void Write(BinaryWriter _bw, Vector3 _v)
+	{
+		_bw.Write(_v.x);
+		_bw.Write(_v.y);
+		_bw.Write(_v.z);
+	}
+
+	public static Vector3 ReadVector3(BinaryReader _br)
+	{
+		return new Vector3(_br.ReadSingle(), _br.ReadSingle(), _br.ReadSingle());
 	}
 }

@@ -28,8 +28,12 @@ public static class Program
 				return RunTypes();
 			case "stream":
 				return RunStream();
+			case "worldgen":
+				return WorldGenCommands.RunWorldGen(_args);
+			case "graphterrain":
+				return WorldGenCommands.RunGraphTerrain(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream");
+		Console.WriteLine("Commands: log | profile | types | stream | worldgen <seed> <size> | graphterrain <seed>");
 		return 1;
 	}
 

@@ -101,7 +101,10 @@ public class BaseLibNoiseModuleNode : BaseRWGNode
         //Filters
         Blur,
         SlopeMapper,
-        SplatMapper
+        SplatMapper,
+
+        //Node graph assets
+        GraphAsset
     }
 
 }

@@ -199,7 +199,7 @@ public class NoiseFromStampNode : BaseLibNoiseModuleNode
             _sb.AppendLine(string.Format("   <property name=\"blurRadius\" value=\"{0}\"/>", BlurRadius));
             _sb.AppendLine(string.Format("   <property name=\"xflip\" value=\"{0}\"/>", XFlip.ToString()));
             _sb.AppendLine(string.Format("   <property name=\"yflip\" value=\"{0}\"/>", YFlip.ToString()));
-            _sb.AppendLine(string.Format("   <property name=\"upscalingType\" value=\"{0}\"/>", UpscalingType.ToString()));
+            _sb.AppendLine(string.Format("   <property name=\"upscaleType\" value=\"{0}\"/>", UpscalingType.ToString()));
             _sb.AppendLine(string.Format("</module>"));
 
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

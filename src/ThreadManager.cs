@@ -33,9 +33,9 @@ public static class ThreadManager
 
 	private static MainThreadRunner runner;
 
-	// Runs _task on a worker thread; _exitDelegate then runs on the main thread, during a frame,
-	// with the exception the task threw (or null).
-	public static TaskInfo AddSingleTask(TaskFunctionDelegate _task, object _parameter = null, ExitCallbackTask _exitDelegate = null)
+	// Runs _task on a worker thread; _exitDelegate then runs on the main thread, during a frame
+	// (or on the worker without _exitOnMainThread), with the exception the task threw (or null).
+	public static TaskInfo AddSingleTask(TaskFunctionDelegate _task, object _parameter = null, ExitCallbackTask _exitDelegate = null, bool _exitOnMainThread = true, bool _logException = true)
 	{
 		EnsureRunner();
 		TaskInfo info = new TaskInfo();
@@ -51,9 +51,16 @@ public static class ThreadManager
 			catch (Exception e)
 			{
 				info.exception = e;
-				Log.Error("Exception in task: " + e);
+				if (_logException)
+				{
+					Log.Error("Exception in task: " + e);
+				}
 			}
-			if (info.exitDelegate != null)
+			if (info.exitDelegate != null && !_exitOnMainThread)
+			{
+				info.exitDelegate(info, info.exception);
+			}
+			else if (info.exitDelegate != null)
 			{
 				QueueOnMainThread(() => info.exitDelegate(info, info.exception));
 			}
@@ -133,5 +140,85 @@ public static class ThreadManager
 				}
 			}
 		}
+	}
+
+	public delegate void ThreadFunctionDelegate(ThreadManager.ThreadInfo _threadInfo);
+
+	public delegate void ExitCallbackThread(ThreadManager.ThreadInfo _threadInfo, System.Exception _e);
+
+	/// <summary>
+	/// A started thread; WaitForEnd returns once its function has returned, so it may be called
+	/// from the thread's own exit callback.
+	/// </summary>
+	public class ThreadInfo
+	{
+		public string name;
+
+		public object parameter;
+
+		private readonly ManualResetEvent ended = new ManualResetEvent(false);
+
+		public ThreadInfo(string _name, object _parameter)
+		{
+			name = _name;
+			parameter = _parameter;
+		}
+
+		public void WaitForEnd()
+		{
+			ended.WaitOne();
+		}
+
+		internal void SetEnded()
+		{
+			ended.Set();
+		}
+	}
+
+	public static UnityEngine.Coroutine StartCoroutine(System.Collections.IEnumerator _routine)
+	{
+		EnsureRunner();
+		return runner.StartCoroutine(_routine);
+	}
+
+	/// <summary>
+	/// Runs _threadFunction on a new thread, then _exitCallback on that thread with the exception the
+	/// function threw, if any. Threads named "silent_..." are not logged.
+	/// </summary>
+	public static ThreadManager.ThreadInfo StartThread(string _name, ThreadManager.ThreadFunctionDelegate _threadFunction, ThreadPriority _priority, object _parameter, ThreadManager.ExitCallbackThread _exitCallback, bool _isBackground)
+	{
+		ThreadManager.ThreadInfo threadInfo = new ThreadManager.ThreadInfo(_name, _parameter);
+		bool silent = _name.StartsWith("silent_");
+		Thread thread = new Thread(() =>
+		{
+			System.Exception exception = null;
+			try
+			{
+				_threadFunction(threadInfo);
+			}
+			catch (System.Exception e)
+			{
+				exception = e;
+				Log.Error("Exception in thread " + _name + ": " + e);
+			}
+			threadInfo.SetEnded();
+			if (!silent)
+			{
+				Log.Out("Thread " + _name + " ended");
+			}
+			if (_exitCallback != null)
+			{
+				_exitCallback(threadInfo, exception);
+			}
+		}, 256 * 1024);
+		thread.Name = _name;
+		thread.Priority = _priority;
+		thread.IsBackground = _isBackground;
+		if (!silent)
+		{
+			Log.Out("Started thread " + _name);
+		}
+		thread.Start();
+		return threadInfo;
 	}
 }

@@ -52,4 +52,12 @@ public struct Vector2i
 	{
 		return "(" + x + ", " + y + ")";
 	}
+
+	public static readonly Vector2i zero = new Vector2i(0, 0);
+
+	public Vector2i(UnityEngine.Vector2 _v)
+	{
+		x = (int)_v.x;
+		y = (int)_v.y;
+	}
 }

@@ -149,6 +149,11 @@ namespace WorldGenerationEngine
                     InitializeSocketData();
                 }
 
+                if (GenerationRules.Instance.GenerateInterstates)
+                {
+                    GenerateInterstates();
+                }
+
                 if (GenerationRules.Instance.GenerateHubs)
                 {
                     //Towns
@@ -240,9 +245,9 @@ namespace WorldGenerationEngine
                         {
                             int arrayPosX = ((Vector2i)_taskInfo.parameter).x;
                             int arrayPosY = ((Vector2i)_taskInfo.parameter).y;
-                            // The counters are plain ints shared between worker tasks and the
-                            // callback without locking, so the limiter below is only approximate.
-                            runningDetailThreads++;
+                            // The counter is shared between worker tasks and the callback, so it
+                            // changes atomically; a lost change would leave the limiter waiting.
+                            System.Threading.Interlocked.Increment(ref runningDetailThreads);
 
                             // Each socket covers an 8x8 block of world cells, so socket (i, j)
                             // fills heights for x in [8i, 8i+7] and z in [8j, 8j+7].
@@ -265,7 +270,7 @@ namespace WorldGenerationEngine
                         }, new Vector2i(i, j), (_taskInfo, _exception) =>
                         {
                             detailCount++;
-                            runningDetailThreads--;
+                            System.Threading.Interlocked.Decrement(ref runningDetailThreads);
                             int perc = Mathf.FloorToInt((detailCount / (float)maxDetailCount) * 100);
                             GenerationManager.Instance.SetMessage(String.Format(heightReadout, perc), GenerationRules.Instance.DediVerbose && GameManager.IsDedicatedServer && lastFullPerc != perc);
                             lastFullPerc = perc;
@@ -326,7 +331,7 @@ namespace WorldGenerationEngine
                         {
                             int arrayPosX = ((Vector2i)_taskInfo.parameter).x;
                             int arrayPosY = ((Vector2i)_taskInfo.parameter).y;
-                            runningDetailThreads2++;
+                            System.Threading.Interlocked.Increment(ref runningDetailThreads2);
 
                             for (int k = 0; k < 8; k++)
                             {
@@ -347,7 +352,7 @@ namespace WorldGenerationEngine
                         }, new Vector2i(i, j), (_taskInfo, _exception) =>
                         {
                             detailCount2++;
-                            runningDetailThreads2--;
+                            System.Threading.Interlocked.Decrement(ref runningDetailThreads2);
 
                             int perc = Mathf.FloorToInt((detailCount2 / (float)maxDetailCount) * 100);
                             GenerationManager.Instance.SetMessage(String.Format(biomeReadout, perc), GenerationRules.Instance.DediVerbose && GameManager.IsDedicatedServer && lastFullPerc2 != perc);

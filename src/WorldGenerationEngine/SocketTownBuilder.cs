@@ -690,7 +690,7 @@ namespace WorldGenerationEngine
             List<Zone> zones = new List<Zone>();
 
             // possible zone types, extend this to more levels of split if we create more zone types
-            List<Socket.TypeFlags> possibleZones = new List<Socket.TypeFlags> { Socket.TypeFlags.Commercial, Socket.TypeFlags.Industrial, Socket.TypeFlags.ResidentialNew, Socket.TypeFlags.ResidentialOld };
+            List<Socket.TypeFlags> possibleZones = new List<Socket.TypeFlags> { Socket.TypeFlags.Commercial, Socket.TypeFlags.Industrial, Socket.TypeFlags.Residential | Socket.TypeFlags.New, Socket.TypeFlags.Residential | Socket.TypeFlags.Old };
 
             // priority zones for downtown area, will be shuffled below across its outskirts
             XUtils.Shuffle(GenerationRules.Instance.Seed + (int) townCenterZone.center.x + (int) townCenterZone.center.y, ref possibleZones);

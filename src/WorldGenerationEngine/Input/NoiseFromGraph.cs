@@ -23,6 +23,10 @@ namespace WorldGenerationEngine.Input
                         graph = Resources.Load("Resources/TerrainGraphs/"+GraphName) as RWGTerrainRuleGraph;
                     }, null);
                 }
+                else
+                {
+                    graph = Resources.Load("Resources/TerrainGraphs/" + GraphName) as RWGTerrainRuleGraph;
+                }
             }
             else if(RWGTerrainRuleGraph.Instance != null)
             {

@@ -5,7 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
-using SocketUtils;
+using static WorldGenerationEngine.SocketUtils;
+using LibNoiseModuleTypes = BaseLibNoiseModuleNode.LibNoiseModuleTypes;
 using UnityEngine;
 
 namespace WorldGenerationEngine.Input
@@ -1187,9 +1188,7 @@ namespace WorldGenerationEngine.Input
                     if (dictionary.ContainsKey("sourceModule") && customTG.ModuleDataDict.ContainsKey(dictionary["sourceModule"]) && customTG.ModuleDataDict[dictionary["sourceModule"]].module != null)
                     {
                         RotateInput rotateInput = new RotateInput(customTG.ModuleDataDict[dictionary["sourceModule"]].module, 0.0, 0.0, 0.0);
-                        // Angles go through int.Parse, so a fractional angle such as "45.5" throws
-                        // rather than rounding.
-                        rotateInput.SetAngles(dictionary.ContainsKey("xAngle") ? int.Parse(dictionary["xAngle"]) : 0, dictionary.ContainsKey("yAngle") ? int.Parse(dictionary["yAngle"]) : 0, dictionary.ContainsKey("zAngle") ? int.Parse(dictionary["zAngle"]) : 0);
+                        rotateInput.SetAngles(dictionary.ContainsKey("xAngle") ? StringParsers.ParseFloat(dictionary["xAngle"]) : 0, dictionary.ContainsKey("yAngle") ? StringParsers.ParseFloat(dictionary["yAngle"]) : 0, dictionary.ContainsKey("zAngle") ? StringParsers.ParseFloat(dictionary["zAngle"]) : 0);
                         return rotateInput;
                     }
                     break;

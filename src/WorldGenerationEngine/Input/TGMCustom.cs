@@ -6,6 +6,7 @@ using WorldGenerationEngine;
 using Debug = UnityEngine.Debug;
 
 using LibNoise;
+using LibNoiseModuleTypes = BaseLibNoiseModuleNode.LibNoiseModuleTypes;
 
 namespace WorldGenerationEngine.Input
 {

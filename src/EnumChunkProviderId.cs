@@ -1,0 +1,5 @@
+public enum EnumChunkProviderId
+{
+	Disc,
+	ChunkDataDriven
+}

@@ -1,0 +1,6 @@
+public enum EnumGamePrefs
+{
+	UserDataFolder,
+	WorldGenSeed,
+	WorldGenSize
+}

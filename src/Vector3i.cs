@@ -1,0 +1,6 @@
+public struct Vector3i
+{
+	public int x, y, z;
+	public Vector3i(int _x, int _y, int _z) { x = _x; y = _y; z = _z; }
+	public Vector3i(float _x, float _y, float _z) { x = (int)_x; y = (int)_y; z = (int)_z; }
+}

@@ -28,12 +28,20 @@ public static class Program
 				return RunTypes();
 			case "stream":
 				return RunStream();
+			case "graph":
+				return TerrainGraphCommands.RunGraph(_args);
+			case "png":
+				return TerrainGraphCommands.RunPng(_args);
+			case "xml":
+				return TerrainGraphCommands.RunXml(_args);
+			case "stamps":
+				return TerrainGraphCommands.RunStamps(_args);
 			case "worldgen":
 				return WorldGenCommands.RunWorldGen(_args);
 			case "graphterrain":
 				return WorldGenCommands.RunGraphTerrain(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | worldgen <seed> <size> | graphterrain <seed>");
+		Console.WriteLine("Commands: log | profile | types | stream | graph <seed> | png <file> | xml <file> | stamps | worldgen <seed> <size> | graphterrain <seed>");
 		return 1;
 	}
 

@@ -9,8 +9,6 @@ namespace WorldGenerationEngine
     /// </summary>
     public class Path
     {
-        public Vector2i StartIndex;
-        public Vector2i EndIndex;
         public int Lanes;
         public Socket.TypeFlags Type;
         public List<Socket> SocketPath = new List<Socket>();
@@ -21,8 +19,6 @@ namespace WorldGenerationEngine
 
         public Path(Vector2i _startIndex, Vector2i _endIndex, int _lanes, Socket.TypeFlags _type)
         {
-            StartIndex = _startIndex;
-            EndIndex = _endIndex;
             Lanes = _lanes;
             Type = _type;
 

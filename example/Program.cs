@@ -50,8 +50,12 @@ public static class Program
 				return TerrainGraphCommands.RunXml(_args);
 			case "stamps":
 				return TerrainGraphCommands.RunStamps(_args);
+			case "worldgen":
+				return WorldGenCommands.RunWorldGen(_args);
+			case "graphterrain":
+				return WorldGenCommands.RunGraphTerrain(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim | graph <seed> | png <file> | xml <file> | stamps");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim | graph <seed> | png <file> | xml <file> | stamps | worldgen <seed> <size> | graphterrain <seed>");
 		return 1;
 	}
 

@@ -2,5 +2,8 @@ public enum EnumGamePrefs
 {
 	GameMode,
 	CreativeMenuEnabled,
-	EACEnabled
+	EACEnabled,
+	UserDataFolder,
+	WorldGenSeed,
+	WorldGenSize
 }

@@ -59,4 +59,9 @@ public static class Extensions
 		}
 		return null;
 	}
+
+	public static string ToCultureInvariantString(this UnityEngine.Vector2 _v)
+	{
+		return "(" + _v.x.ToString("F1", System.Globalization.CultureInfo.InvariantCulture) + ", " + _v.y.ToString("F1", System.Globalization.CultureInfo.InvariantCulture) + ")";
+	}
 }

@@ -1,4 +1,6 @@
+using System.Collections;
 using UnityEngine;
+using WorldGenerationEngine;
 
 // The running game: its world and mode.
 public class GameManager : MonoBehaviour
@@ -10,6 +12,20 @@ public class GameManager : MonoBehaviour
 	private void Awake()
 	{
 		GameManager.Instance = this;
+	}
+
+	private IEnumerator Start()
+	{
+		if (IsDedicatedServer)
+		{
+			yield return GenerationManager.LoadXMLData();
+			yield return GenerationManager.Generate(GamePrefs.GetString(EnumGamePrefs.WorldGenSeed), GamePrefs.GetInt(EnumGamePrefs.WorldGenSize));
+		}
+	}
+
+	private void Update()
+	{
+		GenerationManager.Update();
 	}
 
 	private void OnDestroy()

@@ -1,29 +1,63 @@
 using System.Collections.Generic;
 
-// The game's settings; an unset bool is false and an unset string empty.
+// The game's settings, as the launch or the menus set them; an unset bool is false, an unset string
+// empty and an unset int 0.
 public static class GamePrefs
 {
+	private static readonly Dictionary<EnumGamePrefs, object> values = new Dictionary<EnumGamePrefs, object>
+	{
+		{ EnumGamePrefs.WorldGenSeed, "" },
+		{ EnumGamePrefs.WorldGenSize, 8192 }
+	};
+
 	public static bool GetBool(EnumGamePrefs _pref)
 	{
-		object value;
-		return GamePrefs.values.TryGetValue(_pref, out value) && (bool)value;
+		lock (values)
+		{
+			object value;
+			return values.TryGetValue(_pref, out value) && (bool)value;
+		}
 	}
 
 	public static string GetString(EnumGamePrefs _pref)
 	{
-		object value;
-		return GamePrefs.values.TryGetValue(_pref, out value) ? (string)value : "";
+		lock (values)
+		{
+			object value;
+			return values.TryGetValue(_pref, out value) && value != null ? value.ToString() : "";
+		}
+	}
+
+	public static int GetInt(EnumGamePrefs _pref)
+	{
+		lock (values)
+		{
+			object value;
+			return values.TryGetValue(_pref, out value) && value is int ? (int)value : 0;
+		}
 	}
 
 	public static void Set(EnumGamePrefs _pref, bool _value)
 	{
-		GamePrefs.values[_pref] = _value;
+		lock (values)
+		{
+			values[_pref] = _value;
+		}
 	}
 
 	public static void Set(EnumGamePrefs _pref, string _value)
 	{
-		GamePrefs.values[_pref] = _value;
+		lock (values)
+		{
+			values[_pref] = _value;
+		}
 	}
 
-	private static Dictionary<EnumGamePrefs, object> values = new Dictionary<EnumGamePrefs, object>();
+	public static void Set(EnumGamePrefs _pref, int _value)
+	{
+		lock (values)
+		{
+			values[_pref] = _value;
+		}
+	}
 }

@@ -26,66 +26,6 @@ public static class ThreadManager
 		}
 	}
 
-	public delegate void ThreadFunctionDelegate(ThreadInfo _threadInfo);
-
-	public delegate void ThreadFunctionEndDelegate(ThreadInfo _threadInfo, bool _exitForException);
-
-	public class ThreadInfo
-	{
-		public readonly string name;
-
-		public ThreadInfo(string _name)
-		{
-			name = _name;
-		}
-	}
-
-	// The threads started here that have not ended yet, by name.
-	public static readonly Dictionary<string, ThreadInfo> ActiveThreads = new Dictionary<string, ThreadInfo>();
-
-	public static ThreadInfo StartThread(string _name, ThreadFunctionDelegate _threadFunction, ThreadPriority threadPriority = ThreadPriority.Normal, ThreadFunctionEndDelegate exitCallback = null, bool CatchExceptions = true)
-	{
-		ThreadInfo info = new ThreadInfo(_name);
-		Thread thread = new Thread(() =>
-		{
-			bool exitForException = false;
-			try
-			{
-				_threadFunction(info);
-			}
-			catch (Exception e)
-			{
-				if (!CatchExceptions)
-				{
-					throw;
-				}
-				Log.Error("Exception in thread " + _name + ":");
-				Log.Exception(e);
-				exitForException = true;
-			}
-			finally
-			{
-				lock (ActiveThreads)
-				{
-					ActiveThreads.Remove(_name);
-				}
-			}
-			if (exitCallback != null)
-			{
-				exitCallback(info, exitForException);
-			}
-		});
-		thread.Name = _name;
-		thread.Priority = threadPriority;
-		thread.IsBackground = true;
-		lock (ActiveThreads)
-		{
-			ActiveThreads[_name] = info;
-		}
-		thread.Start();
-		return info;
-	}
-
 	// Runs _routine on the main thread's frames.
 	public static Coroutine StartCoroutine(IEnumerator _routine)
 	{
@@ -113,9 +53,9 @@ public static class ThreadManager
 
 	private static MainThreadRunner runner;
 
-	// Runs _task on a worker thread; _exitDelegate then runs on the main thread, during a frame,
-	// with the exception the task threw (or null).
-	public static TaskInfo AddSingleTask(TaskFunctionDelegate _task, object _parameter = null, ExitCallbackTask _exitDelegate = null)
+	// Runs _task on a worker thread; _exitDelegate then runs on the main thread, during a frame
+	// (or on the worker without _exitOnMainThread), with the exception the task threw (or null).
+	public static TaskInfo AddSingleTask(TaskFunctionDelegate _task, object _parameter = null, ExitCallbackTask _exitDelegate = null, bool _exitOnMainThread = true, bool _logException = true)
 	{
 		EnsureRunner();
 		TaskInfo info = new TaskInfo();
@@ -131,9 +71,16 @@ public static class ThreadManager
 			catch (Exception e)
 			{
 				info.exception = e;
-				Log.Error("Exception in task: " + e);
+				if (_logException)
+				{
+					Log.Error("Exception in task: " + e);
+				}
 			}
-			if (info.exitDelegate != null)
+			if (info.exitDelegate != null && !_exitOnMainThread)
+			{
+				info.exitDelegate(info, info.exception);
+			}
+			else if (info.exitDelegate != null)
 			{
 				QueueOnMainThread(() => info.exitDelegate(info, info.exception));
 			}
@@ -194,5 +141,93 @@ public static class ThreadManager
 				}
 			}
 		}
+	}
+
+	public delegate void ThreadFunctionDelegate(ThreadManager.ThreadInfo _threadInfo);
+
+	public delegate void ExitCallbackThread(ThreadManager.ThreadInfo _threadInfo, System.Exception _e);
+
+	// A started thread; WaitForEnd returns once its function has returned, so it may be called
+	// from the thread's own exit callback.
+	public class ThreadInfo
+	{
+		public string name;
+
+		public object parameter;
+
+		private readonly ManualResetEvent ended = new ManualResetEvent(false);
+
+		public ThreadInfo(string _name, object _parameter)
+		{
+			name = _name;
+			parameter = _parameter;
+		}
+
+		public void WaitForEnd()
+		{
+			ended.WaitOne();
+		}
+
+		internal void SetEnded()
+		{
+			ended.Set();
+		}
+	}
+
+	// The threads started here that have not ended yet, by name.
+	public static readonly Dictionary<string, ThreadInfo> ActiveThreads = new Dictionary<string, ThreadInfo>();
+
+	// Runs _threadFunction on a new thread, then exitCallback on that thread with the exception the
+	// function threw, if any. Threads named "silent_..." are not logged.
+	public static ThreadManager.ThreadInfo StartThread(string _name, ThreadManager.ThreadFunctionDelegate _threadFunction, ThreadPriority threadPriority = ThreadPriority.Normal, object _parameter = null, ThreadManager.ExitCallbackThread exitCallback = null, bool _isBackground = true, bool CatchExceptions = true)
+	{
+		ThreadManager.ThreadInfo threadInfo = new ThreadManager.ThreadInfo(_name, _parameter);
+		bool silent = _name.StartsWith("silent_");
+		Thread thread = new Thread(() =>
+		{
+			System.Exception exception = null;
+			try
+			{
+				_threadFunction(threadInfo);
+			}
+			catch (System.Exception e)
+			{
+				if (!CatchExceptions)
+				{
+					throw;
+				}
+				exception = e;
+				Log.Error("Exception in thread " + _name + ": " + e);
+			}
+			finally
+			{
+				lock (ActiveThreads)
+				{
+					ActiveThreads.Remove(_name);
+				}
+				threadInfo.SetEnded();
+			}
+			if (!silent)
+			{
+				Log.Out("Thread " + _name + " ended");
+			}
+			if (exitCallback != null)
+			{
+				exitCallback(threadInfo, exception);
+			}
+		}, 256 * 1024);
+		thread.Name = _name;
+		thread.Priority = threadPriority;
+		thread.IsBackground = _isBackground;
+		lock (ActiveThreads)
+		{
+			ActiveThreads[_name] = threadInfo;
+		}
+		if (!silent)
+		{
+			Log.Out("Started thread " + _name);
+		}
+		thread.Start();
+		return threadInfo;
 	}
 }

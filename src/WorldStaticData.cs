@@ -1,10 +1,13 @@
 using System.Collections;
 using System.IO;
+using WorldGenerationEngine.Input;
 
 // Loads the game's static data from Data/Config.
 public static class WorldStaticData
 {
-	public static IEnumerator LoadAllXmlsCo()
+	public delegate void ProgressDelegate(string _name, float _progress);
+
+	public static IEnumerator LoadAllXmlsCo(bool _isStartup = false, WorldStaticData.ProgressDelegate _progressDelegate = null)
 	{
 		BlocksFromXml.CreateBlocks(new XmlFile("blocks"));
 		yield return null;
@@ -23,5 +26,32 @@ public static class WorldStaticData
 			}
 		}
 		yield return null;
+		yield return RulesFromXml.Load(new XmlFile("rwgmixer"));
+		if (_progressDelegate != null)
+		{
+			_progressDelegate("rwgmixer", 1f);
+		}
+	}
+
+	// Loads one config file again by name.
+	public static void Reset(string _name)
+	{
+		if (_name == "rwgmixer")
+		{
+			ThreadManager.RunCoroutineSync(RulesFromXml.Load(new XmlFile("rwgmixer")));
+		}
+	}
+
+	public static void Cleanup()
+	{
+		RulesFromXml.Cleanup();
+	}
+
+	public static void Cleanup(string _name)
+	{
+		if (_name == null || _name == "rwgmixer")
+		{
+			RulesFromXml.Cleanup();
+		}
 	}
 }

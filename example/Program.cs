@@ -54,8 +54,12 @@ public static class Program
 				return WorldGenCommands.RunWorldGen(_args);
 			case "graphterrain":
 				return WorldGenCommands.RunGraphTerrain(_args);
+			case "export-preview":
+				return NodeWorldCommands.RunExportPreview(_args);
+			case "road-test":
+				return NodeWorldCommands.RunRoadTest(_args);
 		}
-		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim | graph <seed> | png <file> | xml <file> | stamps | worldgen <seed> <size> | graphterrain <seed>");
+		Console.WriteLine("Commands: log | profile | types | stream | creative [search text] | net | archetypes | archetype-preview [name] | character-creator | preview-helpers | screenshot-anim | graph <seed> | png <file> | xml <file> | stamps | worldgen <seed> <size> | graphterrain <seed> | export-preview [size] | road-test");
 		return 1;
 	}
 

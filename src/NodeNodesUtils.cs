@@ -81,9 +81,6 @@ public class SocketGridNode : BaseRWGNode
 	{
 		base.Init();
 		Output = this;
-		// The grid size uses WorldSize at init; a later WorldSize change through a connection does
-		// not resize it.
-		SocketData = new WorldGenerationEngine.Socket[WorldSize / 8, WorldSize / 8];
 	}
 
 	public override void OnCreateConnection(NodePort from, NodePort to)
@@ -111,8 +108,44 @@ public class SocketGridNode : BaseRWGNode
 		}
 	}
 
+	// Samples the terrain input into the rules' height data as the generator does (heights 4..255),
+	// then builds the grid, each socket at the mean height of its 8x8 cells. The path search reads
+	// the rules' heights, so outside a generation the grid gets rules of its own size.
 	[ContextMenu("Update Socket Terrain Data")]
 	public void UpdateSocketData()
 	{
+		if (TerrainInput == null || TerrainInput.GetGenerator() == null)
+		{
+			return;
+		}
+		LibNoise.IModule terrain = TerrainInput.GetGenerator();
+		if (WorldGenerationEngine.GenerationRules.Instance == null || WorldGenerationEngine.GenerationRules.Instance.WorldSize != WorldSize)
+		{
+			WorldGenerationEngine.GenerationRules.Instance = new WorldGenerationEngine.GenerationRules("", WorldSize);
+		}
+		float[,] heights = new float[WorldSize, WorldSize];
+		for (int x = 0; x < WorldSize; x++)
+		{
+			for (int z = 0; z < WorldSize; z++)
+			{
+				heights[x, z] = Mathf.Max(4f, Mathf.Clamp01((float)terrain.GetValue(x, 0.0, z)) * 255f);
+			}
+		}
+		WorldGenerationEngine.GenerationRules.Instance.HeightData = heights;
+		WorldGenerationEngine.Socket[,] sockets = new WorldGenerationEngine.Socket[WorldSize / 8, WorldSize / 8];
+		for (int i = 0; i < sockets.GetLength(0); i++)
+		{
+			for (int j = 0; j < sockets.GetLength(1); j++)
+			{
+				sockets[i, j] = new WorldGenerationEngine.Socket(i, j, false);
+				float height = 0f;
+				for (int k = 0; k < 64; k++)
+				{
+					height += heights[i * 8 + k % 8, j * 8 + k / 8];
+				}
+				sockets[i, j].Height = height / 64f;
+			}
+		}
+		SocketData = sockets;
 	}
 }

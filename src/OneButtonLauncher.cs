@@ -225,10 +225,13 @@ public class OneButtonLauncher : BaseRWGNode
 								biomeDataCopy[l + k * WorldSize] = Color.red;
 							}
 							// Splats are cleared here so maps stay clear when the splat pass does
-							// not run.
-							splat1DataCopy[l + k * WorldSize] = Color.clear;
-							splat2DataCopy[l + k * WorldSize] = Color.clear;
-							splat3DataCopy[l + k * WorldSize] = Color.clear;
+							// not run; when it runs, it alone writes them (it runs alongside).
+							if (splat1Module == null && splat2Module == null && splat3Module == null)
+							{
+								splat1DataCopy[l + k * WorldSize] = Color.clear;
+								splat2DataCopy[l + k * WorldSize] = Color.clear;
+								splat3DataCopy[l + k * WorldSize] = Color.clear;
+							}
 							// Water is sampled once per 8x8 cell at its corner; the position is
 							// shifted so the world centre is 0,0 and spans 16 blocks each way.
 							int gridX = Mathf.FloorToInt(l / 8);
@@ -246,12 +249,12 @@ public class OneButtonLauncher : BaseRWGNode
 								});
 								visitedCells.Add(new Vector2i(gridX, gridZ));
 							}
-							// Counter increments come from several threads without
-							// synchronisation, so progress is approximate.
-							currentComplete++;
+							// Counter increments come from several threads at once, so each
+							// one is atomic.
+							System.Threading.Interlocked.Increment(ref currentComplete);
 						}
 					}
-					blocksToProcess--;
+					System.Threading.Interlocked.Decrement(ref blocksToProcess);
 					// Blocks finish in any order, so the shared list is locked while each block
 					// appends its sources.
 					lock (WaterSources)
@@ -284,11 +287,11 @@ public class OneButtonLauncher : BaseRWGNode
 								{
 									splat3DataCopy[n + m * WorldSize] = splat3Module.GetColor(n, m);
 								}
-								currentComplete++;
+								System.Threading.Interlocked.Increment(ref currentComplete);
 							}
 						}
 					}
-					blocksToProcess--;
+					System.Threading.Interlocked.Decrement(ref blocksToProcess);
 				}, new Vector2i(j, i));
 			}
 		}
@@ -297,7 +300,7 @@ public class OneButtonLauncher : BaseRWGNode
 		do
 		{
 		}
-		while (blocksToProcess > 0);
+		while (System.Threading.Volatile.Read(ref blocksToProcess) > 0);
 		// The raw height map takes the 0..255 heights plus the fixed 65520 value.
 		Utils.SaveHeightMapRAW(_worldPath + "/dtm.raw", heightDataCopy, 65520);
 		// Texture calls must run on the main thread, so off it the PNG export is queued there

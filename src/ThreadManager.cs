@@ -62,7 +62,7 @@ public static class ThreadManager
 		info.parameter = _parameter;
 		info.task = _task;
 		info.exitDelegate = _exitDelegate;
-		ThreadPool.QueueUserWorkItem(_ =>
+		RunOnWorker(() =>
 		{
 			try
 			{
@@ -229,5 +229,56 @@ public static class ThreadManager
 		}
 		thread.Start();
 		return threadInfo;
+	}
+
+	private static readonly Queue<Action> workerQueue = new Queue<Action>();
+
+	private static int idleWorkers;
+
+	// Hands _action to a waiting worker, or starts a new one when none waits, so a task that waits
+	// on its own child tasks never holds them up (the system pool adds threads only slowly). A
+	// worker ends after a second without work.
+	private static void RunOnWorker(Action _action)
+	{
+		bool start;
+		lock (workerQueue)
+		{
+			workerQueue.Enqueue(_action);
+			start = workerQueue.Count > idleWorkers;
+			if (!start)
+			{
+				Monitor.Pulse(workerQueue);
+			}
+		}
+		if (start)
+		{
+			Thread thread = new Thread(WorkerLoop);
+			thread.Name = "ThreadManager worker";
+			thread.IsBackground = true;
+			thread.Start();
+		}
+	}
+
+	private static void WorkerLoop()
+	{
+		while (true)
+		{
+			Action action;
+			lock (workerQueue)
+			{
+				while (workerQueue.Count == 0)
+				{
+					idleWorkers++;
+					bool woken = Monitor.Wait(workerQueue, 1000);
+					idleWorkers--;
+					if (!woken && workerQueue.Count == 0)
+					{
+						return;
+					}
+				}
+				action = workerQueue.Dequeue();
+			}
+			action();
+		}
 	}
 }

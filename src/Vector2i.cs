@@ -60,4 +60,9 @@ public struct Vector2i
 		x = (int)_v.x;
 		y = (int)_v.y;
 	}
+
+	public static Vector2i operator /(Vector2i _a, int _i)
+	{
+		return new Vector2i(_a.x / _i, _a.y / _i);
+	}
 }

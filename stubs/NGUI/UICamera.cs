@@ -6,8 +6,7 @@ public class UICamera : MonoBehaviour
 	public enum MouseButton
 	{
 		LeftButton,
-		RightButton,
-		MiddleButton
+		RightButton
 	}
 
 	public bool GetMouseButton(MouseButton _button)

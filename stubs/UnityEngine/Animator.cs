@@ -14,12 +14,6 @@ namespace UnityEngine
 			bools[_name] = _value;
 		}
 
-		public bool GetBool(string _name)
-		{
-			bool value;
-			return bools.TryGetValue(_name, out value) && value;
-		}
-
 		public void Rebind()
 		{
 		}

@@ -9,7 +9,5 @@ namespace UnityEngine
 		public static string dataPath = Directory.GetCurrentDirectory();
 
 		public static string temporaryCachePath = Path.Combine(Path.GetTempPath(), "game-scratch");
-
-		public static bool isPlaying = true;
 	}
 }

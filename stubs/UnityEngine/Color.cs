@@ -27,32 +27,6 @@ namespace UnityEngine
 			a = 1f;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return r;
-					case 1: return g;
-					case 2: return b;
-					case 3: return a;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: r = value; break;
-					case 1: g = value; break;
-					case 2: b = value; break;
-					case 3: a = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-				}
-			}
-		}
-
 		public static Color white => new Color(1f, 1f, 1f, 1f);
 		public static Color black => new Color(0f, 0f, 0f, 1f);
 		public static Color red => new Color(1f, 0f, 0f, 1f);
@@ -60,119 +34,17 @@ namespace UnityEngine
 		public static Color blue => new Color(0f, 0f, 1f, 1f);
 		public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
 		public static Color cyan => new Color(0f, 1f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f, 1f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
 		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-
-		public static Color Lerp(Color a, Color b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		public static Color LerpUnclamped(Color a, Color b, float t)
-		{
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
-
-		public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-		{
-			float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
-			float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
-			float delta = max - min;
-			V = max;
-			S = max > 0f ? delta / max : 0f;
-			if (delta <= 0f)
-			{
-				H = 0f;
-				return;
-			}
-			float hue;
-			if (max == rgbColor.r)
-			{
-				hue = (rgbColor.g - rgbColor.b) / delta;
-			}
-			else if (max == rgbColor.g)
-			{
-				hue = 2f + (rgbColor.b - rgbColor.r) / delta;
-			}
-			else
-			{
-				hue = 4f + (rgbColor.r - rgbColor.g) / delta;
-			}
-			hue /= 6f;
-			if (hue < 0f)
-			{
-				hue += 1f;
-			}
-			H = hue;
-		}
-
-		public static Color HSVToRGB(float H, float S, float V)
-		{
-			return HSVToRGB(H, S, V, true);
-		}
-
-		public static Color HSVToRGB(float H, float S, float V, bool hdr)
-		{
-			Color result = new Color(V, V, V, 1f);
-			if (S != 0f && V != 0f)
-			{
-				float h = (H - (float)Math.Floor(H)) * 6f;
-				int sector = (int)Math.Floor(h);
-				float f = h - sector;
-				float p = V * (1f - S);
-				float q = V * (1f - S * f);
-				float t = V * (1f - S * (1f - f));
-				switch (sector)
-				{
-					case 0: result = new Color(V, t, p, 1f); break;
-					case 1: result = new Color(q, V, p, 1f); break;
-					case 2: result = new Color(p, V, t, 1f); break;
-					case 3: result = new Color(p, q, V, 1f); break;
-					case 4: result = new Color(t, p, V, 1f); break;
-					default: result = new Color(V, p, q, 1f); break;
-				}
-			}
-			if (!hdr)
-			{
-				result.r = Mathf.Clamp01(result.r);
-				result.g = Mathf.Clamp01(result.g);
-				result.b = Mathf.Clamp01(result.b);
-			}
-			return result;
-		}
 
 		public static Color operator +(Color a, Color b)
 		{
 			return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
 		}
 
-		public static Color operator -(Color a, Color b)
-		{
-			return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-		}
-
 		public static Color operator *(Color a, Color b)
 		{
 			return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		}
-
-		public static Color operator *(Color a, float b)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator *(float b, Color a)
-		{
-			return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		}
-
-		public static Color operator /(Color a, float b)
-		{
-			return new Color(a.r / b, a.g / b, a.b / b, a.a / b);
 		}
 
 		public static bool operator ==(Color lhs, Color rhs)
@@ -188,11 +60,6 @@ namespace UnityEngine
 		public static implicit operator Vector4(Color c)
 		{
 			return new Vector4(c.r, c.g, c.b, c.a);
-		}
-
-		public static implicit operator Color(Vector4 v)
-		{
-			return new Color(v.x, v.y, v.z, v.w);
 		}
 
 		public bool Equals(Color other)

@@ -66,10 +66,5 @@ namespace UnityEngine
 		{
 			return owner.GetComponentsInChildren<T>(_includeInactive);
 		}
-
-		public T GetComponentInParent<T>() where T : class
-		{
-			return owner.GetComponentInParent<T>();
-		}
 	}
 }

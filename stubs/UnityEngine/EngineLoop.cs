@@ -187,11 +187,6 @@ namespace UnityEngine
 			return r.handle;
 		}
 
-		internal static void StopCoroutine(Coroutine _handle)
-		{
-			routines.RemoveAll(r => r.handle == _handle);
-		}
-
 		internal static void StopAllCoroutines(MonoBehaviour _owner)
 		{
 			routines.RemoveAll(r => r.owner == _owner);

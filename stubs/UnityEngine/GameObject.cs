@@ -36,11 +36,6 @@ namespace UnityEngine
 			get { return (Transform)components[0]; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public bool activeSelf
 		{
 			get { return activeSelfFlag; }
@@ -95,18 +90,6 @@ namespace UnityEngine
 				if (t != null && !c.destroyed)
 				{
 					return t;
-				}
-			}
-			return null;
-		}
-
-		public Component GetComponent(Type _type)
-		{
-			foreach (Component c in components)
-			{
-				if (_type.IsInstanceOfType(c) && !c.destroyed)
-				{
-					return c;
 				}
 			}
 			return null;
@@ -229,19 +212,6 @@ namespace UnityEngine
 			{
 				EngineLoop.Register(mb);
 			}
-		}
-
-		public T GetComponentInParent<T>() where T : class
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null)
-				{
-					return c;
-				}
-			}
-			return null;
 		}
 	}
 }

@@ -14,15 +14,5 @@ namespace UnityEngine
 		{
 			return EngineLoop.StartCoroutine(this, _routine);
 		}
-
-		public void StopCoroutine(Coroutine _routine)
-		{
-			EngineLoop.StopCoroutine(_routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			EngineLoop.StopAllCoroutines(this);
-		}
 	}
 }

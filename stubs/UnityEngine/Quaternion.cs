@@ -1,6 +1,5 @@
 // Stand-in for the engine's UnityEngine.Quaternion: real rotation maths, nothing rendered.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -115,16 +114,6 @@ namespace UnityEngine
 			return point + t * rotation.w + Vector3.Cross(q, t);
 		}
 
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return Dot(lhs, rhs) > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -138,16 +127,6 @@ namespace UnityEngine
 				return identity;
 			}
 			return new Quaternion(-rotation.x / sqr, -rotation.y / sqr, -rotation.z / sqr, rotation.w / sqr);
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			if (dot > 0.999999f)
-			{
-				return 0f;
-			}
-			return (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
 		}
 
 		public static Quaternion LookRotation(Vector3 forward)
@@ -201,46 +180,6 @@ namespace UnityEngine
 			return normalize(q);
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return slerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
-		private static Quaternion slerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float cos = Dot(a, b);
-			if (cos < 0f)
-			{
-				cos = -cos;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			float wa;
-			float wb;
-			if (cos > 0.9995f)
-			{
-				wa = 1f - t;
-				wb = t;
-			}
-			else
-			{
-				float theta = (float)Math.Acos(cos);
-				float sin = (float)Math.Sin(theta);
-				wa = (float)Math.Sin((1f - t) * theta) / sin;
-				wb = (float)Math.Sin(t * theta) / sin;
-			}
-			return normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-			{
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			return normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 axis = Vector3.Cross(fromDirection, toDirection);
@@ -261,16 +200,6 @@ namespace UnityEngine
 			return AngleAxis(angle, axis);
 		}
 
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-			{
-				return to;
-			}
-			return slerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-		}
-
 		public bool Equals(Quaternion other)
 		{
 			return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
@@ -284,11 +213,6 @@ namespace UnityEngine
 		public override int GetHashCode()
 		{
 			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 		}
 	}
 }

@@ -19,24 +19,9 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public Rect(Vector2 position, Vector2 size)
-		{
-			x = position.x;
-			y = position.y;
-			width = size.x;
-			height = size.y;
-		}
-
 		public Rect(Rect source)
 		{
 			this = source;
-		}
-
-		public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 		}
 
 		public float xMin
@@ -71,26 +56,6 @@ namespace UnityEngine
 		{
 			get { return y + height; }
 			set { height = value - y; }
-		}
-
-		public Vector2 position
-		{
-			get { return new Vector2(x, y); }
-			set
-			{
-				x = value.x;
-				y = value.y;
-			}
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(width, height); }
-			set
-			{
-				width = value.x;
-				height = value.y;
-			}
 		}
 
 		public Vector2 center
@@ -128,24 +93,9 @@ namespace UnityEngine
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public bool Overlaps(Rect other)
 		{
 			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
-		public static bool operator ==(Rect lhs, Rect rhs)
-		{
-			return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
-		}
-
-		public static bool operator !=(Rect lhs, Rect rhs)
-		{
-			return !(lhs == rhs);
 		}
 
 		public bool Equals(Rect other)

@@ -1,7 +1,6 @@
 // Stand-in for the engine's UnityEngine.Texture2D: keeps its pixels (row 0 at the bottom, as the
 // engine does), reads PNG/JPG through the StbImageSharp package and writes PNG through
 // StbImageWriteSharp.
-using System;
 using System.IO;
 using StbImageSharp;
 using StbImageWriteSharp;
@@ -36,19 +35,9 @@ namespace UnityEngine
 			pixels[Index(_x, _y)] = _color;
 		}
 
-		public Color[] GetPixels()
-		{
-			return Array.ConvertAll(pixels, c => (Color)c);
-		}
-
 		public Color32[] GetPixels32()
 		{
 			return (Color32[])pixels.Clone();
-		}
-
-		public void SetPixels(Color[] _colors)
-		{
-			pixels = Array.ConvertAll(_colors, c => (Color32)c);
 		}
 
 		public void SetPixels32(Color32[] _colors)

@@ -8,16 +8,5 @@ namespace UnityEngine
 		public static float time;
 
 		public static float deltaTime = 1f / 60f;
-
-		public static float unscaledDeltaTime = 1f / 60f;
-
-		public static float timeScale = 1f;
-
-		private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-
-		public static float realtimeSinceStartup
-		{
-			get { return (float)clock.Elapsed.TotalSeconds; }
-		}
 	}
 }

@@ -53,11 +53,6 @@ namespace UnityEngine
 			return children[_index];
 		}
 
-		public Transform root
-		{
-			get { return parentTransform == null ? this : parentTransform.root; }
-		}
-
 		public Transform Find(string _path)
 		{
 			Transform current = this;
@@ -101,12 +96,6 @@ namespace UnityEngine
 		{
 			get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localEulerAngles

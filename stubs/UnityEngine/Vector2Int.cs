@@ -1,10 +1,7 @@
 // Stand-in for the engine's UnityEngine.Vector2Int: real integer arithmetic, nothing rendered.
-using System;
-using System.Globalization;
-
 namespace UnityEngine
 {
-	public struct Vector2Int : IEquatable<Vector2Int>
+	public struct Vector2Int
 	{
 		public int x;
 		public int y;
@@ -15,149 +12,9 @@ namespace UnityEngine
 			this.y = y;
 		}
 
-		public int this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector2Int index addressed: " + index + "!");
-				}
-			}
-		}
-
-		public static Vector2Int zero => new Vector2Int(0, 0);
-		public static Vector2Int one => new Vector2Int(1, 1);
-		public static Vector2Int up => new Vector2Int(0, 1);
-		public static Vector2Int down => new Vector2Int(0, -1);
-		public static Vector2Int left => new Vector2Int(-1, 0);
-		public static Vector2Int right => new Vector2Int(1, 0);
-
-		public int sqrMagnitude => x * x + y * y;
-
-		public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
-		public static float Distance(Vector2Int a, Vector2Int b)
-		{
-			float dx = a.x - b.x;
-			float dy = a.y - b.y;
-			return (float)Math.Sqrt(dx * dx + dy * dy);
-		}
-
-		public static Vector2Int Min(Vector2Int lhs, Vector2Int rhs)
-		{
-			return new Vector2Int(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y));
-		}
-
-		public static Vector2Int Max(Vector2Int lhs, Vector2Int rhs)
-		{
-			return new Vector2Int(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y));
-		}
-
-		public static Vector2Int Scale(Vector2Int a, Vector2Int b)
-		{
-			return new Vector2Int(a.x * b.x, a.y * b.y);
-		}
-
-		public static Vector2Int FloorToInt(Vector2 v)
-		{
-			return new Vector2Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y));
-		}
-
-		public static Vector2Int CeilToInt(Vector2 v)
-		{
-			return new Vector2Int(Mathf.CeilToInt(v.x), Mathf.CeilToInt(v.y));
-		}
-
-		public static Vector2Int RoundToInt(Vector2 v)
-		{
-			return new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
-		}
-
-		public static Vector2Int operator +(Vector2Int a, Vector2Int b)
-		{
-			return new Vector2Int(a.x + b.x, a.y + b.y);
-		}
-
-		public static Vector2Int operator -(Vector2Int a, Vector2Int b)
-		{
-			return new Vector2Int(a.x - b.x, a.y - b.y);
-		}
-
-		public static Vector2Int operator -(Vector2Int v)
-		{
-			return new Vector2Int(-v.x, -v.y);
-		}
-
-		public static Vector2Int operator *(Vector2Int a, Vector2Int b)
-		{
-			return new Vector2Int(a.x * b.x, a.y * b.y);
-		}
-
-		public static Vector2Int operator *(Vector2Int a, int b)
-		{
-			return new Vector2Int(a.x * b, a.y * b);
-		}
-
-		public static Vector2Int operator *(int a, Vector2Int b)
-		{
-			return new Vector2Int(a * b.x, a * b.y);
-		}
-
-		public static Vector2Int operator /(Vector2Int a, int b)
-		{
-			return new Vector2Int(a.x / b, a.y / b);
-		}
-
-		public static bool operator ==(Vector2Int lhs, Vector2Int rhs)
-		{
-			return lhs.x == rhs.x && lhs.y == rhs.y;
-		}
-
-		public static bool operator !=(Vector2Int lhs, Vector2Int rhs)
-		{
-			return !(lhs == rhs);
-		}
-
 		public static implicit operator Vector2(Vector2Int v)
 		{
 			return new Vector2(v.x, v.y);
-		}
-
-		public static explicit operator Vector3Int(Vector2Int v)
-		{
-			return new Vector3Int(v.x, v.y, 0);
-		}
-
-		public bool Equals(Vector2Int other)
-		{
-			return x == other.x && y == other.y;
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Vector2Int && Equals((Vector2Int)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2);
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1})", x, y);
 		}
 	}
 }

@@ -50,14 +50,6 @@ namespace XNode
 			return ports.Find(p => p.IsOutput && p.fieldName == _fieldName);
 		}
 
-		public void ClearConnections()
-		{
-			foreach (NodePort port in ports)
-			{
-				port.ClearConnections();
-			}
-		}
-
 		// Called by the graph when the node is added (the library does this on enable).
 		internal void Initialize()
 		{

@@ -23,12 +23,5 @@ namespace XNode
 			node.Initialize();
 			return node;
 		}
-
-		public virtual void RemoveNode(Node _node)
-		{
-			_node.ClearConnections();
-			nodes.Remove(_node);
-			_node.OnRemoveNode();
-		}
 	}
 }

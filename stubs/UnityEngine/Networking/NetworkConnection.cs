@@ -6,11 +6,6 @@ namespace UnityEngine.Networking
 	{
 		private NetworkConnection peer;
 
-		public bool isConnected
-		{
-			get { return peer != null; }
-		}
-
 		public static void Link(NetworkConnection _a, NetworkConnection _b)
 		{
 			_a.peer = _b;

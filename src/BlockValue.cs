@@ -1,12 +1,9 @@
 /// <summary>
-/// A block type as stored in the world: its id.
+/// A block type as stored in the world; nothing here reads its id, so none is kept.
 /// </summary>
 public struct BlockValue
 {
-	public int type;
-
 	public BlockValue(int _type)
 	{
-		type = _type;
 	}
 }

@@ -1,5 +1,4 @@
 public enum EnumChunkProviderId
 {
-	Disc,
-	ChunkDataDriven
+	ChunkDataDriven = 1
 }

@@ -2,6 +2,5 @@ public enum EquipmentLayers
 {
 	Inner,
 	Middle,
-	Outer,
-	Armor
+	Outer
 }

@@ -3,8 +3,6 @@ public class GUIWindow
 {
 	public string Id;
 
-	public GUIWindowManager windowManager;
-
 	public bool isShowing;
 
 	public GUIWindow(string _id)

@@ -6,7 +6,6 @@ public class GUIWindowManager : MonoBehaviour
 {
 	public void Add(string _name, GUIWindow _window)
 	{
-		_window.windowManager = this;
 		this.windows[_name] = _window;
 	}
 

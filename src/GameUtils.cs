@@ -16,15 +16,12 @@ public static class GameUtils
 
 		public int apiResponseEnum;
 
-		public DateTime banUntil;
-
 		public string customReason;
 
 		public KickPlayerData(EKickReason _reason, int _apiResponseEnum, DateTime _banUntil, string _customReason)
 		{
 			reason = _reason;
 			apiResponseEnum = _apiResponseEnum;
-			banUntil = _banUntil;
 			customReason = _customReason;
 		}
 

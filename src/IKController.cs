@@ -1,12 +1,9 @@
-using System.Collections.Generic;
 using UnityEngine;
 
-// Puts a body's hands and feet on targets (a vehicle's handles and pedals).
+// The IK component of a body; its targets (a vehicle's handles and pedals) are not kept here.
 public class IKController : MonoBehaviour
 {
 	public class Target
 	{
 	}
-
-	public List<Target> targets = new List<Target>();
 }

@@ -1,4 +1,3 @@
 public interface ITimer
 {
-	long ElapsedMicroseconds { get; }
 }

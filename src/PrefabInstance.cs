@@ -1,5 +1,5 @@
 /// <summary>
-/// One placed prefab: its id, which prefab, where and how it is turned.
+/// One placed prefab: its id, where and how it is turned.
 /// </summary>
 public class PrefabInstance
 {
@@ -13,18 +13,12 @@ public class PrefabInstance
 
 	public byte rotation;
 
-	public Prefab prefab;
-
-	public int standaloneBlockSize;
-
 	public PrefabInstance(int _id, PathAbstractions.AbstractedLocation _location, Vector3i _position, byte _rotation, Prefab _prefab, int _standaloneBlockSize)
 	{
 		id = _id;
 		location = _location;
 		boundingBoxPosition = _position;
 		rotation = _rotation;
-		prefab = _prefab;
-		standaloneBlockSize = _standaloneBlockSize;
 		// A quarter turn swaps the footprint's sides.
 		boundingBoxSize = (_rotation % 2 == 0) ? _prefab.size : new Vector3i(_prefab.size.z, _prefab.size.y, _prefab.size.x);
 	}

@@ -41,7 +41,6 @@ public static class ThreadManager
 
 	public class TaskInfo
 	{
-		public string name;
 		public object parameter;
 		public TaskFunctionDelegate task;
 		public MainThreadTaskFunctionDelegate mainThreadTask;
@@ -93,7 +92,6 @@ public static class ThreadManager
 	{
 		EnsureRunner();
 		TaskInfo info = new TaskInfo();
-		info.name = _name;
 		info.parameter = _parameter;
 		info.mainThreadTask = _func;
 		QueueOnMainThread(() => info.mainThreadTask(info));
@@ -151,16 +149,10 @@ public static class ThreadManager
 	// from the thread's own exit callback.
 	public class ThreadInfo
 	{
-		public string name;
-
-		public object parameter;
-
 		private readonly ManualResetEvent ended = new ManualResetEvent(false);
 
 		public ThreadInfo(string _name, object _parameter)
 		{
-			name = _name;
-			parameter = _parameter;
 		}
 
 		public void WaitForEnd()

@@ -100,7 +100,6 @@ public class XUi : MonoBehaviour
 				break;
 		}
 		view.IsVisible = _element.GetAttribute("visible") != "false";
-		view.Controller = controller;
 		controller.ViewComponent = view;
 		controller.xui = this;
 		controller.windowGroup = _group;

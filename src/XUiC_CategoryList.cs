@@ -70,19 +70,6 @@ public class XUiC_CategoryList : XUiController
 		this.CurrentCategory = entry;
 	}
 
-	// Selects the entry of that category, if the list shows it.
-	public void SetCategory(string _name)
-	{
-		for (int i = 0; i < this.entries.Length; i++)
-		{
-			if (this.entries[i].CategoryName == _name && _name != "")
-			{
-				this.CurrentCategory = this.entries[i];
-				return;
-			}
-		}
-	}
-
 	// The filter is the creative window's search type: 1 lists the blocks' material categories
 	// (filter tags starting with "MC"), 2 the items' groups, anything else nothing.
 	public void SetupCategoriesBasedOnCreativeFilter(int _filter)

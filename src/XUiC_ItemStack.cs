@@ -24,7 +24,6 @@ public class XUiC_ItemStack : XUiController
 
 	public enum StackLocationTypes
 	{
-		Backpack,
 		Creative
 	}
 }

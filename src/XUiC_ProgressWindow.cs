@@ -1,14 +1,12 @@
 using System;
 
 /// <summary>
-/// The progress window with its text; world generation shows its steps in it off the dedicated
+/// The progress window; world generation shows its steps in it off the dedicated
 /// server.
 /// </summary>
 public class XUiC_ProgressWindow
 {
 	private static bool isOpen;
-
-	public static string Text;
 
 	public static bool IsWindowOpen()
 	{
@@ -18,12 +16,10 @@ public class XUiC_ProgressWindow
 	public static void Open(LocalPlayerUI _playerUi, string _text, Action _escapeDelegate, bool _modal, bool _escClosable, bool _closeOpenWindows, bool _useShadow)
 	{
 		isOpen = true;
-		Text = _text;
 	}
 
 	public static void SetText(LocalPlayerUI _playerUi, string _text, bool _showDots)
 	{
-		Text = _text;
 	}
 
 	public static void Close(LocalPlayerUI _playerUi)

@@ -3,8 +3,6 @@ public class XUiView
 {
 	public string id;
 
-	public XUiController Controller;
-
 	public bool IsVisible = true;
 
 	public XUiView(string _id)

@@ -2,13 +2,10 @@
 // built from its XML definition.
 public class XUiWindowGroup : GUIWindow
 {
-	public XUi xui;
-
 	public XUiController Controller;
 
 	public XUiWindowGroup(string _id, XUi _xui) : base(_id)
 	{
-		this.xui = _xui;
 	}
 
 	public override void OnOpen()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 public class EntityAlive : Entity
 {
@@ -8,18 +9,27 @@ public class EntityAlive : Entity
 
 	public Inventory inventory = new Inventory();
 
+	public string MinibikeAnimation;
+
 	public override bool IsDead()
 	{
 		return Health <= 0;
 	}
 
-	// Nothing here plays a vehicle pose or moves the body to IK targets.
+	// Keeps the vehicle pose to play, or none when _isPlaying is false.
 	public void SetMinibikeAnimation(string _animSuffix, bool _isPlaying)
 	{
+		MinibikeAnimation = _isPlaying ? _animSuffix : null;
 	}
 
 	public void SetIKTargets(List<IKController.Target> _targets)
 	{
+		Transform model = emodel.GetModelTransform();
+		IKController ik = model != null ? model.GetComponent<IKController>() : null;
+		if (ik != null)
+		{
+			ik.targets = _targets;
+		}
 	}
 
 	// No equipment is worn here, so there are no equipment transforms to move to the new skeleton.

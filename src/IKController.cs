@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 
-// The IK component of a body; its targets (a vehicle's handles and pedals) are not kept here.
+// Puts a body's hands and feet on targets (a vehicle's handles and pedals).
 public class IKController : MonoBehaviour
 {
 	public class Target
 	{
 	}
+
+	public List<Target> targets = new List<Target>();
 }

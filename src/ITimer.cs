@@ -1,3 +1,4 @@
 public interface ITimer
 {
+	long ElapsedMicroseconds { get; }
 }

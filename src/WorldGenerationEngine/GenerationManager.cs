@@ -785,9 +785,7 @@ namespace WorldGenerationEngine
                             countryRoads.Add(new Path(highways[i].SocketPath[j], GenerationRules.Instance.Sockets[Mathf.Min(GenerationRules.Instance.Sockets.GetLength(0) - MaxRunningSocketThreads, highways[i].SocketPath[j].IndexX + playerRoadMax), Mathf.Min(GenerationRules.Instance.Sockets.GetLength(1) - MaxRunningSocketThreads, highways[i].SocketPath[j].IndexY + playerRoadMax)], width, Socket.TypeFlags.Country));
                             countryRoads.Add(new Path(highways[i].SocketPath[j], GenerationRules.Instance.Sockets[Mathf.Max(MaxRunningSocketThreads, highways[i].SocketPath[j].IndexX - playerRoadMax), Mathf.Max(MaxRunningSocketThreads, highways[i].SocketPath[j].IndexY - playerRoadMax)], width, Socket.TypeFlags.Country));
                         }
-                        // This compares socket indices with world size in world units, so on the
-                        // socket grid the upper limit is looser than the lower one.
-                        if (highways[i].SocketPath[j].IndexX > 100 && highways[i].SocketPath[j].IndexX < GenerationRules.Instance.WorldSize - 100 && highways[i].SocketPath[j].IndexY > 100 && highways[i].SocketPath[j].IndexY < GenerationRules.Instance.WorldSize - 100)
+                        if (highways[i].SocketPath[j].IndexX > 100 && highways[i].SocketPath[j].IndexX < GenerationRules.Instance.Sockets.GetLength(0) - 100 && highways[i].SocketPath[j].IndexY > 100 && highways[i].SocketPath[j].IndexY < GenerationRules.Instance.Sockets.GetLength(1) - 100)
                         {
                             //If the current index is within bounds.
                             if (hwiy > 0 && GenerationRules.Instance.Random.Range(0, 1f) > .5f && highways[i].SocketPath[j].Biome == PINE_FOREST)
@@ -1118,8 +1116,6 @@ namespace WorldGenerationEngine
                 int cityMax = 1024;
                 int townMax = 768;
                 int ruralMax = 512;
-                // rng is in [512, 1024); the checks below compare it to 341.3 and 170.7, so every
-                // draw sets isCity, and only the cap checks below downgrade it.
                 int rng = GenerationRules.Instance.Random.NextInt(ruralMax, cityMax);
                 bool isCity = false;
                 bool isTown = false;
@@ -1127,11 +1123,11 @@ namespace WorldGenerationEngine
 
 
 
-                if (rng >= (cityMax - ruralMax) * .66666666f)
+                if (rng >= ruralMax + (cityMax - ruralMax) * .66666666f)
                 {
                     isCity = true;
                 }
-                else if (rng >= (cityMax - ruralMax) * .33333333f)
+                else if (rng >= ruralMax + (cityMax - ruralMax) * .33333333f)
                 {
                     isTown = true;
                 }

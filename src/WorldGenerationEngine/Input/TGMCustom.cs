@@ -102,6 +102,12 @@ namespace WorldGenerationEngine.Input
                     case LibNoiseModuleTypes.Voronoi:
                         (kvp.Value.module as Voronoi).Seed = seed + kvp.Value.seedAdditive;
                         break;
+                    case LibNoiseModuleTypes.Perlin:
+                        (kvp.Value.module as Perlin).Seed = seed + kvp.Value.seedAdditive;
+                        break;
+                    case LibNoiseModuleTypes.Turbulence:
+                        (kvp.Value.module as Turbulence).Seed = seed + kvp.Value.seedAdditive;
+                        break;
                     // Graph and stamp modules get the unoffset base seed.
                     case LibNoiseModuleTypes.GraphAsset:
                         (kvp.Value.module as NoiseFromGraph).SetSeed(seed);

@@ -185,11 +185,18 @@ public static class TerrainGraphCommands
 		stampNode.AddStampName("blob");
 		stampNode.AddStampName("ramp");
 		stampNode.Frequency = 2;
+		stampNode.MinScale = 0.6f;
+		stampNode.MaxScale = 1.4f;
+		stampNode.MinOffsetX = stampNode.MinOffsetY = -0.1f;
+		stampNode.MaxOffsetX = stampNode.MaxOffsetY = 0.1f;
+		stampNode.MaxRotation = 360;
+		stampNode.BlurRadius = 3;
 		PreviewNodeSmall preview = graph.AddNode<PreviewNodeSmall>();
 		preview.PreviewTextureSize = 32;
 		seed.GetOutputPort("Output").Connect(stampNode.GetInputPort("Seed"));
 		stampNode.GetOutputPort("Output").Connect(preview.GetInputPort("Input"));
-		foreach (string s in new[] { "a", "b", "c", "d" })
+		// Back to the first seed: the same placements and the same blur as before.
+		foreach (string s in new[] { "a", "b", "c", "d", "a" })
 		{
 			seed.Seed = s;
 			seed.OnValueChange();

@@ -143,6 +143,7 @@ public class NoiseFromStampNode : BaseLibNoiseModuleNode
         // The seed additive is handed to the module separately rather than summed here; SetSeed
         // receives the raw seed.
         NoiseModule.SeedAdditive = SeedAdditive;
+        NoiseModule.StampNames = GetStampList();
         NoiseModule.SetSeed(Seed);
         NoiseModule.Frequency = Frequency;
 
@@ -167,7 +168,6 @@ public class NoiseFromStampNode : BaseLibNoiseModuleNode
         // field.
         NoiseModule.BlurRadius = Mathf.Min(BlurRadius, 100);
 
-        NoiseModule.StampNames = GetStampList();
         NoiseModule.Upscale = UpscalingType;
         // Called last, so the module initializes with every setting above already in place.
         NoiseModule.InitNoCoroutine(false);

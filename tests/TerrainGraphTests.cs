@@ -210,6 +210,50 @@ public class TerrainGraphTests
 		Assert.Equal(names[2], ((XmlElement)generator.SelectSingleNode("output")).GetAttribute("module"));
 	}
 
+	// seed -> stamp with placement ranges -> preview; then a blur, a stamp, and the preview redrawn
+	private static Color32[] StampPreview(string _seed, float _frequency, Action<SeedInputNode, NoiseFromStampNode> _edit = null)
+	{
+		RWGTerrainRuleGraph graph = NewGraph();
+		SeedInputNode seed = graph.AddNode<SeedInputNode>();
+		seed.Seed = _seed;
+		NoiseFromStampNode stamp = graph.AddNode<NoiseFromStampNode>();
+		stamp.Frequency = _frequency;
+		stamp.MinScale = 0.6f;
+		stamp.MaxScale = 1.4f;
+		stamp.MinOffsetX = -0.1f;
+		stamp.MaxOffsetX = 0.1f;
+		stamp.MaxRotation = 360;
+		PreviewNodeSmall preview = graph.AddNode<PreviewNodeSmall>();
+		preview.PreviewTextureSize = 16;
+		Connect(seed, stamp, "Seed");
+		Connect(stamp, preview, "Input");
+		Render(preview);
+		stamp.BlurRadius = 3;
+		stamp.AddStampName("blob");
+		preview.UpdateValues();
+		Color32[] pixels = Render(preview);
+		if (_edit != null)
+		{
+			_edit(seed, stamp);
+			pixels = Render(preview);
+		}
+		return pixels;
+	}
+
+	[Fact]
+	public void StampPreviewAfterSeedAndFieldEditsEqualsAFreshNode()
+	{
+		Color32[] fresh = StampPreview("b", 3);
+		Assert.NotEqual(StampPreview("a", 3), fresh);
+		Assert.Equal(fresh, StampPreview("a", 2, (seed, stamp) =>
+		{
+			seed.Seed = "b";
+			seed.OnValueChange();
+			stamp.Frequency = 3;
+			stamp.OnValueChange();
+		}));
+	}
+
 	[Fact]
 	public void StampsLoadReloadAndEveryListedStampIsPicked()
 	{

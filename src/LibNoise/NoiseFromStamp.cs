@@ -537,6 +537,7 @@ namespace LibNoise
             {
                 Initializing = true;
                 isDirty = false;
+                stampGridData = new StampGridPosData[Mathf.CeilToInt(Frequency), Mathf.CeilToInt(Frequency)];
                 // The CPU path copies the stamp so that blurring modifies the copy and never the
                 // shared data held by StampManager.
                 if (!supportsComputeShaders && lastStampName!=stampName && StampManager.AllStamps!=null && StampManager.AllStamps.ContainsKey(stampName.ToLower()))
@@ -544,7 +545,7 @@ namespace LibNoise
                     hmCache = StampManager.AllStamps[(stampName.ToLower())];
                     if (hmCache != null)
                     {
-
+                        lastBlurRadius = 0;
                         cachedHeightMap = new float[hmCache.Data.GetLength(0), hmCache.Data.GetLength(1)];
                         for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
                         {
@@ -601,7 +602,8 @@ namespace LibNoise
                 else
                 {
                     // The CPU blur runs in place, so samples to the left and below are already
-                    // blurred when later cells read them. It reruns only when the radius changes.
+                    // blurred when later cells read them. It runs once on each fresh copy, which
+                    // holds the stamp unblurred (lastBlurRadius 0).
                     // With a radius of 1, BlurRadius/2 is 0, so those four taps add the cell to
                     // itself.
                     if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))

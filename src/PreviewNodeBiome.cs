@@ -4,19 +4,25 @@ using XNode;
 
 /// <summary>
 /// Previewer for biome ids: each value is a biome byte shown in its colour (unknown ids black),
-/// the same colours as BiomeDefinition.BiomeColors.
+/// the colours of BiomeDefinition.BiomeColors, for the ids it names.
 /// </summary>
 [CreateNodeMenu("Previewers/Biome Preview")]
 public class PreviewNodeBiome : PreviewNodeSmall
 {
-    public static Dictionary<byte, Color32> BiomeColors = new Dictionary<byte, Color32>
+    public static Dictionary<byte, Color32> BiomeColors = createColors();
+
+    private static Dictionary<byte, Color32> createColors()
     {
-        { 1, new Color32(255, 255, 255, 255) },
-        { 3, new Color32(0, 64, 0, 255) },
-        { 5, new Color32(255, 228, 119, 255) },
-        { 8, new Color32(255, 168, 0, 255) },
-        { 9, new Color32(186, 0, 255, 255) }
-    };
+        Dictionary<byte, Color32> colors = new Dictionary<byte, Color32>();
+        for (int id = 0; id < BiomeDefinition.BiomeNames.Length; id++)
+        {
+            if (BiomeDefinition.BiomeNames[id] != null)
+            {
+                colors[(byte)id] = GameUtils.UIntToColor(BiomeDefinition.BiomeColors[id], false);
+            }
+        }
+        return colors;
+    }
 
     protected override Color32 GetColor(double _value)
     {

@@ -65,7 +65,7 @@ public static class CharacterCommands
 
 		group.GetChildById("reloadData").Pressed(0);
 		EngineLoop.RunFrames(2);
-		PrintRecipe("reloaded " + group.archetype.Name, rig.umaDynamicAvatar.umaData);
+		PrintRecipe("reloaded " + (group.archetype != null ? group.archetype.Name : "(no archetype, player profile)"), rig.umaDynamicAvatar.umaData);
 		PrintCamera("camera kept", rig);
 
 		PlayerProfile profile = new PlayerProfile();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Keeps the character screen's camera on its target, the character being edited.
+// Holds the character screen camera's target, the character being edited.
 public class CameraTrack : MonoBehaviour
 {
 	public Transform target;

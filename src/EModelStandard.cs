@@ -75,7 +75,7 @@ public abstract class EModelStandard : MonoBehaviour
 		return model != null && hitTransformName != null ? model.FindInChilds(hitTransformName) : null;
 	}
 
-	// The stand-in bones hold no pose, so there is nothing to put back here.
+	// The base model keeps no pose to put back; EModelUMA adds its avatar's ragdoll parts.
 	protected virtual void restoreTPose(PhysicsBodyInstance _physicsBody)
 	{
 	}

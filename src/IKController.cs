@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Puts a body's hands and feet on targets (a vehicle's handles and pedals).
+// Holds the targets for a body's hands and feet that EntityAlive.SetIKTargets hands it (a vehicle's).
 public class IKController : MonoBehaviour
 {
 	public class Target

@@ -1,5 +1,5 @@
 /// <summary>
-/// Shows the prefabs of a generated world in its preview once they are ready.
+/// Holds whether a generated world's prefabs are ready for its preview: cleared when generation starts, set when it ends.
 /// </summary>
 public class PrefabPreviewManager
 {

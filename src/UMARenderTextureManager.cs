@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UMA;
 
-// Keeps track of the built avatars whose textures it renders.
+// Keeps the list of built avatars: added when built or updated, dropped when destroyed.
 public class UMARenderTextureManager
 {
 	public static readonly UMARenderTextureManager Instance = new UMARenderTextureManager();

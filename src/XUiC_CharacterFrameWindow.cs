@@ -1,6 +1,6 @@
 using UMA;
 
-// The character screen's frame; it redraws the character preview once the player's avatar is rebuilt.
+// The character screen's frame; it marks itself dirty once the player's avatar is rebuilt.
 public class XUiC_CharacterFrameWindow
 {
 	public bool IsDirty;

@@ -52,7 +52,7 @@ public static class WorldGenCommands
 				roads = gm.paths.Count;
 			}
 			return GenerationManager.IsMapReadyToLoad;
-		});
+		}, int.MaxValue);
 		if (!done)
 		{
 			Console.WriteLine("world generation did not finish");

@@ -252,6 +252,8 @@ public class NetConnectionRPC: INetConnection
 
 	public void AddToSendQueue(List<NetPackage> _packages)
 	{
+		for (int i = 0; i < _packages.Count; i++)
+			_packages[i].RegisterSendQueue();
 		lock (writerListLockObj) {
 			writerListFilling.AddRange(_packages);
 			for (int i = 0; i < _packages.Count; i++)

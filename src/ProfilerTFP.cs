@@ -55,10 +55,10 @@ public class ProfilerTFP
 		lock (profiles)
 		{
 			profiles.TryGetValue(_profileName, out profiler);
+			// Stopping an unknown name is ignored.
+			if (profiler != null)
+				profiler.LogCall(timeMicroseconds);
 		}
-		// Stopping an unknown name is ignored.
-		if (profiler != null)
-			profiler.LogCall(timeMicroseconds);
 	}
 
 	/// <summary>

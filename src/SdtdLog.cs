@@ -115,9 +115,9 @@ public static class SdtdLog
             }
             catch (Exception e)
             {
-                // The writer is dropped before logging the failure, because this Log.Out call
-                // comes back through OnLogMessage and must not try to write again.
-                logWriter = null;
+                // Cleanup closes and drops the writer and unsubscribes before the failure is logged,
+                // so this Log.Out call does not come back through OnLogMessage to write again.
+                Cleanup();
                 Log.Out("Failed to write to the log file writer: {0}", e.Message);
                 Log.Out(e.StackTrace);
             }

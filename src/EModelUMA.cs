@@ -356,13 +356,11 @@ public class EModelUMA : EModelPlayer
 		// Removing first keeps repeated Add calls from stacking duplicate handlers.
 		RemoveOnCharacterUpdatedListener(_listener);
 		umaDynamicAvatar.umaData.OnCharacterUpdated += _listener.umaData_OnCharacterUpdated;
-		umaDynamicAvatar.umaData.OnCharacterUpdated += onCharacterUpdated;
 	}
 
 	public void RemoveOnCharacterUpdatedListener(XUiC_CharacterFrameWindow _listener)
 	{
 		umaDynamicAvatar.umaData.OnCharacterUpdated -= _listener.umaData_OnCharacterUpdated;
-		umaDynamicAvatar.umaData.OnCharacterUpdated -= onCharacterUpdated;
 	}
 
 	protected override void Update()

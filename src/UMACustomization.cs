@@ -207,10 +207,14 @@ public class UMACustomization : MonoBehaviour, INGuiButtonOnClick
             btnBody.GetComponent<Collider>().enabled = true;
         }
 
-        // A static profile, when set, supplies the DNA for the sliders in place of the DNA of the
-        // freshly generated avatar.
+        // A static profile, when set, supplies the DNA for the sliders and the avatar in place of
+        // the DNA of the freshly generated avatar.
         if (currentPlayerProfile != null)
+        {
             umaDna = currentPlayerProfile.Dna;
+            umaData.umaRecipe.ClearDna();
+            umaData.umaRecipe.AddDna(umaDna);
+        }
 
         SetUpTab();
         needsInit = true;
@@ -1075,15 +1079,23 @@ public class UMACustomization : MonoBehaviour, INGuiButtonOnClick
             umaRecipe.SetRace(raceLibrary.GetRace("HumanMale"));
 
             // Slots are only set when the profile names exist in the library; otherwise HairSlot
-            // and BeardSlot keep their earlier values.
+            // and BeardSlot are cleared.
             if (slotLibrary.ContainsSlot(profile.HairName))
             {
                 HairSlot = slotLibrary.InstantiateSlot(profile.HairName);
+            }
+            else
+            {
+                HairSlot = null;
             }
 
             if (slotLibrary.ContainsSlot(profile.BeardName))
             {
                 BeardSlot = slotLibrary.InstantiateSlot(profile.BeardName);
+            }
+            else
+            {
+                BeardSlot = null;
             }
         }
         else
@@ -1093,6 +1105,10 @@ public class UMACustomization : MonoBehaviour, INGuiButtonOnClick
             if (slotLibrary.ContainsSlot(profile.HairName))
             {
                 HairSlot = slotLibrary.InstantiateSlot(profile.HairName);
+            }
+            else
+            {
+                HairSlot = null;
             }
         }
 

@@ -41,7 +41,7 @@ public class UMAPlayerPreviewBuilder : MonoBehaviour
 					{
 						if (component.materials[i].color == Color.white)
 						{
-							break;
+							continue;
 						}
 						component.materials[i].color = Color.white;
 					}

@@ -24,8 +24,8 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 			xUiController.OnPress += ReloadData_OnPress;
 		}
 		
-		// Can be null if the group controller is another type; ResetPreview and
-		// UpdateSelectedArchetype check for that before regenerating.
+		// Can be null if the group controller is another type; ResetPreview, UpdateSelectedArchetype
+		// and the clothes and reload buttons check for that before regenerating.
 		archetypeWindowGroup = windowGroup.Controller as XUiC_ArchetypesWindowGroup;
 		archetypePreview = new ArchetypePreviewUtility(textPreview.Size);
 		textPreview.Texture = archetypePreview.RenderTexture;
@@ -36,7 +36,9 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 	}
 
 	private void ReloadData_OnPress(XUiController _sender, OnPressEventArgs _e) {
-		archetypeWindowGroup.ReloadData();
+		if (!(archetypeWindowGroup is null)) {
+			archetypeWindowGroup.ReloadData();
+		}
 	}
 
 	public void ResetPreview() {
@@ -59,7 +61,7 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 
 
 	private void ClothesToggle_OnPress(XUiController _sender, OnPressEventArgs _e) {
-		if (!(archetypePreview is null)) {
+		if (!(archetypePreview is null) && !(archetypeWindowGroup is null)) {
 			archetypePreview.ShowClothing = !archetypePreview.ShowClothing;
 			GeneratePreviewArchetypeOrProfile();
 		}

@@ -197,13 +197,18 @@ public class ArchetypeTests : IDisposable
 		Assert.True(expressions.enableBlinking);
 		Assert.Equal(0.1f, expressions.Values[Array.IndexOf(ExpressionPlayer.PoseNames, "browsIn")]);
 
-		// A rebuild waits a second, then takes the archetype as it is now.
+		// A rebuild waits a second, then takes the archetype as it is now; the character window's
+		// listener coming and going leaves the model's own rebuild handling (a fresh expression player).
+		XUiC_CharacterFrameWindow frame = new XUiC_CharacterFrameWindow();
+		model.AddOnCharacterUpdatedListener(frame);
+		model.RemoveOnCharacterUpdatedListener(frame);
 		Archetypes.Instance.GetArchetype("BaseMale").HairColor = Color.red;
 		model.BuildUMA();
 		EngineLoop.RunFrames(30);
 		Assert.NotEqual(Color.red, umaData.GetSlot(8).GetOverlayList()[0].color);
 		EngineLoop.RunFrames(40);
 		Assert.Equal(Color.red, umaData.GetSlot(8).GetOverlayList()[0].color);
+		Assert.NotSame(expressions, umaData.animator.GetComponent<UMAExpressionPlayer>());
 		Assert.False(umaData.dirty);
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UMA;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,7 @@ public class CharacterTests : IDisposable
 		Input.mouseButtons = new bool[3];
 		Input.mousePosition = Vector3.zero;
 		ProfileSDF.SetSelectedProfile("");
+		UMACustomization.currentPlayerProfile = null;
 	}
 
 	private static Texture2D palette(params Color[] _colors)
@@ -124,6 +126,23 @@ public class CharacterTests : IDisposable
 		XUiC_ArchetypePreviewWindow editor = playerUI.xui.FindWindowGroupByName("archetypeEditor").GetChildByType<XUiC_ArchetypePreviewWindow>();
 		Assert.Equal("XUiC_ArchetypeEditorPreviewWindow", editor.GetType().Name);
 		Assert.Equal("male_head", slotName(editor.archetypePreview.umaDynamicAvatar.umaData, 0));
+	}
+
+	[Fact]
+	public void PreviewInAGroupOfAnotherKindKeepsTheProfileOnClothesAndReload()
+	{
+		string xui = Path.Combine(TestEnvironment.Scratch, "game" + Guid.NewGuid().ToString("N"), "Data", "Config", "XUi");
+		Directory.CreateDirectory(xui);
+		File.WriteAllText(Path.Combine(xui, "windows.xml"), "<windows><window_group name=\"preview\"><window name=\"archetypePreview\" controller=\"ArchetypePreviewWindow\">"
+			+ "<texture name=\"playerPreview\" size=\"512,768\"/><button name=\"clothesToggle\"/><button name=\"reloadData\"/></window></window_group></windows>");
+		Application.dataPath = Path.GetDirectoryName(Path.GetDirectoryName(xui));
+		playerUI = add("LocalPlayerUI").AddComponent<LocalPlayerUI>();
+		EngineLoop.RunFrame();
+		playerUI.windowManager.Open("preview", true);
+		XUiController window = playerUI.xui.FindWindowGroupByName("preview");
+		window.GetChildById("clothesToggle").Pressed(0);
+		window.GetChildById("reloadData").Pressed(0);
+		Assert.Equal("male_shirt", slotName(window.GetChildByType<XUiC_ArchetypePreviewWindow>().archetypePreview.umaDynamicAvatar.umaData, 11));
 	}
 
 	[Fact]
@@ -263,6 +282,21 @@ public class CharacterTests : IDisposable
 		beard.SetValueNoUpdate("male_lawman_mustache");
 		beard.OnStep(1);
 		Assert.Equal("male_shaggy_beard", slotName(umaData, 26));
+
+		// A profile with no hair or beard loads bare, whatever the avatar before it wore.
+		hair.OnStep(-1);
+		creator.GenerateUMAFromProfile();
+		Assert.Null(slotName(creator.umaData, 8));
+		Assert.Null(slotName(creator.umaData, 26));
+
+		// Enabled again with a profile set, the avatar and the sliders keep the profile's DNA.
+		UMACustomization.currentPlayerProfile = new PlayerProfile();
+		UMACustomization.currentPlayerProfile.Dna.handsSize = 0.8f;
+		go.SetActive(false);
+		go.SetActive(true);
+		EngineLoop.RunFrames(3);
+		Assert.Same(UMACustomization.currentPlayerProfile.Dna, creator.umaData.GetDna<UMADnaHumanoid>());
+		Assert.Equal(0.8f, creator.transform.Find("handsSize").GetComponent<UISlider>().value);
 	}
 
 	private static Transform prefab(GameObject _root, Type _component, params string[] _labels)
@@ -278,7 +312,7 @@ public class CharacterTests : IDisposable
 	}
 
 	[Fact]
-	public void PreviewBuilderKeepsTheModelWhiteUpToTheFirstWhiteMaterial()
+	public void PreviewBuilderKeepsTheModelWhite()
 	{
 		GameObject go = add("PlayerPreview");
 		GameObject model = new GameObject("Model");
@@ -295,7 +329,7 @@ public class CharacterTests : IDisposable
 		UMAPlayerPreviewBuilder builder = go.AddComponent<UMAPlayerPreviewBuilder>();
 		EngineLoop.RunFrame();
 		Assert.Equal(Color.white, renderer.materials[0].color);
-		Assert.Equal(Color.blue, renderer.materials[3].color);
+		Assert.Equal(Color.white, renderer.materials[3].color);
 		Assert.Same(texture, builder.GetTexture());
 	}
 

@@ -67,6 +67,7 @@ namespace WorldGenerationEngine
             FilledBiomes = new Dictionary<byte, List<Vector2i>>();
             // This is the total number of cells that must end up with a biome.
             TotalCount = dataArray.GetLength(0) * dataArray.GetLength(1);
+            currentCount = 0;
 
             float totalWeight = 0.0f;
             for (int i = 0; i < Biomes.Count; i++)

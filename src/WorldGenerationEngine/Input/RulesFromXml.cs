@@ -171,8 +171,8 @@ namespace WorldGenerationEngine.Input
                             ruleset.CellRules[cellRuleName] = filterData;
                         }
                     }
-                    _rules.Rulesets[ruleset.Name] = ruleset;
                 }
+                _rules.Rulesets[ruleset.Name] = ruleset;
             }
         }
 

@@ -21,14 +21,12 @@ namespace WorldGenerationEngine.Input
 				heightDeltaCount++;
 				// Rescales the delta to 8-bit steps over five; a delta of 10/255 gives 2, clamped
 				// to 1.
-				slope += Mathf.Abs(heightDelta0) * 255f / 5f;
-				slope = Mathf.Clamp01(slope);
+				slope += Mathf.Clamp01(Mathf.Abs(heightDelta0) * 255f / 5f);
 			}
 			if(Mathf.Abs(heightDelta1) > (1f / 255f))
 			{
 				heightDeltaCount++;
-				slope += Mathf.Abs(heightDelta1) * 255f / 5f;
-				slope = Mathf.Clamp01(slope);
+				slope += Mathf.Clamp01(Mathf.Abs(heightDelta1) * 255f / 5f);
 			}
 			// Averages only the counted directions; with none, slope stays 0.
 			if(heightDeltaCount > 0)

@@ -36,6 +36,7 @@ namespace WorldGenerationEngine.Input
 
         private int seed;
         private float ratio;
+        private int unscaledWaterLevel;
 
         public int BaseHeight = 32;
         public int WaterLevel = 32;
@@ -134,7 +135,10 @@ namespace WorldGenerationEngine.Input
                 ratio = 8192f / WorldSize;
             }
 
-            WaterLevel = (int)(WaterLevel / ratio);
+            // The water level read from the rules is kept, so a later seed or size scales it anew.
+            if (!IsSeedSet)
+                unscaledWaterLevel = WaterLevel;
+            WaterLevel = (int)(unscaledWaterLevel / ratio);
         }
         
         public void InitializeStampCacheNoCoroutine()

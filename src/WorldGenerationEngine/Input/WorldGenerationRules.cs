@@ -199,14 +199,14 @@ namespace WorldGenerationEngine.Input
                 return null;
 
             float cumulativeProb = 0;
+            double roll = random.NextDouble();
             foreach (KeyValuePair<string, FilterData> kv in CellRules)
             {
                 FilterData filter = kv.Value;
                 cumulativeProb += filter.Probability/totalProb;
-                // A fresh number is drawn for every entry rather than one roll against the running
-                // sum. An entry that passes the roll but is missing from the global table is
-                // skipped, and the loop goes on.
-                if (random.NextDouble() < cumulativeProb && WorldGenerationRules.Instance.CellRules.ContainsKey(kv.Key))
+                // One roll is made against the running sum. An entry that passes the roll but is
+                // missing from the global table is skipped, and the loop goes on.
+                if (roll < cumulativeProb && WorldGenerationRules.Instance.CellRules.ContainsKey(kv.Key))
                     return WorldGenerationRules.Instance.CellRules[kv.Key];
             }
             return null;
@@ -247,13 +247,14 @@ namespace WorldGenerationEngine.Input
                 return null;
 
             float cumulativeProb = 0;
+            double roll = random.NextDouble();
             foreach (KeyValuePair<string, float> kv in HubRules)
             {
                 float probability = kv.Value;
                 cumulativeProb += probability / totalProb;
-                // A new roll is made for each entry. A hit on a name absent from the global
+                // One roll is made against the running sum. A hit on a name absent from the global
                 // HubRules is passed over.
-                if (random.NextDouble() < cumulativeProb && WorldGenerationRules.Instance.HubRules.ContainsKey(kv.Key))
+                if (roll < cumulativeProb && WorldGenerationRules.Instance.HubRules.ContainsKey(kv.Key))
                     return WorldGenerationRules.Instance.HubRules[kv.Key];
             }
             return null;
@@ -291,11 +292,12 @@ namespace WorldGenerationEngine.Input
                 return null;
 
             float cumulativeProb = 0;
+            double roll = random.NextDouble();
             foreach (KeyValuePair<string, float> kv in WildernessRules)
             {
                 float probability = kv.Value;
                 cumulativeProb += probability / totalProb;
-                if (random.NextDouble() < cumulativeProb && WorldGenerationRules.Instance.WildernessRules.ContainsKey(kv.Key))
+                if (roll < cumulativeProb && WorldGenerationRules.Instance.WildernessRules.ContainsKey(kv.Key))
                     return WorldGenerationRules.Instance.WildernessRules[kv.Key];
             }
             return null;
@@ -357,11 +359,12 @@ namespace WorldGenerationEngine.Input
                 return null;
 
             float cumulativeProb = 0;
+            double roll = random.NextDouble();
             foreach (KeyValuePair<string, FilterData> kv in PrefabSpawnRules)
             {
                 float probability = kv.Value.Probability;
                 cumulativeProb += probability / totalProb;
-                if (random.NextDouble() < cumulativeProb && WorldGenerationRules.Instance.PrefabSpawnRules.ContainsKey(kv.Key))
+                if (roll < cumulativeProb && WorldGenerationRules.Instance.PrefabSpawnRules.ContainsKey(kv.Key))
                     return WorldGenerationRules.Instance.PrefabSpawnRules[kv.Key];
             }
             return null;
@@ -400,11 +403,12 @@ namespace WorldGenerationEngine.Input
                 return null;
 
             float cumulativeProb = 0;
+            double roll = random.NextDouble();
             foreach(KeyValuePair<string, FilterData> kv in PrefabSpawnRules)
             {
                 float probability = kv.Value.Probability;
                 cumulativeProb += probability / totalProb;
-                if(random.NextDouble()<cumulativeProb && WorldGenerationRules.Instance.PrefabSpawnRules.ContainsKey(kv.Key))
+                if(roll<cumulativeProb && WorldGenerationRules.Instance.PrefabSpawnRules.ContainsKey(kv.Key))
                     return WorldGenerationRules.Instance.PrefabSpawnRules[kv.Key];
             }
             return null;
@@ -480,16 +484,16 @@ namespace WorldGenerationEngine.Input
                 totalProb += (int)(pf.Prob * 100);
             }
 
+            int num = random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
-                // The draw range starts at this entry's weight and is as wide as the total, so the
-                // roll reaches totalProb or above in about prefabProb out of totalProb cases. With
-                // Prob 0.25 (25) and a total of 100 the range is 25..124, and only 100..124 accept
-                // it. Names containing "trader" are always accepted, and if no entry accepts, the
-                // result is null.
-                int num = random.NextInt(prefabProb, totalProb + prefabProb);
-                if (num < totalProb && !pf.Name.Contains("trader"))
+                // One roll below totalProb is used up weight by weight, so an entry is accepted in
+                // prefabProb out of totalProb cases. With Prob 0.25 (25) after entries weighing 50
+                // in a total of 100, the rolls 50..74 accept it. Names containing "trader" are
+                // always accepted, and with no weight at all the result is null.
+                num -= prefabProb;
+                if (num >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 return pf;
@@ -709,8 +713,7 @@ namespace WorldGenerationEngine.Input
                         foundPrefabs.AddRange(WorldGenerationRules.Instance.PrefabSpawnRules[this.Name].prefabs[i].GetPrefabs(_township, _lotType, _biomeName, _lotSize, _maxHeight, _lots, _pos));
                 }
 
-                foundPrefabs.OrderBy(x => x.SpawnedCount).OrderByDescending(x => x.MinCount);
-                return foundPrefabs;
+                return foundPrefabs.OrderBy(x => x.SpawnedCount).OrderByDescending(x => x.MinCount).ToList();
             }
             else
             {
@@ -804,14 +807,14 @@ namespace WorldGenerationEngine.Input
             // Traders are sorted to the front. They are always accepted, so the first trader in
             // the list wins whenever one is valid.
             validPrefabs = validPrefabs.OrderBy(x => x.Name.Contains("trader") ? 0 : 1).ToList();
+            int num = this.random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
-                // Same acceptance test as PrefabSpawnRule.GetRandomPrefab: an entry is accepted
-                // when the roll, taken from its weight up to total plus weight, lands at or above
-                // the total weight.
-                int num = this.random.NextInt(prefabProb, totalProb + prefabProb);
-                if (num < totalProb && !pf.Name.Contains("trader"))
+                // Same acceptance test as PrefabSpawnRule.GetRandomPrefab: one roll below the
+                // total weight, used up weight by weight.
+                num -= prefabProb;
+                if (num >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 // The chosen entry may itself be a group, so the pick recurses with the same seed

@@ -106,9 +106,7 @@ namespace WorldGenerationEngine.Utils
 
         public float NextFloat()
         {
-            // This multiplies the unit double by a second random int, so the result ranges from 0
-            // up to about int.MaxValue, not 0 to 1.
-            return (float)NextDouble() * NextInt();
+            return (float)NextDouble();
         }
 
         public int Range(int min, int max)

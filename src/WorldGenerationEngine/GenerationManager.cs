@@ -420,6 +420,7 @@ namespace WorldGenerationEngine
             {
                 Log.Error(e.Message);
                 Log.Error(e.StackTrace);
+                throw;
             }
 
             GC.Collect();
@@ -528,9 +529,9 @@ namespace WorldGenerationEngine
                     }
 
                     // Fraction of land neighbours within 1 height unit, scaled to 0-255; 6 of 8
-                    // gives 191. With no land neighbours the float division yields NaN, and the
-                    // cast result then depends on the runtime.
-                    s.Smoothness = (byte)((heightSameAsCount / (float)(heightSameAsCountTotal)) * 255f);
+                    // gives 191. Water keeps 0, and so does land with no land neighbours.
+                    if (!waterCheck && heightSameAsCountTotal > 0)
+                        s.Smoothness = (byte)((heightSameAsCount / (float)(heightSameAsCountTotal)) * 255f);
                 }
             }
 
@@ -2041,8 +2042,9 @@ namespace WorldGenerationEngine
             if (Instance != null && worldGenerationThread != null)
             {
                 // Waits for the thread to end before clearing the lists it may still be writing
-                // to.
-                worldGenerationThread.WaitForEnd();
+                // to, unless the generation thread aborts itself.
+                if (System.Threading.Thread.CurrentThread.Name != "RWG")
+                    worldGenerationThread.WaitForEnd();
                 Instance.Cleanup();
                 Instance = null;
             }

@@ -132,9 +132,9 @@ namespace WorldGenerationEngine
                 _x += WorldSize / 2;
                 _y += WorldSize / 2;
             }
-            // Each socket covers 8 world units, so world 100 maps to cell 12. Integer division
-            // truncates toward zero, so -1 to -7 all land on cell 0 instead of being rejected.
-            return TryGetSocketByGridPos(_x / 8, _y / 8, out _socket);
+            // Each socket covers 8 world units, so world 100 maps to cell 12; -1 to -8 map to
+            // cell -1 and are rejected.
+            return TryGetSocketByGridPos(Mathf.FloorToInt(_x / 8f), Mathf.FloorToInt(_y / 8f), out _socket);
         }
 
         /// <summary>
@@ -218,6 +218,12 @@ namespace WorldGenerationEngine
             Sockets = new Socket[WorldSize / 8, WorldSize / 8];
             TotalSocketCount = Sockets.GetLength(0) * Sockets.GetLength(1);
             WaterSources = new List<WaterInfo>();
+            // The old maps hold native memory until they are destroyed.
+            UnityEngine.Object.Destroy(TerrainMap);
+            UnityEngine.Object.Destroy(BiomeMap);
+            UnityEngine.Object.Destroy(SplatMap3);
+            UnityEngine.Object.Destroy(SplatMap3DisplayTex);
+            UnityEngine.Object.Destroy(RadiationMap);
             TerrainMap = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, false);
             BiomeMap = new Texture2D(WorldSize, WorldSize);
             SplatMap3 = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, false);

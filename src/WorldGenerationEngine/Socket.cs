@@ -78,7 +78,7 @@ namespace WorldGenerationEngine
             Crossroads = 0x20000000,
             Farmland = 0x40000000,
             StatePark = int.MinValue,
-            All = int.MinValue,
+            All = -1,
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace WorldGenerationEngine
         
         /// <summary>
         /// Retries reset to the first attempt after each success, so up to five consecutive misses
-        /// are allowed between found cities. The result is always false whatever is found.
+        /// are allowed between found cities. Returns true when at least one city was found.
         /// </summary>
         public static bool FindAndPlaceLargeCities()
         {
@@ -52,9 +52,9 @@ namespace WorldGenerationEngine
             int count = 0;
             for (int i = 1; i <= maxFails; i++)
             {
-                // The seed position is always (0,0), so every attempt builds the same name and rng
-                // seed and samples the same 30 points.
-                if (FindAndMarkCitySockets(new Vector2i(0, 0)))
+                // Attempt and city count make the seed position, so every attempt builds its own
+                // name and rng seed and samples its own 30 points.
+                if (FindAndMarkCitySockets(new Vector2i(i, count)))
                 {
                     count++;
                     i = 1;
@@ -63,7 +63,7 @@ namespace WorldGenerationEngine
                 }
             }
 
-            return false;
+            return count > 0;
         }
         
         private static bool FindAndMarkCitySockets(Vector2i seedPosition)
@@ -91,7 +91,7 @@ namespace WorldGenerationEngine
                 {
                     // Once one sample qualifies, later samples are not flooded and the current
                     // sample's socket is used as the city position.
-                    found = floodFill(socket) >= MIN_HUB_SOCKET_COUNT;
+                    found = !socket.HasFlag(Socket.TypeFlags.Water) && floodFill(socket) >= MIN_HUB_SOCKET_COUNT;
                 }
                 
                 if (found)
@@ -139,6 +139,7 @@ namespace WorldGenerationEngine
                 checkedSockets = new List<Vector2i>();
             else
                 checkedSockets.Clear();
+            checkedSockets.Add(startNode.Index);
 
             floodRecursively(startNode);
 
@@ -146,38 +147,44 @@ namespace WorldGenerationEngine
         }
         
         /// <summary>
-        /// Depth-first recursion: one stack frame per accepted socket, so a large flat area gives
-        /// deep recursion.
+        /// Depth-first over a stack of accepted sockets still to expand, so a large flat area needs
+        /// no deep recursion.
         /// </summary>
         private static void floodRecursively(Socket currentSocket)
         {
             Socket nextSocket = null;
-            hubSockets.Add(currentSocket);
-
-            // start to check neighbours of our current socket
-            for (int i = 0; i < neighborDirections.Length; i++)
+            Stack<Socket> socketsToExpand = new Stack<Socket>();
+            socketsToExpand.Push(currentSocket);
+            while (socketsToExpand.Count > 0)
             {
-                //if this isn't out of bounds check that socket
-                if (!(currentSocket.IndexX + neighborDirections[i].x < 0 || currentSocket.IndexY + neighborDirections[i].y < 0 || currentSocket.IndexX + neighborDirections[i].x >= GenerationRules.Instance.Sockets.GetLength(0) || currentSocket.IndexY + neighborDirections[i].y >= GenerationRules.Instance.Sockets.GetLength(1)))
-                {
-                    //Socket is within bounds, check it
-                    nextSocket = GenerationRules.Instance.Sockets[
-                            currentSocket.IndexX + neighborDirections[i].x,
-                            currentSocket.IndexY + neighborDirections[i].y];
-                    
-                    // List.Contains is a linear scan, so each visit costs time proportional to the
-                    // sockets already checked.
-                    if (!checkedSockets.Contains(nextSocket.Index))
-                    {
-                        checkedSockets.Add(nextSocket.Index);                                   //add socket to nodes we've checked
+                currentSocket = socketsToExpand.Pop();
+                hubSockets.Add(currentSocket);
 
-                        //if this isn't water and is close in height, keep flooding
-                        if (!nextSocket.HasFlag(Socket.TypeFlags.Water) && Math.Abs(nextSocket.Height - currentSocket.Height) <= LOT_HEIGHT_DIFFERENCE && XUtils.DistanceSqr(hubSockets[0].Index, nextSocket.Index) <= ( ((MaxCitySize / 2) / 8) * ( (MaxCitySize / 2) / 8 )) )
+                // start to check neighbours of our current socket
+                for (int i = 0; i < neighborDirections.Length; i++)
+                {
+                    //if this isn't out of bounds check that socket
+                    if (!(currentSocket.IndexX + neighborDirections[i].x < 0 || currentSocket.IndexY + neighborDirections[i].y < 0 || currentSocket.IndexX + neighborDirections[i].x >= GenerationRules.Instance.Sockets.GetLength(0) || currentSocket.IndexY + neighborDirections[i].y >= GenerationRules.Instance.Sockets.GetLength(1)))
+                    {
+                        //Socket is within bounds, check it
+                        nextSocket = GenerationRules.Instance.Sockets[
+                                currentSocket.IndexX + neighborDirections[i].x,
+                                currentSocket.IndexY + neighborDirections[i].y];
+                    
+                        // List.Contains is a linear scan, so each visit costs time proportional to the
+                        // sockets already checked.
+                        if (!checkedSockets.Contains(nextSocket.Index))
                         {
-                            // Heights are compared to the current socket, not the start, so a
-                            // gentle slope can drift far in total height while still being
-                            // accepted.
-                            floodRecursively(nextSocket);
+                            checkedSockets.Add(nextSocket.Index);                                   //add socket to nodes we've checked
+
+                            //if this isn't water and is close in height, keep flooding
+                            if (!nextSocket.HasFlag(Socket.TypeFlags.Water) && Math.Abs(nextSocket.Height - currentSocket.Height) <= LOT_HEIGHT_DIFFERENCE && XUtils.DistanceSqr(hubSockets[0].Index, nextSocket.Index) <= ( ((MaxCitySize / 2) / 8) * ( (MaxCitySize / 2) / 8 )) )
+                            {
+                                // Heights are compared to the current socket, not the start, so a
+                                // gentle slope can drift far in total height while still being
+                                // accepted.
+                                socketsToExpand.Push(nextSocket);
+                            }
                         }
                     }
                 }

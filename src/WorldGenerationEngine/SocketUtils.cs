@@ -117,7 +117,7 @@ namespace WorldGenerationEngine
 				}
 				// The only branch that puts a new item before the current head. The general walk
 				// below always inserts after at least one node.
-				if (listHead.next == null && item.pathCost <= listHead.pathCost)
+				if (item.pathCost <= listHead.pathCost)
 				{
 					item.nextListElem = listHead;
 					listHead = item;
@@ -377,11 +377,11 @@ namespace WorldGenerationEngine
 					{
 						int num = 0;
 						float num2 = 0f;
-						if (i - 1 > 0)
+						if (i - 1 >= 0)
 						{
 							num2 += Sockets[i - 1, j].Height;
 							num++;
-							if (j - 1 > 0)
+							if (j - 1 >= 0)
 							{
 								num2 += Sockets[i - 1, j - 1].Height;
 								num++;
@@ -396,7 +396,7 @@ namespace WorldGenerationEngine
 						{
 							num2 += Sockets[i + 1, j].Height;
 							num++;
-							if (j - 1 > 0)
+							if (j - 1 >= 0)
 							{
 								num2 += Sockets[i + 1, j - 1].Height;
 								num++;
@@ -407,7 +407,7 @@ namespace WorldGenerationEngine
 								num++;
 							}
 						}
-						if (j - 1 > 0)
+						if (j - 1 >= 0)
 						{
 							num2 += Sockets[i, j - 1].Height;
 							num++;
@@ -575,11 +575,10 @@ namespace WorldGenerationEngine
 			lot.SizeInSockets = vector2i;
 			lot.SpawnSocketIndex = vector2i2;
 			lot.WorldSpawnCenter = lotPlaceCandidate.Area.center;
-			// Both bounds are inclusive and extended by one, so the claimed area is (size + 2)
-			// sockets per axis, one more on the far side than the area checked above.
-			for (int k = vector2i2.x; k <= vector2i2.x + vector2i.x + 1; k++)
+			// The claimed area is the area checked above.
+			for (int k = vector2i2.x; k < vector2i2.x + vector2i.x; k++)
 			{
-				for (int l = vector2i2.y; l <= vector2i2.y + vector2i.y + 1; l++)
+				for (int l = vector2i2.y; l < vector2i2.y + vector2i.y; l++)
 				{
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.Lot);
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.UseSocketHeight);

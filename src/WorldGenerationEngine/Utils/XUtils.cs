@@ -507,8 +507,8 @@ namespace WorldGenerationEngine.Utils
        #region Terrain/Road Smoothing
 
        /// <summary>
-       /// Blends heights toward nearby road cells. If the two grids differ in size, the input array
-       /// itself is returned.
+       /// Blends heights toward nearby road cells. If the two grids differ in size, or Passes is 0,
+       /// the input array itself is returned.
        /// </summary>
        public static float[,] SmoothRoadTerrain(int Passes, float[,] HeightData, byte[,] RoadMask, int _borderSmoothDistance = 4)
        {
@@ -520,12 +520,15 @@ namespace WorldGenerationEngine.Utils
            int width = HeightData.GetLength(0);
            int height = HeightData.GetLength(1);
 
-           outputHeightMap = new float[width, height];
+           outputHeightMap = HeightData;
 
 
            while (Passes > 0)
            {
                Passes--;
+               // Each pass smooths the previous pass's output.
+               HeightData = outputHeightMap;
+               outputHeightMap = new float[width, height];
 
                for (int y = 0; y < height; y++)
                {
@@ -560,7 +563,7 @@ namespace WorldGenerationEngine.Utils
                        }
 
                        // Left
-                       if (x - 1 > 0)
+                       if (x - 1 >= 0)
                        {
                            if (RoadMask[x - 1, y] > 0)
                            {
@@ -568,7 +571,7 @@ namespace WorldGenerationEngine.Utils
                                count++;
                            }
 
-                           if (y - 1 > 0)
+                           if (y - 1 >= 0)
                            {
                                if (RoadMask[x - 1, y - 1] > 0)
                                {
@@ -596,7 +599,7 @@ namespace WorldGenerationEngine.Utils
                                count++;
                            }
 
-                           if (y - 1 > 0)
+                           if (y - 1 >= 0)
                            {
                                if (RoadMask[x + 1, y - 1] > 0)
                                {
@@ -616,7 +619,7 @@ namespace WorldGenerationEngine.Utils
                        }
 
                        // Bottom
-                       if (y - 1 > 0)
+                       if (y - 1 >= 0)
                        {
                            if (RoadMask[x, y - 1] > 0)
                            {

@@ -58,8 +58,7 @@ public class BaseRWGNode : Node
                 (node as BaseRWGNode).UpdateValues();
         }
 
-        // After the walk, a second pass runs through TriggerUpdate, which only follows the first
-        // connection of each output.
+        // After the walk, a second pass runs through TriggerUpdate.
         TriggerUpdate();
     }
 
@@ -84,12 +83,12 @@ public class BaseRWGNode : Node
 
         foreach (NodePort output in Outputs)
         {
-            // Connection returns only the first connection, so other targets of a Multiple output
-            // are not reached here.
-            if (output != null && output.Connection != null && output.Connection.node != null)
-                if (output.Connection.node as BaseRWGNode != null)
+            // Every connection of the output is followed, so all targets of a Multiple output
+            // update.
+            for (int i = 0; output != null && i < output.ConnectionCount; i++)
+                if (output.GetConnection(i) != null && output.GetConnection(i).node as BaseRWGNode != null)
                 {
-                    (output.Connection.node as BaseRWGNode).TriggerUpdate();
+                    (output.GetConnection(i).node as BaseRWGNode).TriggerUpdate();
                 }
         }
     }

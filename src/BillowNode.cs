@@ -69,11 +69,11 @@ public class BillowNode : BaseLibNoiseModuleNode
             // Only SeedAdditive is written, as an attribute, and the base Seed is left out of the
             // XML.
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", name + GetInstanceID(), LibNoiseModuleTypes.Billow, SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
-            _sb.AppendLine(string.Format("   <property name=\"persistence\" value=\"{0}\"/>", Persistence));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"persistence\" value=\"{0}\"/>", Persistence.ToCultureInvariantString()));
             // NoiseQuality is written as its integer enum value, not its name.
             _sb.AppendLine(string.Format("   <property name=\"noisequality\" value=\"{0}\"/>", (int)NoiseQuality));
-            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity));
+            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"octavecount\" value=\"{0}\"/>", Octaves));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

@@ -87,7 +87,7 @@ public class BiomeMapperNode : BaseLibNoiseModuleNode
                 // The cast writes the numeric ID, e.g. 5 for Desert, while BiomeName carries the
                 // enum name.
                 _sb.AppendLine($"   <property name=\"biomemap{i}.ID\" value=\"{(byte)BiomeRanges[i].ID}\"/>");
-                _sb.AppendLine($"   <property name=\"biomemap{i}.Range\" value=\"{BiomeRanges[i].Range.x},{BiomeRanges[i].Range.y}\"/>");
+                _sb.AppendLine($"   <property name=\"biomemap{i}.Range\" value=\"{BiomeRanges[i].Range.x.ToCultureInvariantString()},{BiomeRanges[i].Range.y.ToCultureInvariantString()}\"/>");
             }
 
             _sb.AppendLine($"</module>");

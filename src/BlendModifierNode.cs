@@ -123,8 +123,8 @@ public class BlendModifierNode : BaseLibNoiseModuleNode
             // sourceModule2.
             _sb.AppendLine($"   <property name=\"sourceModule1\" value=\"{LowerBoundModule.name + LowerBoundModule.GetInstanceID()}\"/>");
             _sb.AppendLine($"   <property name=\"sourceModule2\" value=\"{UpperBoundModule.name + UpperBoundModule.GetInstanceID()}\"/>");
-            _sb.AppendLine($"   <property name=\"lowerBound\" value=\"{LowerBound}\"/>");
-            _sb.AppendLine($"   <property name=\"upperBound\" value=\"{UpperBound}\"/>");
+            _sb.AppendLine($"   <property name=\"lowerBound\" value=\"{LowerBound.ToCultureInvariantString()}\"/>");
+            _sb.AppendLine($"   <property name=\"upperBound\" value=\"{UpperBound.ToCultureInvariantString()}\"/>");
             // bool.ToString writes "True" or "False".
             _sb.AppendLine($"   <property name=\"smoothStep\" value=\"{SmoothStep.ToString()}\"/>");
             _sb.AppendLine($"</module>");

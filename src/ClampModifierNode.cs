@@ -56,7 +56,7 @@ public class ClampModifierNode : BaseLibNoiseModuleNode
             _sb.AppendLine($"<module name=\"{name + GetInstanceID()}\" type=\"{LibNoiseModuleTypes.ClampOutput}\">");
             _sb.AppendLine($"   <property name=\"sourceModule\" value=\"{SourceModule.name + SourceModule.GetInstanceID()}\"/>");
             // Both bounds share one property as "lower,upper", e.g. "0,1".
-            _sb.AppendLine($"   <property name=\"bounds\" value=\"{LowerBound},{UpperBound}\"/>");
+            _sb.AppendLine($"   <property name=\"bounds\" value=\"{LowerBound.ToCultureInvariantString()},{UpperBound.ToCultureInvariantString()}\"/>");
             _sb.AppendLine($"</module>");
 
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

@@ -37,7 +37,7 @@ public class ConstantModifierNode : BaseLibNoiseModuleNode
         if (!XMLOutputNode.AlreadyProcessed.Contains(GetInstanceID()))
         {
             _sb.AppendLine($"<module name=\"{name + GetInstanceID()}\" type=\"{LibNoiseModuleTypes.Constant}\">");
-            _sb.AppendLine($"   <property name=\"constant\" value=\"{Value}\"/>");
+            _sb.AppendLine($"   <property name=\"constant\" value=\"{Value.ToCultureInvariantString()}\"/>");
             _sb.AppendLine($"</module>");
 
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

@@ -68,10 +68,10 @@ public class FastNoiseNode : BaseLibNoiseModuleNode
             // seed_additive is written as an attribute, so whatever reads the XML adds it to a
             // seed supplied elsewhere.
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", name + GetInstanceID(), LibNoiseModuleTypes.FastNoise, SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
-            _sb.AppendLine(string.Format("   <property name=\"persistence\" value=\"{0}\"/>", Persistence));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"persistence\" value=\"{0}\"/>", Persistence.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"noisequality\" value=\"{0}\"/>", (int)NoiseQuality));
-            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity));
+            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"octavecount\" value=\"{0}\"/>", Octaves));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

@@ -74,9 +74,9 @@ public class FastRidgedMultiNode : BaseLibNoiseModuleNode
             // The name is the node name plus its instance ID, so two nodes with the same name
             // still get distinct XML names.
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.FastRidgedMultifractal.ToString(), SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"noisequality\" value=\"{0}\"/>", (int)NoiseQuality));
-            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity));
+            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"octavecount\" value=\"{0}\"/>", Octaves));
             _sb.AppendLine(string.Format("</module>"));
 

@@ -92,8 +92,8 @@ public class FastTurbulenceNode : BaseLibNoiseModuleNode
         if (!XMLOutputNode.AlreadyProcessed.Contains(GetInstanceID()))
         {
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.FastTurbulence.ToString(), SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
-            _sb.AppendLine(string.Format("   <property name=\"power\" value=\"{0}\"/>", Mathf.Clamp(Power, 1f, 1000f)));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"power\" value=\"{0}\"/>", Mathf.Clamp(Power, 1f, 1000f).ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"roughness\" value=\"{0}\"/>", Mathf.Clamp(Roughness, 0, 30)));
             // The reference must match the name format the source used for its own entry: node
             // name plus instance ID.

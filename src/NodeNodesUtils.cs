@@ -52,9 +52,9 @@ public class SocketGridNode : BaseRWGNode
 
 	public WorldGenerationEngine.Socket GetSocketByWorldPosition(int x, int y)
 	{
-		// World coordinates map to 8x8-unit sockets; negative inputs truncate toward zero before
-		// the bounds check.
-		return GetSocketByGridPos(x / 8, y / 8);
+		// World coordinates map to 8x8-unit sockets; negative inputs round down, so they fail the
+		// bounds check.
+		return GetSocketByGridPos(Mathf.FloorToInt(x / 8f), Mathf.FloorToInt(y / 8f));
 	}
 
 	/// <summary>

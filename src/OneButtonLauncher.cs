@@ -107,7 +107,7 @@ public class OneButtonLauncher : BaseRWGNode
 		totalSize = WorldSize * WorldSize;
 		currentComplete = 0;
 		WaterSources = new List<WaterInfo>();
-		if (TerrainModule == null || TerrainModule.GetGenerator() == null)
+		if (TerrainModule == null || TerrainModule.GetGenerator() == null || BiomeModule == null || BiomeModule.GetGenerator() == null)
 		{
 			return;
 		}

@@ -15,7 +15,7 @@ public class RWGTerrainRuleGraph : NodeGraph
 	public int BaseHeight;
 
 	/// <summary>
-	/// Holds the most recently constructed graph; the finalizer clears it.
+	/// Holds the most recently constructed graph; an older graph's finalizer leaves it as it is.
 	/// </summary>
 	public static RWGTerrainRuleGraph Instance { get; private set; }
 
@@ -26,7 +26,10 @@ public class RWGTerrainRuleGraph : NodeGraph
 
 	~RWGTerrainRuleGraph()
 	{
-		Instance = null;
+		if (ReferenceEquals(Instance, this))
+		{
+			Instance = null;
+		}
 	}
 
 	public void Init()

@@ -69,9 +69,9 @@ public class RidgedMultiNode : BaseLibNoiseModuleNode
         {
             // Node name plus instance ID keeps the XML name unique.
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.RidgedMultifractal.ToString(), SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"noisequality\" value=\"{0}\"/>", (int)NoiseQuality));
-            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity));
+            _sb.AppendLine(string.Format("   <property name=\"lacunarity\" value=\"{0}\"/>", Lacunarity.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"octavecount\" value=\"{0}\"/>", Octaves));
             _sb.AppendLine(string.Format("</module>"));
 

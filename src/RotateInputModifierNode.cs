@@ -64,9 +64,9 @@ public class RotateInputModifierNode : BaseLibNoiseModuleNode
         {
             _sb.AppendLine($"<module name=\"{name + GetInstanceID()}\" type=\"{LibNoiseModuleTypes.RotateInput}\">");
             _sb.AppendLine($"   <property name=\"sourceModule\" value=\"{SourceModule.name + SourceModule.GetInstanceID()}\"/>");
-            _sb.AppendLine($"   <property name=\"xAngle\" value=\"{Angle.x}\"/>");
-            _sb.AppendLine($"   <property name=\"yAngle\" value=\"{Angle.y}\"/>");
-            _sb.AppendLine($"   <property name=\"zAngle\" value=\"{Angle.z}\"/>");
+            _sb.AppendLine($"   <property name=\"xAngle\" value=\"{Angle.x.ToCultureInvariantString()}\"/>");
+            _sb.AppendLine($"   <property name=\"yAngle\" value=\"{Angle.y.ToCultureInvariantString()}\"/>");
+            _sb.AppendLine($"   <property name=\"zAngle\" value=\"{Angle.z.ToCultureInvariantString()}\"/>");
             _sb.AppendLine($"</module>");
 
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

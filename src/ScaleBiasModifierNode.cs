@@ -63,8 +63,8 @@ public class ScaleBiasModifierNode : BaseLibNoiseModuleNode
         {
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\">", name + GetInstanceID(), LibNoiseModuleTypes.ScaleBiasOutput));
             _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModule.name + SourceModule.GetInstanceID()));
-            _sb.AppendLine(string.Format("   <property name=\"scale\" value=\"{0}\"/>", Scale));
-            _sb.AppendLine(string.Format("   <property name=\"bias\" value=\"{0}\"/>", Bias));
+            _sb.AppendLine(string.Format("   <property name=\"scale\" value=\"{0}\"/>", Scale.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"bias\" value=\"{0}\"/>", Bias.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());
         }

@@ -110,8 +110,8 @@ public class SelectModifierNode : BaseLibNoiseModuleNode
             _sb.AppendLine(string.Format("   <property name=\"sourceModule2\" value=\"{0}\"/>", InBoundsModule.name + InBoundsModule.GetInstanceID()));
             // Bounds go out as one comma-joined value, for example LowerBound 0 and UpperBound 1
             // give "0,1".
-            _sb.AppendLine(string.Format("   <property name=\"bounds\" value=\"{0},{1}\"/>", LowerBound, UpperBound));
-            _sb.AppendLine(string.Format("   <property name=\"edgeFalloff\" value=\"{0}\"/>", EdgeFalloff));
+            _sb.AppendLine(string.Format("   <property name=\"bounds\" value=\"{0},{1}\"/>", LowerBound.ToCultureInvariantString(), UpperBound.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"edgeFalloff\" value=\"{0}\"/>", EdgeFalloff.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());
         }

@@ -44,7 +44,7 @@ public class SpheresNode : BaseLibNoiseModuleNode
         {
             // There is no seed_additive attribute, because this module takes no seed.
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.Spheres.ToString()));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("</module>"));
 
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());

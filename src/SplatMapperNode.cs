@@ -68,17 +68,16 @@ public class SplatMapperNode : BaseLibNoiseModuleNode
         if (!XMLOutputNode.AlreadyProcessed.Contains(GetInstanceID()))
         {
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\">", name + GetInstanceID(), LibNoiseModuleTypes.SplatMapper));
-            // Every channel is written under the same property name "sourceModule"; order R, G, B,
-            // A is the only thing telling them apart, and a missing channel shifts the ones after
-            // it.
+            // Each channel is written under its own property name, so a missing channel leaves the
+            // others in their slots.
             if (SourceModuleR != null)
-                _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModuleR.name + SourceModuleR.GetInstanceID()));
+                _sb.AppendLine(string.Format("   <property name=\"sourceModuleR\" value=\"{0}\"/>", SourceModuleR.name + SourceModuleR.GetInstanceID()));
             if (SourceModuleG != null)
-                _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModuleG.name + SourceModuleG.GetInstanceID()));
+                _sb.AppendLine(string.Format("   <property name=\"sourceModuleG\" value=\"{0}\"/>", SourceModuleG.name + SourceModuleG.GetInstanceID()));
             if (SourceModuleB != null)
-                _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModuleB.name + SourceModuleB.GetInstanceID()));
+                _sb.AppendLine(string.Format("   <property name=\"sourceModuleB\" value=\"{0}\"/>", SourceModuleB.name + SourceModuleB.GetInstanceID()));
             if (SourceModuleA != null)
-                _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModuleA.name + SourceModuleA.GetInstanceID()));
+                _sb.AppendLine(string.Format("   <property name=\"sourceModuleA\" value=\"{0}\"/>", SourceModuleA.name + SourceModuleA.GetInstanceID()));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());
         }

@@ -60,9 +60,9 @@ public class TranslateInputModifierNode : BaseLibNoiseModuleNode
             _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModule.name + SourceModule.GetInstanceID()));
             // Each axis is written as its own property, so Position (1, 2, 3) becomes x 1, y 2 and
             // z 3.
-            _sb.AppendLine(string.Format("   <property name=\"x\" value=\"{0}\"/>", Position.x));
-            _sb.AppendLine(string.Format("   <property name=\"y\" value=\"{0}\"/>", Position.y));
-            _sb.AppendLine(string.Format("   <property name=\"z\" value=\"{0}\"/>", Position.z));
+            _sb.AppendLine(string.Format("   <property name=\"x\" value=\"{0}\"/>", Position.x.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"y\" value=\"{0}\"/>", Position.y.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"z\" value=\"{0}\"/>", Position.z.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("</module>"));
             XMLOutputNode.AlreadyProcessed.Add(GetInstanceID());
         }

@@ -74,8 +74,8 @@ public class TurbulenceNode : BaseLibNoiseModuleNode
         if (!XMLOutputNode.AlreadyProcessed.Contains(GetInstanceID()))
         {
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.Turbulence.ToString(), SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
-            _sb.AppendLine(string.Format("   <property name=\"power\" value=\"{0}\"/>", Mathf.Clamp(Power, 1f, 1000f)));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"power\" value=\"{0}\"/>", Mathf.Clamp(Power, 1f, 1000f).ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"roughness\" value=\"{0}\"/>", Mathf.Clamp(Roughness, 0, 30)));
             // Must match the source's own name format: node name plus instance ID.
             _sb.AppendLine(string.Format("   <property name=\"sourceModule\" value=\"{0}\"/>", SourceModule.name + SourceModule.GetInstanceID().ToString()));

@@ -62,8 +62,8 @@ public class VoronoiNode : BaseLibNoiseModuleNode
         if (!XMLOutputNode.AlreadyProcessed.Contains(GetInstanceID()))
         {
             _sb.AppendLine(string.Format("<module name=\"{0}\" type=\"{1}\" seed_additive=\"{2}\">", this.name + GetInstanceID().ToString(), LibNoiseModuleTypes.Voronoi.ToString(), SeedAdditive));
-            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency));
-            _sb.AppendLine(string.Format("   <property name=\"displacement\" value=\"{0}\"/>", Displacement));
+            _sb.AppendLine(string.Format("   <property name=\"frequency\" value=\"{0}\"/>", Frequency.ToCultureInvariantString()));
+            _sb.AppendLine(string.Format("   <property name=\"displacement\" value=\"{0}\"/>", Displacement.ToCultureInvariantString()));
             _sb.AppendLine(string.Format("   <property name=\"distanceenabled\" value=\"{0}\"/>", DistanceEnabled));
             _sb.AppendLine(string.Format("</module>"));
 

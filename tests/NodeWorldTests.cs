@@ -62,6 +62,9 @@ public class NodeWorldTests
 
 		ScaleBiasModifierNode terrain = AddTerrain(graph, 0.01f);
 		Connect(terrain, launcher, "TerrainModule");
+		// Terrain but no biomes: nothing is written either.
+		launcher.ExportData();
+		Assert.False(Directory.Exists(worldPath));
 		VoronoiNode voronoi = graph.AddNode<VoronoiNode>();
 		voronoi.Frequency = 0.03f;
 		BiomeMapperNode biomes = graph.AddNode<BiomeMapperNode>();

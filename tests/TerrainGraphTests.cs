@@ -74,6 +74,44 @@ public class TerrainGraphTests
 	}
 
 	[Fact]
+	public void NewLinkUpdatesEveryNodeTheOutputFeeds()
+	{
+		RWGTerrainRuleGraph graph = NewGraph();
+		SeedInputNode seed = graph.AddNode<SeedInputNode>();
+		SpheresNode spheres = graph.AddNode<SpheresNode>();
+		spheres.Frequency = 0.01f;
+		TurbulenceNode first = graph.AddNode<TurbulenceNode>();
+		TurbulenceNode second = graph.AddNode<TurbulenceNode>();
+		foreach (TurbulenceNode turbulence in new[] { first, second })
+		{
+			turbulence.Power = 200;
+			turbulence.Frequency = 0.01f;
+			Connect(spheres, turbulence, "SourceModule");
+			Connect(seed, turbulence, "Seed");
+		}
+		seed.Seed = "changed";
+		Connect(seed, graph.AddNode<PerlinNoiseNode>(), "Seed");
+		Assert.Equal(first.GetGenerator().GetValue(517.3, 0, 301.7), second.GetGenerator().GetValue(517.3, 0, 301.7));
+	}
+
+	private static void AbandonGraph()
+	{
+		NewGraph();
+	}
+
+	[Fact]
+	public void FinalizingAnOlderGraphKeepsTheNewestInstance()
+	{
+		System.Threading.Thread thread = new System.Threading.Thread(AbandonGraph);
+		thread.Start();
+		thread.Join();
+		RWGTerrainRuleGraph newest = NewGraph();
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		Assert.Same(newest, RWGTerrainRuleGraph.Instance);
+	}
+
+	[Fact]
 	public void UnconnectedInputsLeaveThePreviewEmpty()
 	{
 		RWGTerrainRuleGraph graph = NewGraph();
@@ -208,6 +246,16 @@ public class TerrainGraphTests
 		Assert.Equal(new[] { "Perlin", "ScaleBiasOutput", "Multiply" }, Array.ConvertAll(names.ToArray(), n => ((XmlElement)generator.SelectSingleNode("module[@name='" + n + "']")).GetAttribute("type")));
 		Assert.Equal("5", ((XmlElement)generator.SelectSingleNode("module[@type='Perlin']")).GetAttribute("seed_additive"));
 		Assert.Equal(names[2], ((XmlElement)generator.SelectSingleNode("output")).GetAttribute("module"));
+
+		// A splat mapper with only G and B names each channel, so they keep their slots.
+		SplatMapperNode splat = graph.AddNode<SplatMapperNode>();
+		Connect(perlin, splat, "SourceModuleG");
+		Connect(scaleBias, splat, "SourceModuleB");
+		Connect(splat, output, "Input");
+		doc.Load(output.ExportXML());
+		XmlNode splatModule = doc.SelectSingleNode("//module[@type='SplatMapper']");
+		Assert.Equal(names[0], ((XmlElement)splatModule.SelectSingleNode("property[@name='sourceModuleG']")).GetAttribute("value"));
+		Assert.Equal(names[1], ((XmlElement)splatModule.SelectSingleNode("property[@name='sourceModuleB']")).GetAttribute("value"));
 	}
 
 	// seed -> stamp with placement ranges -> preview; then a blur, a stamp, and the preview redrawn
@@ -252,6 +300,30 @@ public class TerrainGraphTests
 			stamp.Frequency = 3;
 			stamp.OnValueChange();
 		}));
+	}
+
+	[Fact]
+	public void StampBlurWithoutAStampAndOnEachFreshBiomeMap()
+	{
+		NoiseFromStampNode stamp = NewGraph().AddNode<NoiseFromStampNode>();
+		stamp.BlurRadius = 3;
+		stamp.OnValueChange();
+		Assert.Equal(0, stamp.GetGenerator().GetValue(4096, 0, 4096));
+
+		// Reinitialised, the biome map is blurred as the first time.
+		BiomeStamp biomes = new BiomeStamp { BlurRadius = 2 };
+		Func<int, double> init = _seed =>
+		{
+			biomes.SetSeed(_seed);
+			biomes.InitNoCoroutine(true);
+			double sum = 0;
+			for (int i = 0; i < 4096; i++)
+			{
+				sum += biomes.GetValue(i % 64 * 128, 0, i / 64 * 128);
+			}
+			return sum;
+		};
+		Assert.Equal(init(1), init(1));
 	}
 
 	[Fact]

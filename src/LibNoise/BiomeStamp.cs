@@ -31,6 +31,7 @@ namespace LibNoise
                     // The biome map is regenerated at 1024x1024 on every dirty init, from the
                     // current seed.
                     cachedHeightMap = new float[1024, 1024];
+                    lastBlurRadius = 0;
 
                     float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
 
@@ -41,8 +42,8 @@ namespace LibNoise
                             cachedHeightMap[x, y] = p[x, y];
                         }
                     }
-                    // The blur runs only when the radius differs from the last one. A later reinit
-                    // with the same radius leaves the fresh map unblurred.
+                    // The blur runs once on each fresh map, which holds it unblurred (lastBlurRadius
+                    // 0).
                     if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))
                     {
                         lastBlurRadius = BlurRadius;
@@ -154,7 +155,7 @@ namespace LibNoise
 
         protected override float GetValue(float _x, float _y)
         {
-            if (supportsComputeShaders && cachedHeightOutput != null && (int)_y < WorldSize && (int)_x < WorldSize)
+            if (supportsComputeShaders && cachedHeightOutput != null && _x >= 0 && _y >= 0 && (int)_y < WorldSize && (int)_x < WorldSize)
             {
                 return GetValue((int)(_x), (int)(_y));
             }

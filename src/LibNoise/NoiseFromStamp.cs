@@ -408,12 +408,11 @@ namespace LibNoise
                 cachedHeightOutput = new float[WorldSize * WorldSize];
 
                 // Stamps are generated for grid cells -popRange through popRange+1 on each axis,
-                // so the side is Frequency + 2*popRange - 1 + 1 cells. With Frequency 2, popRange
-                // is 1 and the side is 4, giving 16 entries. The array size must match this loop
-                // count exactly.
+                // so the side is 2*popRange + 2 cells. With Frequency 2, popRange is 1 and the
+                // side is 4, giving 16 entries. The array size must match this loop count exactly.
                 int popRange = (int)Frequency - 1;
 
-                var StampGridPosData = new StampGridPosData[((int)Frequency + popRange * 2 + 1) * ((int)Frequency + popRange * 2 + 1)];
+                var StampGridPosData = new StampGridPosData[(popRange * 2 + 2) * (popRange * 2 + 2)];
 
                 int index = 0;
                 for (int y = -popRange; y <= popRange + 1; y++)
@@ -559,8 +558,8 @@ namespace LibNoise
                 if (supportsComputeShaders)
                 {
                     
-                    //if no stamp is cached yet then look it up
-                    if(hmCache == null && StampManager.AllStamps != null && StampManager.AllStamps.ContainsKey(stampName.ToLower()))
+                    //if no stamp is cached yet, or another stamp is picked, then look it up
+                    if((hmCache == null || lastStampName != stampName) && StampManager.AllStamps != null && StampManager.AllStamps.ContainsKey(stampName.ToLower()))
                     {
                         hmCache = StampManager.AllStamps[(stampName.ToLower())];
                     }
@@ -598,6 +597,7 @@ namespace LibNoise
                         }
                         return;
                     }
+                    Initializing = false;
                 }
                 else
                 {
@@ -606,7 +606,7 @@ namespace LibNoise
                     // holds the stamp unblurred (lastBlurRadius 0).
                     // With a radius of 1, BlurRadius/2 is 0, so those four taps add the cell to
                     // itself.
-                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))
+                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius && cachedHeightMap != null))
                     {
                         lastBlurRadius = BlurRadius;
                         for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
@@ -735,7 +735,7 @@ namespace LibNoise
         {
             // The precomputed grid is used only for coordinates below WorldSize. Other points,
             // including negative ones, fall through to per-point CPU sampling.
-            if (supportsComputeShaders && cachedHeightOutput != null && (int)_y < WorldSize && (int)_x < WorldSize)
+            if (supportsComputeShaders && cachedHeightOutput != null && _x >= 0 && _y >= 0 && (int)_y < WorldSize && (int)_x < WorldSize)
             {
                 return GetValue((int)(_x), (int)(_y));
             }

@@ -297,6 +297,8 @@ public class TerrainGraphTests
 		{
 			seed.Seed = "b";
 			seed.OnValueChange();
+			// The next edit waits for this render: its workers sample the module that the edit changes.
+			EngineLoop.RunUntil(() => PreviewNodeSmall.ProcessingPreview == null, 100000);
 			stamp.Frequency = 3;
 			stamp.OnValueChange();
 		}));

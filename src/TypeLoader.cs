@@ -26,12 +26,12 @@ public static class TypeLoader
 				try
 				{
 					Type[] types = assem.GetTypes();
-					for (int j = 0; j < (int)types.Length; j++)
+					for (int j = 0; j < types.Length; j++)
 					{
 						Type type1 = types[j];
 						// Interfaces, value types and abstract classes are excluded because they
 						// cannot be constructed here.
-						if ((!type1.IsClass || type1.IsAbstract ? false : type.IsAssignableFrom(type1)))
+						if (type1.IsClass && !type1.IsAbstract && type.IsAssignableFrom(type1))
 						{
 							// A constructor that throws only skips its own class. Other classes
 							// and assemblies still load.
@@ -67,24 +67,17 @@ public static class TypeLoader
 					System.Console.WriteLine("Successfully loaded Types:");
 					int num1 = 1;
 					Type[] types1 = reflectionTypeLoadException.Types;
-					for (int j = 0; j < (int)types1.Length; j++)
+					for (int j = 0; j < types1.Length; j++)
 					{
 						Type type2 = types1[j];
-						object[] objArray = new object[] { null, null, null };
-						int num2 = num1;
-						num1 = num2 + 1;
-						objArray[0] = num2;
-						objArray[1] = ". ";
                         // Types that failed to load appear as null entries in the partial list.
-                        object obj1 = (type2 == null ? "NULL" : type2.FullName);
-						objArray[2] = obj1;
-                        System.Console.WriteLine(string.Concat(objArray));
+                        System.Console.WriteLine(string.Concat(new object[] { num1++, ". ", type2 == null ? "NULL" : type2.FullName }));
 					}
                     System.Console.WriteLine();
 					System.Console.WriteLine("Exceptions:");
 					num1 = 1;
 					Exception[] loaderExceptions = reflectionTypeLoadException.LoaderExceptions;
-					for (int j = 0; j < (int)loaderExceptions.Length; j++)
+					for (int j = 0; j < loaderExceptions.Length; j++)
 					{
 						Exception exception1 = loaderExceptions[j];
 						if (exception1 == null)

@@ -28,29 +28,29 @@ public static class TypeLoader
 					Type[] types = assem.GetTypes();
 					for (int j = 0; j < types.Length; j++)
 					{
-						Type type1 = types[j];
+						Type candidateType = types[j];
 						// Interfaces, value types and abstract classes are excluded because they
 						// cannot be constructed here.
-						if (type1.IsClass && !type1.IsAbstract && type.IsAssignableFrom(type1))
+						if (candidateType.IsClass && !candidateType.IsAbstract && type.IsAssignableFrom(candidateType))
 						{
 							// A constructor that throws only skips its own class. Other classes
 							// and assemblies still load.
 							try
 							{
-                                ConstructorInfo constructor = type1.GetConstructor(new Type[0]);
+                                ConstructorInfo constructor = candidateType.GetConstructor(new Type[0]);
                                 if (constructor != null)
 								{
-									object obj = constructor.Invoke(new object[0]);
-									objs.Add((T)obj);
+									object instance = constructor.Invoke(new object[0]);
+									objs.Add((T)instance);
 								}
 								else
 								{
-									Log.Warning(string.Concat("Class ", type1.FullName, " does not contain a parameterless constructor, skipping"));
+									Log.Warning(string.Concat("Class ", candidateType.FullName, " does not contain a parameterless constructor, skipping"));
 								}
 							}
 							catch (Exception exception)
 							{
-								Log.Error(string.Concat("Could not load class \"", type1.FullName, "\""));
+								Log.Error(string.Concat("Could not load class \"", candidateType.FullName, "\""));
 								Log.Exception(exception);
 							}
 						}
@@ -65,37 +65,37 @@ public static class TypeLoader
 					Log.Exception(reflectionTypeLoadException);
                     System.Console.WriteLine();
 					System.Console.WriteLine("Successfully loaded Types:");
-					int num1 = 1;
-					Type[] types1 = reflectionTypeLoadException.Types;
-					for (int j = 0; j < types1.Length; j++)
+					int entryNumber = 1;
+					Type[] loadedTypes = reflectionTypeLoadException.Types;
+					for (int j = 0; j < loadedTypes.Length; j++)
 					{
-						Type type2 = types1[j];
+						Type loadedType = loadedTypes[j];
                         // Types that failed to load appear as null entries in the partial list.
-                        System.Console.WriteLine(string.Concat(new object[] { num1++, ". ", type2 == null ? "NULL" : type2.FullName }));
+                        System.Console.WriteLine(string.Concat(new object[] { entryNumber++, ". ", loadedType == null ? "NULL" : loadedType.FullName }));
 					}
                     System.Console.WriteLine();
 					System.Console.WriteLine("Exceptions:");
-					num1 = 1;
+					entryNumber = 1;
 					Exception[] loaderExceptions = reflectionTypeLoadException.LoaderExceptions;
 					for (int j = 0; j < loaderExceptions.Length; j++)
 					{
-						Exception exception1 = loaderExceptions[j];
-						if (exception1 == null)
+						Exception loaderException = loaderExceptions[j];
+						if (loaderException == null)
 						{
-                            System.Console.WriteLine(string.Concat(new object[] { num1++, ". NULL" }));
+                            System.Console.WriteLine(string.Concat(new object[] { entryNumber++, ". NULL" }));
 						}
 						else
 						{
-                            System.Console.WriteLine(string.Concat(new object[] { num1++, ". ", exception1.Message }));
+                            System.Console.WriteLine(string.Concat(new object[] { entryNumber++, ". ", loaderException.Message }));
 						}
 					}
                     System.Console.WriteLine();
 				}
-				catch (Exception exception2)
+				catch (Exception assemblyException)
 				{
 					// Any other failure skips only this assembly.
 					Log.Error(string.Concat("Error registering classes from assembly ", assem.Location));
-					Log.Exception(exception2);
+					Log.Exception(assemblyException);
 				}
 			}
 			return objs;

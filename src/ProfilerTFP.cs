@@ -176,7 +176,7 @@ public class ProfilerTFP
 		/// <summary>
 		/// Integer division truncates, e.g. total 25 over 2 calls gives 12.
 		/// </summary>
-		public long MicroSec_Avg { get { if (InvocationCount <= 0) return -1; return MicroSec_Total / (long)InvocationCount; } }
+		public long MicroSec_Avg { get { if (InvocationCount <= 0) return -1; return MicroSec_Total / InvocationCount; } }
 
 		public double Sec_Last { get { return lastMicroSec / 1e6; } }
 		public double Sec_Min { get { return minMicroSec / 1e6; } }
@@ -185,7 +185,7 @@ public class ProfilerTFP
 		/// <summary>
 		/// Both averages return -1 when there are no calls.
 		/// </summary>
-		public double Sec_Avg { get { if (InvocationCount <= 0) return -1; return (Sec_Total) / (double)InvocationCount; } }
+		public double Sec_Avg { get { if (InvocationCount <= 0) return -1; return Sec_Total / InvocationCount; } }
 
 		public int[] Histogram { get { return histogram; } }
 		public int InvocationCount { get { return pInvocationCount; } }

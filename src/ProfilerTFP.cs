@@ -226,32 +226,24 @@ public class ProfilerTFP
 				// <50000, <100000, <1000000, else; e.g. 15000 goes to bucket 5.
 				if (diff < 1L)
 					histogram[0]++;
-				else
-					if (diff < 10L)
+				else if (diff < 10L)
 					histogram[1]++;
-				else
-						if (diff < 100)
+				else if (diff < 100)
 					histogram[2]++;
-				else
-							if (diff < 1000L)
+				else if (diff < 1000L)
 					histogram[3]++;
-				else
-								if (diff < 10000)
+				else if (diff < 10000)
 					histogram[4]++;
-				else
-									if (diff < 20000L)
+				else if (diff < 20000L)
 					histogram[5]++;
-				else
-										if (diff < 50000L)
+				else if (diff < 50000L)
 					histogram[6]++;
-				else
-											if (diff < 100000L)
+				else if (diff < 100000L)
 					histogram[7]++;
-				else
-												if (diff < 1000000L)
+				else if (diff < 1000000L)
 					histogram[8]++;
 				else
-													histogram[9]++;
+					histogram[9]++;
 			}
 
 			// Marks the entry as stopped, so a second StopTimer without a new start is not

@@ -104,8 +104,7 @@ public class ProfilerTFP
 					}
 					else
 					{
-						ProfilerEntry p2 = new ProfilerEntry(p);
-						profilesTotal.Add(p.Name, p2);
+						profilesTotal.Add(p.Name, new ProfilerEntry(p));
 					}
 				}
 			}

@@ -118,7 +118,7 @@ public class EACClient : SingletonMonoBehaviour<EACClient>
 				break;
 		}
 
-		if (restricted == true)
+		if (restricted)
 		{
 			// This flag is never cleared, so IsAntiCheatEnabled stays false for the rest of the
 			// session after any violation.

@@ -113,7 +113,7 @@ public class EACServer : SingletonMonoBehaviour<EACServer>
 					{
 						// A ban without an end date is passed on as DateTime.MaxValue, which marks
 						// it as permanent.
-						if (endBan != null && endBan.HasValue == true)
+						if (endBan.HasValue)
 						{
 							kickPlayerDelegate(client, new GameUtils.KickPlayerData(GameUtils.EKickReason.EacBan, (int)userStatus.Status, endBan.Value, userStatus.Message));
 						}

@@ -335,7 +335,7 @@ public class NetConnectionRPC: INetConnection
 								packageIdsCnt[(int)writerListProcessing[j].GetPackageId()]++;
 							for (int j = 0; j < packageIdsCnt.Length; j++)
 								if (packageIdsCnt[j] > 0)
-									Log.Warning(string.Concat("   ",((NetPackageType)(byte)j).ToStringCached(),": ", packageIdsCnt[j]));
+									Log.Warning(string.Concat("   ",((NetPackageType)j).ToStringCached(),": ", packageIdsCnt[j]));
 
 							lock (writerListLockObj) {
 								for (int j = writerListProcessing.Count - 1; j >= i; j--)

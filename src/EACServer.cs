@@ -212,7 +212,7 @@ public class EACServer : SingletonMonoBehaviour<EACServer>
 			int length;
 			// Messages are drained per connected client, not with the client-agnostic pop. Queued
 			// messages for clients missing from this list are not sent here.
-			ReadOnlyCollection<ClientInfo> clients = SingletonMonoBehaviour<ConnectionManager>.Instance.Clients.List;
+			ReadOnlyCollection<ClientInfo> clients = ConnectionManager.Instance.Clients.List;
 			for (int i = 0; i < clients.Count; i++)
 			{
 				ClientInfo client = clients[i];

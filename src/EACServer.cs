@@ -168,9 +168,9 @@ public class EACServer : SingletonMonoBehaviour<EACServer>
 				server.UnregisterClient(_client);            
 			}
 		}
-		catch (Exception _e)
+		catch (Exception e)
 		{
-			Log.Out("[EAC] FreeUser exception: " + _e);
+			Log.Out("[EAC] FreeUser exception: " + e);
 		}
 	}
 

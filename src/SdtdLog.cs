@@ -197,10 +197,10 @@ public static class SdtdLog
                 if (node.NodeType != XmlNodeType.Element || !node.Name.Equals("log"))
                     continue;
 
-                var _line = (XmlElement)node;
+                var logElement = (XmlElement)node;
                 try
                 {
-                    SetChannelLevel(_line.GetAttribute("name"), _line.GetAttribute("level"));
+                    SetChannelLevel(logElement.GetAttribute("name"), logElement.GetAttribute("level"));
                 }
                 catch (Exception)
                 {

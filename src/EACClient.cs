@@ -99,7 +99,7 @@ public class EACClient : SingletonMonoBehaviour<EACClient>
 		// does not name.
 		bool restricted = false;
 		string eacWarningTitle = null;
-		string timedKickMessageToPlayer = string.Empty;
+		string eacWarningText = string.Empty;
 		switch (eventArgs.Type)
 		{
 			case StateChangeType.Success:
@@ -107,13 +107,13 @@ public class EACClient : SingletonMonoBehaviour<EACClient>
 			case StateChangeType.Integrity:
 				restricted = true;
 				eacWarningTitle = "EAC: " + Localization.Get("eacIntegrityViolation");
-				timedKickMessageToPlayer = eventArgs.Message;
+				eacWarningText = eventArgs.Message;
 				Log.Error("[EAC] Integrity violation: {0}", eventArgs.Message);
 				break;
 			default:
 				restricted = true;
 				eacWarningTitle = "EAC: " + Localization.Get("eacUnknown");
-				timedKickMessageToPlayer = string.Format("{0}: {1}", eventArgs.Type.ToStringCached<StateChangeType>(), eventArgs.Message);
+				eacWarningText = string.Format("{0}: {1}", eventArgs.Type.ToStringCached<StateChangeType>(), eventArgs.Message);
 				Log.Error("[EAC] Unhandled state: {0}, {1}", eventArgs.Type, eventArgs.Message);
 				break;
 		}
@@ -125,11 +125,11 @@ public class EACClient : SingletonMonoBehaviour<EACClient>
 			eacViolation = true;
 			// The newline is added only when there is a detail message, which keeps the box from
 			// starting with an empty line.
-			if (!string.IsNullOrEmpty(timedKickMessageToPlayer))
+			if (!string.IsNullOrEmpty(eacWarningText))
 			{
-				timedKickMessageToPlayer += "\n";
+				eacWarningText += "\n";
 			}
-			timedKickMessageToPlayer += Localization.Get("eacUnableToPlayOnProtected");
+			eacWarningText += Localization.Get("eacUnableToPlayOnProtected");
 
 			if (GameManager.Instance != null)
 			{
@@ -137,7 +137,7 @@ public class EACClient : SingletonMonoBehaviour<EACClient>
 				if (windowManager != null)
 				{
 					XUiC_MessageBoxWindowGroup windowGroup = ((XUiWindowGroup)windowManager.GetWindow(XUiC_MessageBoxWindowGroup.ID)).Controller as XUiC_MessageBoxWindowGroup;
-					windowGroup.ShowMessage(eacWarningTitle, timedKickMessageToPlayer, XUiC_MessageBoxWindowGroup.MessageBoxTypes.OK, null, null, true);
+					windowGroup.ShowMessage(eacWarningTitle, eacWarningText, XUiC_MessageBoxWindowGroup.MessageBoxTypes.OK, null, null, true);
 				}
 			}
 		}

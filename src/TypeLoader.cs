@@ -15,7 +15,7 @@ public static class TypeLoader
 		try
 		{
 			List<T> objs = new List<T>();
-			Type type = typeof(T);
+			Type baseType = typeof(T);
 			List<Assembly> loadedAssemblies = ModManager.GetLoadedAssemblies();
 			// Putting the executing assembly at index 0 makes built-in classes precede mod classes
 			// in the result.
@@ -31,7 +31,7 @@ public static class TypeLoader
 						Type candidateType = types[j];
 						// Interfaces, value types and abstract classes are excluded because they
 						// cannot be constructed here.
-						if (candidateType.IsClass && !candidateType.IsAbstract && type.IsAssignableFrom(candidateType))
+						if (candidateType.IsClass && !candidateType.IsAbstract && baseType.IsAssignableFrom(candidateType))
 						{
 							// A constructor that throws only skips its own class. Other classes
 							// and assemblies still load.

@@ -17,11 +17,11 @@ public class UIAnimatedTextureMono : MonoBehaviour
         // sheet, index 5.5 gives column 1 and row 1, which is uvRect (0.25, 0.5, 0.25, 0.5).
         index += 16f * Time.deltaTime;
         index %= uvAnimationTileX * uvAnimationTileY;
-        Vector2 v = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
-        int num = (int)(index % uvAnimationTileX);
-        int num2 = (int)(index / uvAnimationTileX);
-        Vector2 vector = new Vector2((float)num * v.x, (float)num2 * v.y);
-        Rect r = new Rect(vector.x, vector.y, v.x, v.y);
+        Vector2 frameSize = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
+        int column = (int)(index % uvAnimationTileX);
+        int row = (int)(index / uvAnimationTileX);
+        Vector2 offset = new Vector2((float)column * frameSize.x, (float)row * frameSize.y);
+        Rect r = new Rect(offset.x, offset.y, frameSize.x, frameSize.y);
         output.uvRect = r;
         output.material.mainTextureOffset = Vector2.zero;
         output.material.mainTextureScale = Vector2.one;

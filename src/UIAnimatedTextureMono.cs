@@ -20,7 +20,7 @@ public class UIAnimatedTextureMono : MonoBehaviour
         Vector2 frameSize = new Vector2(1f / uvAnimationTileX, 1f / uvAnimationTileY);
         int column = (int)(index % uvAnimationTileX);
         int row = (int)(index / uvAnimationTileX);
-        Vector2 offset = new Vector2((float)column * frameSize.x, (float)row * frameSize.y);
+        Vector2 offset = new Vector2(column * frameSize.x, row * frameSize.y);
         Rect r = new Rect(offset.x, offset.y, frameSize.x, frameSize.y);
         output.uvRect = r;
         output.material.mainTextureOffset = Vector2.zero;

@@ -1,19 +1,15 @@
 using UnityEngine;
 
-// Token: 0x02000BC9 RID: 3017
 public class ScreenshotData : MonoBehaviour
 {
-	// Token: 0x06005DE6 RID: 24038 RVA: 0x0026FA5C File Offset: 0x0026DC5C
 	public void Start()
 	{
 	}
 
-	// Token: 0x06005DE7 RID: 24039 RVA: 0x0026FA60 File Offset: 0x0026DC60
 	public void Update()
 	{
 	}
 
-	// Token: 0x06005DE8 RID: 24040 RVA: 0x0026FAE8 File Offset: 0x0026DCE8
 	public void OnGUI()
 	{
 		// Every link is checked for null before use; the overlay shows only with the HUD on and

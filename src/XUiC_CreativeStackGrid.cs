@@ -58,11 +58,11 @@ public class XUiC_CreativeStackGrid : XUiC_ItemStackGrid
         this.isDirty = true;
         // Every slot is given the info window and the Creative location, and is made visible, even
         // slots past the end of the list.
-        XUiC_ItemInfoWindow childByType = this.xui.GetChildByType<XUiC_ItemInfoWindow>();
+        XUiC_ItemInfoWindow infoWindow = this.xui.GetChildByType<XUiC_ItemInfoWindow>();
         for (int i = 0; i < this.Length; i++)
         {
             XUiC_CreativeStack xuiC_CreativeStack = (XUiC_CreativeStack)this.itemControllers[i];
-            xuiC_CreativeStack.InfoWindow = childByType;
+            xuiC_CreativeStack.InfoWindow = infoWindow;
             xuiC_CreativeStack.StackLocation = XUiC_ItemStack.StackLocationTypes.Creative;
             this.itemControllers[i].ViewComponent.IsVisible = true;
         }
@@ -100,18 +100,18 @@ public class XUiC_CreativeStackGrid : XUiC_ItemStackGrid
             for (int i = 0; i < this.Length; i++)
             {
                 // Global index. With Length 40, page 2 and slot 5, this gives 5 + 40 * 2 = 85.
-                int num = i + this.Length * this.page;
+                int itemIndex = i + this.Length * this.page;
                 XUiC_CreativeStack xuiC_CreativeStack = (XUiC_CreativeStack)this.itemControllers[i];
                 if (xuiC_CreativeStack != null)
                 {
                     // Slots past the end of the list get an empty stack and lose favourite and
                     // selection, so a short last page shows blanks.
-                    if (num < this.items.Length)
+                    if (itemIndex < this.items.Length)
                     {
-                        xuiC_CreativeStack.ItemStack = this.items[num];
+                        xuiC_CreativeStack.ItemStack = this.items[itemIndex];
                         // Favourites are keyed by the item type cast to ushort, the same key the
                         // window filters on.
-                        ushort key = (ushort)this.items[num].itemValue.type;
+                        ushort key = (ushort)this.items[itemIndex].itemValue.type;
                         xuiC_CreativeStack.IsFavorite = this.xui.playerUI.entityPlayer.favoriteCreativeStacks.Contains(key);
                     }
                     else

@@ -113,15 +113,15 @@ public class XUiC_CreativeWindow : XUiController
         this.DevBlockButton = base.GetChildById("devblocks");
         this.DevBlockButton.OnPress += this.DevBlockButton_OnPress;
         this.DevBlockButton.OnHover += this.DevBlockButton_OnHover;
-        XUiController childById = base.GetChildById("favorites");
-        childById.OnPress += this.HandleFavoritesChanged;
-        this.favorites = (XUiV_Button)childById.ViewComponent;
+        XUiController favoritesButton = base.GetChildById("favorites");
+        favoritesButton.OnPress += this.HandleFavoritesChanged;
+        this.favorites = (XUiV_Button)favoritesButton.ViewComponent;
         // The grid is found under Parent, not under this window.
         this.creativeGrid = this.Parent.GetChildByType<XUiC_CreativeStackGrid>();
-        XUiController[] childrenByType = this.creativeGrid.GetChildrenByType<XUiC_CreativeStack>(null);
-        for (int i = 0; i < childrenByType.Length; i++)
+        XUiController[] creativeStacks = this.creativeGrid.GetChildrenByType<XUiC_CreativeStack>(null);
+        for (int i = 0; i < creativeStacks.Length; i++)
         {
-            childrenByType[i].OnScroll += this.HandleOnScroll;
+            creativeStacks[i].OnScroll += this.HandleOnScroll;
         }
         this.txtInput = (XUiC_TextInput)base.windowGroup.Controller.GetChildById("searchInput");
         if (this.txtInput != null)
@@ -233,10 +233,10 @@ public class XUiC_CreativeWindow : XUiController
     {
         ((XUiV_Button)this.simpleClickButton.ViewComponent).Selected = !this.simpleClick;
         this.simpleClick = !this.simpleClick;
-        XUiController[] childrenByType = this.creativeGrid.GetChildrenByType<XUiC_CreativeStack>(null);
-        for (int i = 0; i < childrenByType.Length; i++)
+        XUiController[] creativeStacks = this.creativeGrid.GetChildrenByType<XUiC_CreativeStack>(null);
+        for (int i = 0; i < creativeStacks.Length; i++)
         {
-            ((XUiC_CreativeStack)childrenByType[i]).SimpleClick = this.simpleClick;
+            ((XUiC_CreativeStack)creativeStacks[i]).SimpleClick = this.simpleClick;
         }
     }
 
@@ -344,15 +344,15 @@ public class XUiC_CreativeWindow : XUiController
             if (_name != "")
             {
                 ItemClass itemClass = this.items[i].itemValue.ItemClass;
-                string text = itemClass.GetLocalizedItemName();
-                if (text == null)
+                string localizedName = itemClass.GetLocalizedItemName();
+                if (localizedName == null)
                 {
                     // Falls back to looking up the internal name when there is no localized name.
-                    text = Localization.Get(itemClass.Name);
+                    localizedName = Localization.Get(itemClass.Name);
                 }
                 // Keeps the entry if the text is a case-insensitive part of the internal or
                 // localized name, or equals the numeric id exactly once trimmed.
-                if (_name != "" && !itemClass.Name.ContainsCaseInsensitive(_name) && !text.ContainsCaseInsensitive(_name) && this.items[i].itemValue.GetItemOrBlockId().ToString() != _name.Trim())
+                if (_name != "" && !itemClass.Name.ContainsCaseInsensitive(_name) && !localizedName.ContainsCaseInsensitive(_name) && this.items[i].itemValue.GetItemOrBlockId().ToString() != _name.Trim())
                 {
                     continue;
                 }
@@ -389,8 +389,8 @@ public class XUiC_CreativeWindow : XUiController
                     continue;
                 }
             }
-            ItemClass forId = ItemClass.GetForId(i);
-            if (forId != null && (i < Block.ItemsStartHere || (forId.CreativeMode != EnumCreativeMode.None && forId.CreativeMode != EnumCreativeMode.Test && (forId.CreativeMode == EnumCreativeMode.All || this.currentCreativeMode == forId.CreativeMode || _bShowUserHidden))))
+            ItemClass itemClass = ItemClass.GetForId(i);
+            if (itemClass != null && (i < Block.ItemsStartHere || (itemClass.CreativeMode != EnumCreativeMode.None && itemClass.CreativeMode != EnumCreativeMode.Test && (itemClass.CreativeMode == EnumCreativeMode.All || this.currentCreativeMode == itemClass.CreativeMode || _bShowUserHidden))))
             {
                 ItemValue itemValue = new ItemValue(i, true);
                 itemValue.Meta = itemValue.ItemClass.GetInitialMetadata(itemValue);
@@ -413,23 +413,23 @@ public class XUiC_CreativeWindow : XUiController
         List<ItemStack> list = new List<ItemStack>();
         for (int i = Block.ItemsStartHere; i < Block.ItemsStartHere + ItemClass.list.Length; i++)
         {
-            ItemClass forId = ItemClass.GetForId(i);
+            ItemClass itemClass = ItemClass.GetForId(i);
             // Same mode rule as for blocks, plus, when favourites are on, only ids in the player's
             // favourite set.
-            if (forId != null && forId.CreativeMode != EnumCreativeMode.None && forId.CreativeMode != EnumCreativeMode.Test && (forId.CreativeMode == EnumCreativeMode.All || this.currentCreativeMode == forId.CreativeMode || _bShowUserHidden) && (!this.showFavorites || this.xui.playerUI.entityPlayer.favoriteCreativeStacks.Contains((ushort)i)))
+            if (itemClass != null && itemClass.CreativeMode != EnumCreativeMode.None && itemClass.CreativeMode != EnumCreativeMode.Test && (itemClass.CreativeMode == EnumCreativeMode.All || this.currentCreativeMode == itemClass.CreativeMode || _bShowUserHidden) && (!this.showFavorites || this.xui.playerUI.entityPlayer.favoriteCreativeStacks.Contains((ushort)i)))
             {
                 if (this.categoryList.CurrentCategory != null)
                 {
-                    bool flag = false;
+                    bool inCategory = false;
                     // The item must list the selected category among its Groups.
-                    for (int j = 0; j < forId.Groups.Length; j++)
+                    for (int j = 0; j < itemClass.Groups.Length; j++)
                     {
-                        if (forId.Groups[j] == this.categoryList.CurrentCategory.CategoryName)
+                        if (itemClass.Groups[j] == this.categoryList.CurrentCategory.CategoryName)
                         {
-                            flag = true;
+                            inCategory = true;
                         }
                     }
-                    if (!flag)
+                    if (!inCategory)
                     {
                         continue;
                     }
@@ -478,23 +478,23 @@ public class XUiC_CreativeWindow : XUiController
                     // counts as matched, and a block without tags fails any selection.
                     if (this.categoryList.CurrentCategory != null || this.subCategoryList.CurrentCategory != null)
                     {
-                        bool flag = this.categoryList.CurrentCategory == null;
-                        bool flag2 = this.subCategoryList.CurrentCategory == null;
+                        bool categoryMatched = this.categoryList.CurrentCategory == null;
+                        bool subCategoryMatched = this.subCategoryList.CurrentCategory == null;
                         if (Block.list[i].FilterTags != null)
                         {
                             for (int j = 0; j < Block.list[i].FilterTags.Length; j++)
                             {
                                 if (this.categoryList.CurrentCategory != null && Block.list[i].FilterTags[j] == this.categoryList.CurrentCategory.CategoryName)
                                 {
-                                    flag = true;
+                                    categoryMatched = true;
                                 }
                                 if (this.subCategoryList.CurrentCategory != null && Block.list[i].FilterTags[j] == this.subCategoryList.CurrentCategory.CategoryName)
                                 {
-                                    flag2 = true;
+                                    subCategoryMatched = true;
                                 }
                             }
                         }
-                        if (!flag || !flag2)
+                        if (!categoryMatched || !subCategoryMatched)
                         {
                             continue;
                         }
@@ -513,10 +513,10 @@ public class XUiC_CreativeWindow : XUiController
 
     public void HandleSplitScreen(bool isSplitScreen)
     {
-        XUiController[] childrenByType = base.GetChildrenByType<XUiC_TextInput>(null);
-        for (int i = 0; i < childrenByType.Length; i++)
+        XUiController[] textInputs = base.GetChildrenByType<XUiC_TextInput>(null);
+        for (int i = 0; i < textInputs.Length; i++)
         {
-            ((XUiC_TextInput)childrenByType[i]).HandleSplitScreenChanged(isSplitScreen);
+            ((XUiC_TextInput)textInputs[i]).HandleSplitScreenChanged(isSplitScreen);
         }
     }
 

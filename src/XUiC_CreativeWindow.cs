@@ -566,7 +566,7 @@ public class XUiC_CreativeWindow : XUiController
             return;
         }
         // Gamepad paging uses the same actions as the page buttons.
-        XUi.HandlePaging(this.xui, new Action(this.handlePageUpAction), new Action(this.handlePageDownAction));
+        XUi.HandlePaging(this.xui, this.handlePageUpAction, this.handlePageDownAction);
         if (null != this.xui.playerUI && this.xui.playerUI.playerInput != null && this.xui.playerUI.playerInput.GUIActions != null && this.xui.playerUI.windowManager.IsKeyShortcutsAllowed())
         {
             PlayerActionsGUI gUIActions = this.xui.playerUI.playerInput.GUIActions;

@@ -554,7 +554,7 @@ public class XUiC_CreativeWindow : XUiController
     private void IncrementFilter(int _offset)
     {
         // Wraps over the two filter slots: index 1 plus 1 becomes 0, and 0 minus 1 becomes 1.
-        int index = NGUIMath.RepeatIndex(this.currentFilterIndex + _offset, 2);
+        int index = NGUIMath.RepeatIndex(this.currentFilterIndex + _offset, FILTER_COUNT);
         this.filterButtons[index].Pressed(-1);
     }
 
@@ -601,7 +601,7 @@ public class XUiC_CreativeWindow : XUiController
 
     private List<ItemStack> currentItems = new List<ItemStack>();
 
-    private XUiController[] filterButtons = new XUiController[2];
+    private XUiController[] filterButtons = new XUiController[FILTER_COUNT];
 
     private EnumCreativeMode currentCreativeMode = EnumCreativeMode.Player;
 

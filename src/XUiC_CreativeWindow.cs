@@ -352,7 +352,7 @@ public class XUiC_CreativeWindow : XUiController
                 }
                 // Keeps the entry if the text is a case-insensitive part of the internal or
                 // localized name, or equals the numeric id exactly once trimmed.
-                if (_name != "" && !itemClass.Name.ContainsCaseInsensitive(_name) && !localizedName.ContainsCaseInsensitive(_name) && this.items[i].itemValue.GetItemOrBlockId().ToString() != _name.Trim())
+                if (!itemClass.Name.ContainsCaseInsensitive(_name) && !localizedName.ContainsCaseInsensitive(_name) && this.items[i].itemValue.GetItemOrBlockId().ToString() != _name.Trim())
                 {
                     continue;
                 }

@@ -569,14 +569,14 @@ public class XUiC_CreativeWindow : XUiController
         XUi.HandlePaging(this.xui, this.handlePageUpAction, this.handlePageDownAction);
         if (null != this.xui.playerUI && this.xui.playerUI.playerInput != null && this.xui.playerUI.playerInput.GUIActions != null && this.xui.playerUI.windowManager.IsKeyShortcutsAllowed())
         {
-            PlayerActionsGUI gUIActions = this.xui.playerUI.playerInput.GUIActions;
-            if (gUIActions.PageDown.WasReleased)
+            PlayerActionsGUI guiActions = this.xui.playerUI.playerInput.GUIActions;
+            if (guiActions.PageDown.WasReleased)
             {
                 // The return means only one filter step happens per frame.
                 this.IncrementFilter(-1);
                 return;
             }
-            if (gUIActions.PageUp.WasReleased)
+            if (guiActions.PageUp.WasReleased)
             {
                 this.IncrementFilter(1);
             }

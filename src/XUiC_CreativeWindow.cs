@@ -110,9 +110,9 @@ public class XUiC_CreativeWindow : XUiController
         this.simpleClickButton = base.GetChildById("simplepickup");
         this.simpleClickButton.OnPress += this.SimpleClickButton_OnPress;
         this.simpleClickButton.OnHover += this.SimpleClickButton_OnHover;
-        this.DevBlockButton = base.GetChildById("devblocks");
-        this.DevBlockButton.OnPress += this.DevBlockButton_OnPress;
-        this.DevBlockButton.OnHover += this.DevBlockButton_OnHover;
+        this.devBlockButton = base.GetChildById("devblocks");
+        this.devBlockButton.OnPress += this.DevBlockButton_OnPress;
+        this.devBlockButton.OnHover += this.DevBlockButton_OnHover;
         XUiController favoritesButton = base.GetChildById("favorites");
         favoritesButton.OnPress += this.HandleFavoritesChanged;
         this.favorites = (XUiV_Button)favoritesButton.ViewComponent;
@@ -224,7 +224,7 @@ public class XUiC_CreativeWindow : XUiController
 
     private void DevBlockButton_OnPress(XUiController _sender, EventArgs _e)
     {
-        ((XUiV_Button)this.DevBlockButton.ViewComponent).Selected = !this.showDevBlocks;
+        ((XUiV_Button)this.devBlockButton.ViewComponent).Selected = !this.showDevBlocks;
         this.showDevBlocks = !this.showDevBlocks;
         this.GetItemStackData(this.txtInput.Text);
     }
@@ -613,7 +613,7 @@ public class XUiC_CreativeWindow : XUiController
     private XUiController itemButton;
     private XUiController blockButton;
     private XUiController simpleClickButton;
-    private XUiController DevBlockButton;
+    private XUiController devBlockButton;
 
     private XUiController windowicon;
     protected XUiC_CategoryList categoryList;

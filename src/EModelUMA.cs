@@ -462,31 +462,27 @@ public class EModelUMA : EModelPlayer
 	{
 		base.restoreTPose(physicsBody);
 		Transform umaRoot = umaDynamicAvatar.umaData.umaRoot.transform;
-		Collider[] componentsInChildren = umaRoot.GetComponentsInChildren<Collider>();
-		Rigidbody[] componentsInChildren2 = umaRoot.GetComponentsInChildren<Rigidbody>();
-		CharacterJoint[] componentsInChildren3 = umaRoot.GetComponentsInChildren<CharacterJoint>();
-		RagdollWhenHit[] componentsInChildren4 = umaRoot.GetComponentsInChildren<RagdollWhenHit>();
+		Collider[] colliders = umaRoot.GetComponentsInChildren<Collider>();
+		Rigidbody[] rigidbodies = umaRoot.GetComponentsInChildren<Rigidbody>();
+		CharacterJoint[] joints = umaRoot.GetComponentsInChildren<CharacterJoint>();
+		RagdollWhenHit[] hitHandlers = umaRoot.GetComponentsInChildren<RagdollWhenHit>();
 		// Components are destroyed immediately in the order hit handlers, colliders, joints,
 		// rigidbodies, so new ones can be added in the same call.
-		RagdollWhenHit[] array = componentsInChildren4;
-		foreach (RagdollWhenHit obj in array)
+		foreach (RagdollWhenHit hitHandler in hitHandlers)
 		{
-			UnityEngine.Object.DestroyImmediate(obj);
+			UnityEngine.Object.DestroyImmediate(hitHandler);
 		}
-		Collider[] array2 = componentsInChildren;
-		foreach (Collider obj2 in array2)
+		foreach (Collider collider in colliders)
 		{
-			UnityEngine.Object.DestroyImmediate(obj2);
+			UnityEngine.Object.DestroyImmediate(collider);
 		}
-		CharacterJoint[] array3 = componentsInChildren3;
-		foreach (CharacterJoint obj3 in array3)
+		foreach (CharacterJoint joint in joints)
 		{
-			UnityEngine.Object.DestroyImmediate(obj3);
+			UnityEngine.Object.DestroyImmediate(joint);
 		}
-		Rigidbody[] array4 = componentsInChildren2;
-		foreach (Rigidbody obj4 in array4)
+		foreach (Rigidbody rigidbody in rigidbodies)
 		{
-			UnityEngine.Object.DestroyImmediate(obj4);
+			UnityEngine.Object.DestroyImmediate(rigidbody);
 		}
 		Transform hip = umaRoot.FindInChilds("Position");
 		RagdollAsset asset = Resources.Load<RagdollAsset>("UMA/HumanRagdoll");

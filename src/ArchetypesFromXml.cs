@@ -126,15 +126,15 @@ public class ArchetypesFromXml
       sw.WriteLine(string.Format("{0}{0}<preview_mesh_parts>", indent));
       for (int l = 0; l < arch.PreviewSlots.Count; l++)
       {
-        UMASlot mesh2 = arch.PreviewSlots[l];
-        sw.WriteLine(string.Format("{0}{0}{0}<part slot=\"{1}\" layer=\"{2}\" mesh=\"{3}\">", indent, EnumUtils.ToStringCached(mesh2.EquipmentSlot).ToLower(), EnumUtils.ToStringCached(mesh2.EquipmentLayer).ToLower(), mesh2.Name));
-        for (int m = 0; m < mesh2.Masks.Count; m++)
+        UMASlot mesh = arch.PreviewSlots[l];
+        sw.WriteLine(string.Format("{0}{0}{0}<part slot=\"{1}\" layer=\"{2}\" mesh=\"{3}\">", indent, EnumUtils.ToStringCached(mesh.EquipmentSlot).ToLower(), EnumUtils.ToStringCached(mesh.EquipmentLayer).ToLower(), mesh.Name));
+        for (int m = 0; m < mesh.Masks.Count; m++)
         {
-          sw.WriteLine(string.Format("{0}{0}{0}{0}<mask slot=\"{1}\" layer=\"{2}\"/>", indent, EnumUtils.ToStringCached(mesh2.Masks[m].EquipmentSlot).ToLower(), EnumUtils.ToStringCached(mesh2.Masks[m].EquipmentLayer).ToLower()));
+          sw.WriteLine(string.Format("{0}{0}{0}{0}<mask slot=\"{1}\" layer=\"{2}\"/>", indent, EnumUtils.ToStringCached(mesh.Masks[m].EquipmentSlot).ToLower(), EnumUtils.ToStringCached(mesh.Masks[m].EquipmentLayer).ToLower()));
         }
-        for (int m = 0; m < mesh2.Textures.Count && m < mesh2.Colors.Count; m++)
+        for (int m = 0; m < mesh.Textures.Count && m < mesh.Colors.Count; m++)
         {
-          sw.WriteLine(string.Format("{0}{0}{0}{0}<texture name=\"{1}\" color=\"{2}\"/>", indent, mesh2.Textures[m], mesh2.Colors[m]));
+          sw.WriteLine(string.Format("{0}{0}{0}{0}<texture name=\"{1}\" color=\"{2}\"/>", indent, mesh.Textures[m], mesh.Colors[m]));
         }
         sw.WriteLine(string.Format("{0}{0}{0}</part>", indent));
       }
@@ -326,44 +326,44 @@ public class ArchetypesFromXml
 
         if (childElement.HasChildNodes)
         {
-          foreach (XmlNode childNode2 in childElement.ChildNodes)
+          foreach (XmlNode partChildNode in childElement.ChildNodes)
           {
-            if (childNode2.NodeType == XmlNodeType.Element)
+            if (partChildNode.NodeType == XmlNodeType.Element)
             {
-              XmlElement childElement2 = (XmlElement) childNode2;
-              if (childElement2.Name == "texture")
+              XmlElement partChild = (XmlElement) partChildNode;
+              if (partChild.Name == "texture")
               {
                 // Reset for each texture child so a colour from an earlier sibling does not carry
                 // over.
                 tex = "";
 								color = "white";
-                if (childElement2.HasAttribute("name"))
+                if (partChild.HasAttribute("name"))
                 {
-                  tex = childElement2.GetAttribute("name");
-                  if (childElement2.HasAttribute("color"))
+                  tex = partChild.GetAttribute("name");
+                  if (partChild.HasAttribute("color"))
                   {
-                    color = childElement2.GetAttribute("color");
+                    color = partChild.GetAttribute("color");
                   }
                   slot.AddTexture(tex, color);
                 }
               }
-              else if (childElement2.Name == "mask")
+              else if (partChild.Name == "mask")
               {
-                string val = "";
-                string val2 = "";
-                if (childElement2.HasAttribute("slot"))
+                string maskSlot = "";
+                string maskLayer = "";
+                if (partChild.HasAttribute("slot"))
                 {
-                  val = childElement2.GetAttribute("slot");
+                  maskSlot = partChild.GetAttribute("slot");
                 }
-                if (childElement2.HasAttribute("layer"))
+                if (partChild.HasAttribute("layer"))
                 {
-                  val2 = childElement2.GetAttribute("layer");
+                  maskLayer = partChild.GetAttribute("layer");
                 }
                 // Both slot and layer must be present; a half-specified mask is dropped rather
                 // than parsed.
-                if (val != "" && val2 != "")
+                if (maskSlot != "" && maskLayer != "")
                 {
-                  slot.AddMask(val, val2);
+                  slot.AddMask(maskSlot, maskLayer);
                 }
               }
             }
@@ -425,40 +425,40 @@ public class ArchetypesFromXml
     }
     if (childElement.HasChildNodes)
     {
-      foreach (XmlNode childNode2 in childElement.ChildNodes)
+      foreach (XmlNode partChildNode in childElement.ChildNodes)
       {
-        if (childNode2.NodeType == XmlNodeType.Element)
+        if (partChildNode.NodeType == XmlNodeType.Element)
         {
-          XmlElement childElement2 = (XmlElement)childNode2;
-          if (childElement2.Name == "texture")
+          XmlElement partChild = (XmlElement)partChildNode;
+          if (partChild.Name == "texture")
           {
             tex = "";
 						color = "white";
-            if (childElement2.HasAttribute("name"))
+            if (partChild.HasAttribute("name"))
             {
-              tex = childElement2.GetAttribute("name");
-              if (childElement2.HasAttribute("color"))
+              tex = partChild.GetAttribute("name");
+              if (partChild.HasAttribute("color"))
               {
-                color = childElement2.GetAttribute("color");
+                color = partChild.GetAttribute("color");
               }
               slot.AddTexture(tex, color);
             }
           }
-          else if (childElement2.Name == "mask")
+          else if (partChild.Name == "mask")
           {
-            string val = "";
-            string val2 = "";
-            if (childElement2.HasAttribute("slot"))
+            string maskSlot = "";
+            string maskLayer = "";
+            if (partChild.HasAttribute("slot"))
             {
-              val = childElement2.GetAttribute("slot");
+              maskSlot = partChild.GetAttribute("slot");
             }
-            if (childElement2.HasAttribute("layer"))
+            if (partChild.HasAttribute("layer"))
             {
-              val2 = childElement2.GetAttribute("layer");
+              maskLayer = partChild.GetAttribute("layer");
             }
-            if (val != "" && val2 != "")
+            if (maskSlot != "" && maskLayer != "")
             {
-              slot.AddMask(val, val2);
+              slot.AddMask(maskSlot, maskLayer);
             }
           }
         }

@@ -12,12 +12,11 @@ public class ArchetypesFromXml
   public static void Load(XmlFile _xmlFile, Archetype.ArchetypeBundle _bundle)
   {
     XmlElement root = _xmlFile.XmlDoc.DocumentElement;
-    var bundleType = _bundle;
     // An empty or rootless file is an error only for the base bundle; bundle files may be empty
     // and are silently skipped.
     if (root == null || root.ChildNodes.Count == 0)
     {
-      if (bundleType == Archetype.ArchetypeBundle.None)
+      if (_bundle == Archetype.ArchetypeBundle.None)
       {
         throw new Exception("No element <archetypes> found!");
       }
@@ -33,11 +32,11 @@ public class ArchetypesFromXml
         // Only archetype and alt_hair elements are read; any other element name is ignored.
         if (element.Name == "archetype")
         {
-          parseArchetype(element, bundleType);
+          parseArchetype(element, _bundle);
         }
         else if (element.Name == "alt_hair")
         {
-          parseAltHairs(element, bundleType);
+          parseAltHairs(element, _bundle);
         }
       }
     }
@@ -174,7 +173,6 @@ public class ArchetypesFromXml
       {
         if (node.NodeType == XmlNodeType.Element)
         {
-          XmlElement childElement = (XmlElement) node;
           // alt_overlay is read from alt_hair itself, where Save writes it.
           if (element.HasAttribute("alt_overlay"))
           {

@@ -53,7 +53,7 @@ public class EModelUMA : EModelPlayer
 	{
 		// Prefer the local player component, then fall back to any EntityPlayer. Init later reads
 		// playerEntity.playerProfile, so one of the two must be present.
-		playerEntity = transform.GetComponent<EntityPlayerLocal>() as EntityPlayerLocal;
+		playerEntity = transform.GetComponent<EntityPlayerLocal>();
 		if (playerEntity == null)
 		{
 			playerEntity = transform.GetComponent<EntityPlayer>();
@@ -155,8 +155,7 @@ public class EModelUMA : EModelPlayer
 		// generation.
 		fullyBuildUMA();
 
-		UMAGeneratorBuiltin utg = UMAGenerator.Instance;
-		umaDynamicAvatar.animationController = utg.suvivorController;
+		umaDynamicAvatar.animationController = UMAGenerator.Instance.suvivorController;
 		// Subscribe before Dirty/UpdateNewRace so the creation callback is not missed.
 		umaDynamicAvatar.umaData.OnCharacterCreated += onCharacterCreated;
 		umaDynamicAvatar.umaData.Dirty();

@@ -96,8 +96,7 @@ public class EModelZombieUMA : EModelStandard {
 		// Here the recipe is filled directly without Dirty(); UpdateNewRace starts the generation.
 		BuildUMA();
 
-		UMAGenerator utg = UMAGenerator.Instance;
-		avatar.animationController = utg.zombieController;
+		avatar.animationController = UMAGenerator.Instance.zombieController;
 		umaData.OnCharacterCreated += onCharacterCreated;
 		avatar.UpdateNewRace(true);
 		return newModel.transform;

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x020005A6 RID: 1446
 public class UmaPreviewCameraControls : MonoBehaviour
 {
-	// Token: 0x06002AEA RID: 10986 RVA: 0x0011D620 File Offset: 0x0011B820
 	public void Update()
 	{
 		// Dragging counts only while the left button is held and the pointer is over the preview.
@@ -28,13 +26,11 @@ public class UmaPreviewCameraControls : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06002AEB RID: 10987 RVA: 0x0011D74A File Offset: 0x0011B94A
 	public void OnHover(bool isOver)
 	{
 		this.isMouseOver = isOver;
 	}
 
-	// Token: 0x06002AEC RID: 10988 RVA: 0x0011D754 File Offset: 0x0011B954
 	public void OnPress(bool isDown)
 	{
 		// Releasing clears hover, so dragging stops until the next hover event.
@@ -44,21 +40,15 @@ public class UmaPreviewCameraControls : MonoBehaviour
 		}
 	}
 
-	// Token: 0x04002B06 RID: 11014
 	private Vector3 mousePositionStart = Vector3.zero;
 
-	// Token: 0x04002B07 RID: 11015
 	public Transform previewBase;
 
-	// Token: 0x04002B08 RID: 11016
 	public UITexture mirrorBackground;
 
-	// Token: 0x04002B09 RID: 11017
 	private bool isLeftMouseDown;
 
-	// Token: 0x04002B0A RID: 11018
 	private bool isRightMouseDown;
 
-	// Token: 0x04002B0B RID: 11019
 	private bool isMouseOver;
 }

@@ -27,18 +27,18 @@ public class UMAPlayerPreviewBuilder : MonoBehaviour
 		if (this.avatarNode.childCount > 0)
 		{
 			// Only the first skinned mesh found is touched.
-			SkinnedMeshRenderer component = this.avatarNode.GetComponentInChildren<SkinnedMeshRenderer>();
-			if (component != null)
+			SkinnedMeshRenderer skinnedRenderer = this.avatarNode.GetComponentInChildren<SkinnedMeshRenderer>();
+			if (skinnedRenderer != null)
 			{
-				for (int i = 0; i < component.materials.Length; i++)
+				for (int i = 0; i < skinnedRenderer.materials.Length; i++)
 				{
-					if (component.materials[i].HasProperty("_Color"))
+					if (skinnedRenderer.materials[i].HasProperty("_Color"))
 					{
-						if (component.materials[i].color == Color.white)
+						if (skinnedRenderer.materials[i].color == Color.white)
 						{
 							continue;
 						}
-						component.materials[i].color = Color.white;
+						skinnedRenderer.materials[i].color = Color.white;
 					}
 				}
 			}

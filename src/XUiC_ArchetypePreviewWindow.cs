@@ -12,23 +12,23 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 
 	public override void Init () {
 		base.Init();
-		textPreview = (XUiV_Texture)GetChildById("playerPreview").ViewComponent;
-		textPreview.UpdateData();
+		texturePreview = (XUiV_Texture)GetChildById("playerPreview").ViewComponent;
+		texturePreview.UpdateData();
 
 		clothesToggle = GetChildById("clothesToggle");
 		if (clothesToggle != null) {
 			clothesToggle.OnPress += ClothesToggle_OnPress;
 		}
-		XUiController xUiController = GetChildById("reloadData");
-		if (xUiController != null) {
-			xUiController.OnPress += ReloadData_OnPress;
+		XUiController reloadButton = GetChildById("reloadData");
+		if (reloadButton != null) {
+			reloadButton.OnPress += ReloadData_OnPress;
 		}
 		
 		// Can be null if the group controller is another type; ResetPreview, UpdateSelectedArchetype
 		// and the clothes and reload buttons check for that before regenerating.
 		archetypeWindowGroup = windowGroup.Controller as XUiC_ArchetypesWindowGroup;
-		archetypePreview = new ArchetypePreviewUtility(textPreview.Size);
-		textPreview.Texture = archetypePreview.RenderTexture;
+		archetypePreview = new ArchetypePreviewUtility(texturePreview.Size);
+		texturePreview.Texture = archetypePreview.RenderTexture;
 		// Ortho size is read once, before OnOpen runs init.
 		originalOrthoSize = archetypePreview.RenderCamera.orthographicSize;
 		// The render rig stays hidden until the window opens, so it costs nothing while closed.
@@ -75,7 +75,7 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 		var currentProfile = ProfileSDF.CurrentProfileName();
 		if (currentProfile != lastProfile) {
 			archetypePreview.GeneratePreview(currentProfile);
-			textPreview.Texture = archetypePreview.RenderTexture;
+			texturePreview.Texture = archetypePreview.RenderTexture;
 			lastProfile = currentProfile;
 		}
 
@@ -179,7 +179,7 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 		archetypePreview.init();
 		lastProfile = ProfileSDF.CurrentProfileName();
 		archetypePreview.GeneratePreview(lastProfile);
-		textPreview.Texture = archetypePreview.RenderTexture;
+		texturePreview.Texture = archetypePreview.RenderTexture;
 		archetypePreview.RenderTextureSystem.ParentGO.SetActive(true);
 	}
 
@@ -204,7 +204,7 @@ public class XUiC_ArchetypePreviewWindow : XUiController {
 		return windowGroup.isShowing;
 	}
 
-	private XUiV_Texture textPreview;
+	private XUiV_Texture texturePreview;
 	private XUiController clothesToggle;
 	public ArchetypePreviewUtility archetypePreview;
 	private XUiC_ArchetypesWindowGroup archetypeWindowGroup;

@@ -64,12 +64,12 @@ public class EModelUMA : EModelPlayer
 
 		// Graphics changes only set a flag; Update does the rebuild. OnDestroy must remove this
 		// handler, or the static event keeps this model alive.
-		XUiC_OptionsVideo.OnSettingsChanged += NGuiWdwOptionsGraphics_OnGraphicsChanged;
+		XUiC_OptionsVideo.OnSettingsChanged += OptionsVideo_OnSettingsChanged;
 	}
     private void OnDestroy()
     {
         UMARenderTextureManager.Instance.OnDestroyed(umaDynamicAvatar.umaData);
-        XUiC_OptionsVideo.OnSettingsChanged -= NGuiWdwOptionsGraphics_OnGraphicsChanged;
+        XUiC_OptionsVideo.OnSettingsChanged -= OptionsVideo_OnSettingsChanged;
     }
 	public override void Init(World _world, Entity _entity)
 	{
@@ -328,7 +328,7 @@ public class EModelUMA : EModelPlayer
 		_umaData.OnCharacterUpdated += onCharacterUpdated;
 	}
 
-	private void NGuiWdwOptionsGraphics_OnGraphicsChanged()
+	private void OptionsVideo_OnSettingsChanged()
 	{
 		buildUMANextFrame = true;
 	}

@@ -204,10 +204,10 @@ public class UMASlot
 	    EquipmentSlot = EnumUtils.Parse<XMLData.Item.EnumEquipmentSlot>(slot, true);
 	    // A numeric layer is cast straight to the enum without a range check, so a number with no
 	    // named layer is kept as is; a name is parsed ignoring case.
-	    int num = -1;
-	    if (int.TryParse(layer, out num))
+	    int layerNumber = -1;
+	    if (int.TryParse(layer, out layerNumber))
 	    {
-	      EquipmentLayer = (EquipmentLayers) num;
+	      EquipmentLayer = (EquipmentLayers) layerNumber;
 	    } 
       else
 	    {

@@ -405,14 +405,14 @@ public class UMACustomization : MonoBehaviour, INGuiButtonOnClick
         {
             for (int i = 0; i < umaDna.Names.Length; i++)
             {
-                var findSlider = transform.Find(umaDna.Names[i]);
+                var findChild = transform.Find(umaDna.Names[i]);
 
-                if (findSlider != null)
+                if (findChild != null)
                 {
-                    UISlider s = findSlider.GetComponent<UISlider>();
+                    UISlider findSlider = findChild.GetComponent<UISlider>();
                     
-                    findSlider.transform.Find("lblValue").GetComponent<UILabel>().text = s.value.ToCultureInvariantString().Substring(0,Mathf.Min(s.value.ToCultureInvariantString().Length, 4));
-                    EventDelegate.Add(findSlider.GetComponent<UISlider>().onChange, TransferValues);
+                    findChild.transform.Find("lblValue").GetComponent<UILabel>().text = findSlider.value.ToCultureInvariantString().Substring(0,Mathf.Min(findSlider.value.ToCultureInvariantString().Length, 4));
+                    EventDelegate.Add(findChild.GetComponent<UISlider>().onChange, TransferValues);
                 }
             }
         }

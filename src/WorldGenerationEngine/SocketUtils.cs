@@ -151,12 +151,12 @@ namespace WorldGenerationEngine
 		public static List<Vector2i> CreatePath(Socket[,] socketArray, Vector2i start, Vector2i end, Socket.TypeFlags roadFlags)
 		{
 			SocketUtils.PathNode pathNode = SocketUtils.FindPath(socketArray, new Vector2(start.x, start.y), new Vector2(end.x, end.y), roadFlags);
-			List<Vector2i> list = new List<Vector2i>();
-			int num = 0;
+			List<Vector2i> route = new List<Vector2i>();
+			int routeLength = 0;
 			while (pathNode != null)
 			{
-				list.Add(new Vector2i(pathNode.position));
-				num++;
+				route.Add(new Vector2i(pathNode.position));
+				routeLength++;
 				if (socketArray[(int)pathNode.position.x, (int)pathNode.position.y].HasFlag(Socket.TypeFlags.Water))
 				{
 					socketArray[(int)pathNode.position.x, (int)pathNode.position.y].AddFlag(Socket.TypeFlags.Bridge);
@@ -169,18 +169,18 @@ namespace WorldGenerationEngine
 				// included in the result.
 				if (pathNode != null && roadFlags == Socket.TypeFlags.Country && (socketArray[(int)pathNode.position.x, (int)pathNode.position.y].HasFlag(Socket.TypeFlags.Water) || socketArray[(int)pathNode.position.x, (int)pathNode.position.y].HasFlag(Socket.TypeFlags.Country)) && socketArray[(int)pathNode.position.x, (int)pathNode.position.y].ParentSocket == null)
 				{
-					list.Add(new Vector2i(pathNode.position));
+					route.Add(new Vector2i(pathNode.position));
 					break;
 				}
 				// Any road stops at a parentless highway cell only after more than 10 cells, so a
 				// route that starts beside a highway is not cut short at once.
-				if (num > 10 && pathNode != null && socketArray[(int)pathNode.position.x, (int)pathNode.position.y].HasFlag(Socket.TypeFlags.Highway) && socketArray[(int)pathNode.position.x, (int)pathNode.position.y].ParentSocket == null)
+				if (routeLength > 10 && pathNode != null && socketArray[(int)pathNode.position.x, (int)pathNode.position.y].HasFlag(Socket.TypeFlags.Highway) && socketArray[(int)pathNode.position.x, (int)pathNode.position.y].ParentSocket == null)
 				{
-					list.Add(new Vector2i(pathNode.position));
+					route.Add(new Vector2i(pathNode.position));
 					break;
 				}
 			}
-			return list;
+			return route;
 		}
 		/// <summary>
 		/// Four-way breadth-first fill from start. A cell is accepted if it lies within maxDistance
@@ -190,35 +190,35 @@ namespace WorldGenerationEngine
 		/// </summary>
 		public static List<Socket> FloodFill(Socket start, int maxDistance, int validHeightDiff = 6)
 		{
-			List<Socket> list = new List<Socket>();
-			List<Socket> list2 = new List<Socket>();
+			List<Socket> filled = new List<Socket>();
+			List<Socket> queue = new List<Socket>();
 			// Cells found beyond the radius. They are remembered so they are not tested again.
-			List<Socket> list3 = new List<Socket>();
-			list2.Add(start);
-			list.Add(start);
-			while (list2.Count > 0)
+			List<Socket> outOfRange = new List<Socket>();
+			queue.Add(start);
+			filled.Add(start);
+			while (queue.Count > 0)
 			{
 				for (int i = 0; i < SocketUtils.neighborsFourWay.Count; i++)
 				{
-					Vector2i vector2i = new Vector2i(list2[0].IndexX, list2[0].IndexY) + new Vector2i(SocketUtils.neighborsFourWay[i].Point);
-					if (vector2i.x >= 0 && vector2i.x < GenerationRules.Instance.Sockets.GetLength(0) && vector2i.y >= 0 && vector2i.y < GenerationRules.Instance.Sockets.GetLength(1) && !list3.Contains(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]) && !list.Contains(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]) && !list2.Contains(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]) && !GenerationRules.Instance.Sockets[vector2i.x, vector2i.y].HasFlag(Socket.TypeFlags.Hub))
+					Vector2i neighborIndex = new Vector2i(queue[0].IndexX, queue[0].IndexY) + new Vector2i(SocketUtils.neighborsFourWay[i].Point);
+					if (neighborIndex.x >= 0 && neighborIndex.x < GenerationRules.Instance.Sockets.GetLength(0) && neighborIndex.y >= 0 && neighborIndex.y < GenerationRules.Instance.Sockets.GetLength(1) && !outOfRange.Contains(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]) && !filled.Contains(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]) && !queue.Contains(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]) && !GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y].HasFlag(Socket.TypeFlags.Hub))
 					{
-						if (XUtils.DistanceSqr(start.Index, vector2i) > maxDistance * maxDistance)
+						if (XUtils.DistanceSqr(start.Index, neighborIndex) > maxDistance * maxDistance)
 						{
-							list3.Add(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]);
+							outOfRange.Add(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]);
 						}
-						else if (Mathf.Abs(list[0].Height - GenerationRules.Instance.Sockets[vector2i.x, vector2i.y].Height) <= validHeightDiff)
+						else if (Mathf.Abs(filled[0].Height - GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y].Height) <= validHeightDiff)
 						{
-							list.Add(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]);
-							list2.Add(GenerationRules.Instance.Sockets[vector2i.x, vector2i.y]);
+							filled.Add(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]);
+							queue.Add(GenerationRules.Instance.Sockets[neighborIndex.x, neighborIndex.y]);
 						}
 					}
 				}
-				// list2 acts as the queue. Its head is consumed only after all four neighbours
+				// The queue's head is consumed only after all four neighbours
 				// have been checked.
-				list2.RemoveAt(0);
+				queue.RemoveAt(0);
 			}
-			return list;
+			return filled;
 		}
 		/// <summary>
 		/// Best-first search ordered by accumulated cost, with no distance heuristic. A cell is
@@ -227,82 +227,82 @@ namespace WorldGenerationEngine
 		/// </summary>
 		private static SocketUtils.PathNode FindPath(Socket[,] socketArray, Vector2 start, Vector2 end, Socket.TypeFlags roadFlags)
 		{
-			SocketUtils.PathNode next2 = new SocketUtils.PathNode(start, 0, 0, null);
+			SocketUtils.PathNode startNode = new SocketUtils.PathNode(start, 0, 0, null);
 			SocketUtils.MinHeap minHeap = new SocketUtils.MinHeap();
-			minHeap.Add(next2);
-			Vector2i vector2i = new Vector2i(start);
-			Vector2i vector2i2 = new Vector2i(end);
-			if (vector2i.x < 0 || vector2i.x >= socketArray.GetLength(0))
+			minHeap.Add(startNode);
+			Vector2i startIndex = new Vector2i(start);
+			Vector2i endIndex = new Vector2i(end);
+			if (startIndex.x < 0 || startIndex.x >= socketArray.GetLength(0))
 			{
 				Log.Error("Start Pos X out of range");
 				return null;
 			}
-			if (vector2i.y < 0 || vector2i.y >= socketArray.GetLength(1))
+			if (startIndex.y < 0 || startIndex.y >= socketArray.GetLength(1))
 			{
 				Log.Error("Start Pos Y out of range");
 				return null;
 			}
-			if (vector2i2.x < 0 || vector2i2.x >= socketArray.GetLength(0))
+			if (endIndex.x < 0 || endIndex.x >= socketArray.GetLength(0))
 			{
 				Log.Error("End Pos X out of range");
 				return null;
 			}
-			if (vector2i2.y < 0 || vector2i2.y >= socketArray.GetLength(1))
+			if (endIndex.y < 0 || endIndex.y >= socketArray.GetLength(1))
 			{
 				Log.Error("End Pos Y out of range");
 				return null;
 			}
 			// The start cell is pre-marked, so no neighbour can queue it again.
-			bool[,] array = new bool[socketArray.GetLength(0), socketArray.GetLength(1)];
-			array[vector2i.x, vector2i.y] = true;
+			bool[,] visited = new bool[socketArray.GetLength(0), socketArray.GetLength(1)];
+			visited[startIndex.x, startIndex.y] = true;
 			while (minHeap.HasNext())
 			{
 				SocketUtils.PathNode pathNode = minHeap.ExtractFirst();
-				Vector2i vector2i3 = new Vector2i((int)pathNode.position.x, (int)pathNode.position.y);
-				if (vector2i3 == vector2i2)
+				Vector2i currentIndex = new Vector2i((int)pathNode.position.x, (int)pathNode.position.y);
+				if (currentIndex == endIndex)
 				{
 					return pathNode;
 				}
-				if (vector2i3.x >= 0 && vector2i3.x < array.GetLength(0) && vector2i3.y >= 0 && vector2i3.y < array.GetLength(1))
+				if (currentIndex.x >= 0 && currentIndex.x < visited.GetLength(0) && currentIndex.y >= 0 && currentIndex.y < visited.GetLength(1))
 				{
-					Socket socket = socketArray[vector2i3.x, vector2i3.y];
-					List<SocketUtils.Surr> list = SocketUtils.normalNeighbors;
-					for (int i = 0; i < list.Count; i++)
+					Socket current = socketArray[currentIndex.x, currentIndex.y];
+					List<SocketUtils.Surr> offsets = SocketUtils.normalNeighbors;
+					for (int i = 0; i < offsets.Count; i++)
 					{
-						SocketUtils.Surr surr = list[i];
-						Vector2 vector3 = pathNode.position + surr.Point;
-						Vector2i vector2i4 = new Vector2i(vector3);
-						if (vector2i4.x >= 0 && vector2i4.x < array.GetLength(0) && vector2i4.y >= 0 && vector2i4.y < array.GetLength(1))
+						SocketUtils.Surr surr = offsets[i];
+						Vector2 neighborPosition = pathNode.position + surr.Point;
+						Vector2i neighborIndex = new Vector2i(neighborPosition);
+						if (neighborIndex.x >= 0 && neighborIndex.x < visited.GetLength(0) && neighborIndex.y >= 0 && neighborIndex.y < visited.GetLength(1))
 						{
-							Socket socket2 = socketArray[vector2i4.x, vector2i4.y];
+							Socket neighbor = socketArray[neighborIndex.x, neighborIndex.y];
 							// Water and Lot cells are marked visited and never queued, so routes
 							// never pass through them. Bridges are assigned later by CreatePath
 							// only when the goal itself is such a cell.
-							if (socket2.HasFlag(Socket.TypeFlags.Water))
+							if (neighbor.HasFlag(Socket.TypeFlags.Water))
 							{
-								array[vector2i4.x, vector2i4.y] = true;
+								visited[neighborIndex.x, neighborIndex.y] = true;
 							}
-							else if (socket2.HasFlag(Socket.TypeFlags.Lot))
+							else if (neighbor.HasFlag(Socket.TypeFlags.Lot))
 							{
-								array[vector2i4.x, vector2i4.y] = true;
+								visited[neighborIndex.x, neighborIndex.y] = true;
 							}
 							else
 							{
 								// Height is sampled from HeightData at each socket's area centre,
 								// not from Socket.Height.
-								float x = GenerationRules.Instance.HeightData[(int)socket.Area.center.x, (int)socket.Area.center.y];
-								float y = GenerationRules.Instance.HeightData[(int)socket2.Area.center.x, (int)socket2.Area.center.y];
-								float num = Mathf.Abs(x - y);
+								float x = GenerationRules.Instance.HeightData[(int)current.Area.center.x, (int)current.Area.center.y];
+								float y = GenerationRules.Instance.HeightData[(int)neighbor.Area.center.x, (int)neighbor.Area.center.y];
+								float heightDiff = Mathf.Abs(x - y);
 								// A height step of 4 or more between neighbours cannot be crossed
 								// at all.
-								if (!(num >= 4f))
+								if (!(heightDiff >= 4f))
 								{
 									// Height difference is the main cost. For example, a step of
 									// 0.25 costs 2500 and a flat step costs 0.
-									int num2 = (int)(num * 10000f);
-									if (socket2.HasFlag(Socket.TypeFlags.Hub) && roadFlags == Socket.TypeFlags.Country)
+									int stepCost = (int)(heightDiff * 10000f);
+									if (neighbor.HasFlag(Socket.TypeFlags.Hub) && roadFlags == Socket.TypeFlags.Country)
 									{
-										num2 += 2000;
+										stepCost += 2000;
 									}
 									// A 500 turn penalty when the step direction differs from the
 									// previous one. Diagonal offsets are never unit length, so
@@ -310,20 +310,20 @@ namespace WorldGenerationEngine
 									// turn.
 									if (pathNode.next != null && (pathNode.position - pathNode.next.position).normalized != surr.Point)
 									{
-										num2 += 500;
+										stepCost += 500;
 									}
 									// For non-country roads, reusing an existing parentless road
 									// cell is free. This overrides every penalty above, so new
 									// streets merge into old ones.
-									if (roadFlags != Socket.TypeFlags.Country && socket2.HasFlag(Socket.TypeFlags.Road) && socket2.ParentSocket == null)
+									if (roadFlags != Socket.TypeFlags.Country && neighbor.HasFlag(Socket.TypeFlags.Road) && neighbor.ParentSocket == null)
 									{
-										num2 = 0;
+										stepCost = 0;
 									}
-									if (!array[vector2i4.x, vector2i4.y])
+									if (!visited[neighborIndex.x, neighborIndex.y])
 									{
-										int num3 = pathNode.pathCost + num2;
-										minHeap.Add(new SocketUtils.PathNode(vector3, num2, num3, pathNode));
-										array[vector2i4.x, vector2i4.y] = true;
+										int pathCost = pathNode.pathCost + stepCost;
+										minHeap.Add(new SocketUtils.PathNode(neighborPosition, stepCost, pathCost, pathNode));
+										visited[neighborIndex.x, neighborIndex.y] = true;
 									}
 								}
 							}
@@ -340,23 +340,23 @@ namespace WorldGenerationEngine
 		/// </summary>
 		private static void GetMapBorderNodeCost(Socket[,] socketArray, ref Vector2i neighborPosition, ref int nodeCost)
 		{
-			int num = socketArray.GetLength(0) / 8;
-			if (neighborPosition.x < num)
+			int borderWidth = socketArray.GetLength(0) / 8;
+			if (neighborPosition.x < borderWidth)
 			{
-				nodeCost += (int)(200f * (1f - (float)neighborPosition.x / (float)num));
+				nodeCost += (int)(200f * (1f - (float)neighborPosition.x / (float)borderWidth));
 			}
-			if (neighborPosition.y < num)
+			if (neighborPosition.y < borderWidth)
 			{
-				nodeCost += (int)(200f * (1f - (float)neighborPosition.y / (float)num));
+				nodeCost += (int)(200f * (1f - (float)neighborPosition.y / (float)borderWidth));
 			}
-			int num2 = socketArray.GetLength(0) - num;
-			if (neighborPosition.x > num2)
+			int farBorderStart = socketArray.GetLength(0) - borderWidth;
+			if (neighborPosition.x > farBorderStart)
 			{
-				nodeCost += (int)(200f * ((float)(neighborPosition.x - num2) / (float)num));
+				nodeCost += (int)(200f * ((float)(neighborPosition.x - farBorderStart) / (float)borderWidth));
 			}
-			if (neighborPosition.y > num2)
+			if (neighborPosition.y > farBorderStart)
 			{
-				nodeCost += (int)(200f * ((float)(neighborPosition.y - num2) / (float)num));
+				nodeCost += (int)(200f * ((float)(neighborPosition.y - farBorderStart) / (float)borderWidth));
 			}
 		}
 		/// <summary>
@@ -366,60 +366,60 @@ namespace WorldGenerationEngine
 		/// </summary>
 		public static void SmoothTerrain(Socket[,] Sockets, int Passes = 5)
 		{
-			int length = Sockets.GetLength(0);
-			int length2 = Sockets.GetLength(1);
+			int width = Sockets.GetLength(0);
+			int depth = Sockets.GetLength(1);
 			while (Passes > 0)
 			{
 				Passes--;
-				for (int i = 0; i < length; i++)
+				for (int i = 0; i < width; i++)
 				{
-					for (int j = 0; j < length2; j++)
+					for (int j = 0; j < depth; j++)
 					{
-						int num = 0;
-						float num2 = 0f;
+						int neighborCount = 0;
+						float neighborHeightSum = 0f;
 						if (i - 1 >= 0)
 						{
-							num2 += Sockets[i - 1, j].Height;
-							num++;
+							neighborHeightSum += Sockets[i - 1, j].Height;
+							neighborCount++;
 							if (j - 1 >= 0)
 							{
-								num2 += Sockets[i - 1, j - 1].Height;
-								num++;
+								neighborHeightSum += Sockets[i - 1, j - 1].Height;
+								neighborCount++;
 							}
-							if (j + 1 < length2)
+							if (j + 1 < depth)
 							{
-								num2 += Sockets[i - 1, j + 1].Height;
-								num++;
+								neighborHeightSum += Sockets[i - 1, j + 1].Height;
+								neighborCount++;
 							}
 						}
-						if (i + 1 < length)
+						if (i + 1 < width)
 						{
-							num2 += Sockets[i + 1, j].Height;
-							num++;
+							neighborHeightSum += Sockets[i + 1, j].Height;
+							neighborCount++;
 							if (j - 1 >= 0)
 							{
-								num2 += Sockets[i + 1, j - 1].Height;
-								num++;
+								neighborHeightSum += Sockets[i + 1, j - 1].Height;
+								neighborCount++;
 							}
-							if (j + 1 < length2)
+							if (j + 1 < depth)
 							{
-								num2 += Sockets[i + 1, j + 1].Height;
-								num++;
+								neighborHeightSum += Sockets[i + 1, j + 1].Height;
+								neighborCount++;
 							}
 						}
 						if (j - 1 >= 0)
 						{
-							num2 += Sockets[i, j - 1].Height;
-							num++;
+							neighborHeightSum += Sockets[i, j - 1].Height;
+							neighborCount++;
 						}
-						if (j + 1 < length2)
+						if (j + 1 < depth)
 						{
-							num2 += Sockets[i, j + 1].Height;
-							num++;
+							neighborHeightSum += Sockets[i, j + 1].Height;
+							neighborCount++;
 						}
 						// The new value is (own + neighbour mean) / 2. For example, own 10 with
 						// mean 6 gives 8.
-						Sockets[i, j].Height = (Sockets[i, j].Height + num2 / (float)num) * 0.5f;
+						Sockets[i, j].Height = (Sockets[i, j].Height + neighborHeightSum / (float)neighborCount) * 0.5f;
 					}
 				}
 			}
@@ -438,11 +438,11 @@ namespace WorldGenerationEngine
 			{
 				_desiredHeight = lotPlaceCandidate.Height;
 			}
-			List<Lot> list = new List<Lot>(GenerationManager.Instance.wildernessPOIs);
-			list.AddRange(GenerationManager.Instance.lots);
+			List<Lot> existingLots = new List<Lot>(GenerationManager.Instance.wildernessPOIs);
+			existingLots.AddRange(GenerationManager.Instance.lots);
 			// The second-to-last argument is the height inverted into a 0..255 range. For example,
 			// height 40 gives 255 − 41 = 214. Biome 255 means no biome and sends an empty name.
-			return SocketUtils.placePrefab(prefabSpawnRule.GetRandomPrefab(lotPlaceCandidate.Area.center, _seed, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), list), lotPlaceCandidate, rotationToRoad, _desiredHeight);
+			return SocketUtils.placePrefab(prefabSpawnRule.GetRandomPrefab(lotPlaceCandidate.Area.center, _seed, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots), lotPlaceCandidate, rotationToRoad, _desiredHeight);
 		}
 		/// <summary>
 		/// Same as PlaceRandomPOI, but only the first prefab whose name contains _name is used.
@@ -455,9 +455,9 @@ namespace WorldGenerationEngine
 			{
 				_desiredHeight = lotPlaceCandidate.Height;
 			}
-			List<Lot> list = new List<Lot>(GenerationManager.Instance.wildernessPOIs);
-			list.AddRange(GenerationManager.Instance.lots);
-			List<PrefabInfo> prefabsContaining = prefabSpawnRule.GetPrefabsContaining(_name, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", lotPlaceCandidate.Area.center, default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), list);
+			List<Lot> existingLots = new List<Lot>(GenerationManager.Instance.wildernessPOIs);
+			existingLots.AddRange(GenerationManager.Instance.lots);
+			List<PrefabInfo> prefabsContaining = prefabSpawnRule.GetPrefabsContaining(_name, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", lotPlaceCandidate.Area.center, default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots);
 			if (prefabsContaining.Count == 0)
 			{
 				return null;
@@ -506,48 +506,48 @@ namespace WorldGenerationEngine
 				return null;
 			}
 			Prefab prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(prefabInfo.Name, false, false, true);
-			int num = (rotationToRoad == -1) ? SocketUtils.getRotationToRoad(lotPlaceCandidate) : rotationToRoad;
-			if ((int)(lotPlaceCandidate.IndexX + SocketUtils.socketNeighbors[num].x) >= GenerationRules.Instance.Sockets.GetLength(0))
+			int roadRotation = (rotationToRoad == -1) ? SocketUtils.getRotationToRoad(lotPlaceCandidate) : rotationToRoad;
+			if ((int)(lotPlaceCandidate.IndexX + SocketUtils.socketNeighbors[roadRotation].x) >= GenerationRules.Instance.Sockets.GetLength(0))
 			{
 				return null;
 			}
-			if ((int)(lotPlaceCandidate.IndexY + SocketUtils.socketNeighbors[num].y) >= GenerationRules.Instance.Sockets.GetLength(1))
+			if ((int)(lotPlaceCandidate.IndexY + SocketUtils.socketNeighbors[roadRotation].y) >= GenerationRules.Instance.Sockets.GetLength(1))
 			{
 				return null;
 			}
 			// Effective rotation is the prefab's own north offset plus the road direction, taken
 			// mod 4. Odd rotations swap the X and Z sizes.
-			byte b = (byte)(((byte)prefab.rotationToFaceNorth + num) % 4);
-			int num2 = ((int)b % 2 == 0) ? prefab.size.x : prefab.size.z;
-			int num3 = ((int)b % 2 == 0) ? prefab.size.z : prefab.size.x;
+			byte rotation = (byte)(((byte)prefab.rotationToFaceNorth + roadRotation) % 4);
+			int sizeX = ((int)rotation % 2 == 0) ? prefab.size.x : prefab.size.z;
+			int sizeZ = ((int)rotation % 2 == 0) ? prefab.size.z : prefab.size.x;
 			// Footprint in sockets with one block of margin on each side and 8 blocks per socket.
 			// For example, size 30 gives ceil(32/8) = 4 sockets.
-			Vector2i vector2i = new Vector2i(Mathf.CeilToInt((float)(num2 + 2) / 8f), Mathf.CeilToInt((float)(num3 + 2) / 8f));
-			Vector2i vector2i2 = new Vector2i((int)lotPlaceCandidate.IndexX, (int)lotPlaceCandidate.IndexY);
+			Vector2i sizeInSockets = new Vector2i(Mathf.CeilToInt((float)(sizeX + 2) / 8f), Mathf.CeilToInt((float)(sizeZ + 2) / 8f));
+			Vector2i placeIndex = new Vector2i((int)lotPlaceCandidate.IndexX, (int)lotPlaceCandidate.IndexY);
 			// For up and right facings the footprint is shifted back, so it ends at the candidate
 			// socket instead of starting there.
-			if (num == 0)
+			if (roadRotation == 0)
 			{
-				vector2i2.y = vector2i2.y - vector2i.y + 1;
+				placeIndex.y = placeIndex.y - sizeInSockets.y + 1;
 			}
-			else if (num == 1)
+			else if (roadRotation == 1)
 			{
-				vector2i2.x = vector2i2.x - vector2i.x + 1;
+				placeIndex.x = placeIndex.x - sizeInSockets.x + 1;
 			}
 			// World block origin of the prefab inside the candidate socket's area. For up and
 			// right facings it is aligned to the far edge of the area.
-			Vector2i vector2i3 = new Vector2i(lotPlaceCandidate.Area.min.x, lotPlaceCandidate.Area.min.y);
-			if (num == 0)
+			Vector2i spawnPosition = new Vector2i(lotPlaceCandidate.Area.min.x, lotPlaceCandidate.Area.min.y);
+			if (roadRotation == 0)
 			{
-				vector2i3 = new Vector2i(lotPlaceCandidate.Area.min.x, lotPlaceCandidate.Area.max.y - num3);
+				spawnPosition = new Vector2i(lotPlaceCandidate.Area.min.x, lotPlaceCandidate.Area.max.y - sizeZ);
 			}
-			else if (num == 1)
+			else if (roadRotation == 1)
 			{
-				vector2i3 = new Vector2i(lotPlaceCandidate.Area.max.x - num2, lotPlaceCandidate.Area.min.y);
+				spawnPosition = new Vector2i(lotPlaceCandidate.Area.max.x - sizeX, lotPlaceCandidate.Area.min.y);
 			}
-			for (int i = vector2i2.x; i < vector2i2.x + vector2i.x; i++)
+			for (int i = placeIndex.x; i < placeIndex.x + sizeInSockets.x; i++)
 			{
-				for (int j = vector2i2.y; j < vector2i2.y + vector2i.y; j++)
+				for (int j = placeIndex.y; j < placeIndex.y + sizeInSockets.y; j++)
 				{
 					Socket socket;
 					if (!GenerationRules.Instance.TryGetSocketByGridPos(i, j, out socket))
@@ -570,15 +570,15 @@ namespace WorldGenerationEngine
 			}
 			lotPlaceCandidate.Height = _desiredHeight;
 			// World coordinates are centred, so half of WorldSize is subtracted. The stored
-			// rotation is the inverse of b.
-			Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), prefab.location, new Vector3i(vector2i3.x - GenerationRules.Instance.WorldSize / 2, Mathf.CeilToInt(_desiredHeight + 1f + prefab.yOffset), vector2i3.y - GenerationRules.Instance.WorldSize / 2), (byte)((4 - (int)b) % 4), prefab, 0));
-			lot.SizeInSockets = vector2i;
-			lot.SpawnSocketIndex = vector2i2;
+			// rotation is the inverse of the effective rotation.
+			Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), prefab.location, new Vector3i(spawnPosition.x - GenerationRules.Instance.WorldSize / 2, Mathf.CeilToInt(_desiredHeight + 1f + prefab.yOffset), spawnPosition.y - GenerationRules.Instance.WorldSize / 2), (byte)((4 - (int)rotation) % 4), prefab, 0));
+			lot.SizeInSockets = sizeInSockets;
+			lot.SpawnSocketIndex = placeIndex;
 			lot.WorldSpawnCenter = lotPlaceCandidate.Area.center;
 			// The claimed area is the area checked above.
-			for (int k = vector2i2.x; k < vector2i2.x + vector2i.x; k++)
+			for (int k = placeIndex.x; k < placeIndex.x + sizeInSockets.x; k++)
 			{
-				for (int l = vector2i2.y; l < vector2i2.y + vector2i.y; l++)
+				for (int l = placeIndex.y; l < placeIndex.y + sizeInSockets.y; l++)
 				{
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.Lot);
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.UseSocketHeight);
@@ -664,8 +664,8 @@ namespace WorldGenerationEngine
 			private List<int> roadCache;
 			private int roadHash;
 			private int lenModSave;
-			private List<Vector2> list1;
-			private List<Vector2> list2;
+			private List<Vector2> savedPositions;
+			private List<Vector2> savedHeadings;
 			private List<Path> paths;
 			private Vector2 currentPosition;
 			private Vector2 movementVector;
@@ -703,25 +703,25 @@ namespace WorldGenerationEngine
 			{
 				for (int i = 0; i < SocketUtils.RoadCreator.Level; i++)
 				{
-					string text = string.Empty;
-					string b = this.axiom;
-					for (int j = 0; j < b.Length; j++)
+					string expanded = string.Empty;
+					string source = this.axiom;
+					for (int j = 0; j < source.Length; j++)
 					{
-						char c = b[j];
+						char c = source[j];
 						if (hubRule.StreetGenData.Rules.ContainsKey(c.ToString()))
 						{
-							text += hubRule.StreetGenData.Rules[c.ToString()];
+							expanded += hubRule.StreetGenData.Rules[c.ToString()];
 						}
 						else if (c == '*')
 						{
-							text += hubRule.StreetGenData.AltCommands[this.rand.NextInt(0, hubRule.StreetGenData.AltCommands.Length)];
+							expanded += hubRule.StreetGenData.AltCommands[this.rand.NextInt(0, hubRule.StreetGenData.AltCommands.Length)];
 						}
 						else
 						{
-							text += c;
+							expanded += c;
 						}
 					}
-					this.axiom = text;
+					this.axiom = expanded;
 				}
 			}
 			/// <summary>
@@ -731,8 +731,8 @@ namespace WorldGenerationEngine
 			public List<Path> CreateRoads(Socket startPosition, HubRule hubRule, string startAxiom, int level, int maxDistance = 100)
 			{
 				this.roadCache = new List<int>();
-				this.list1 = new List<Vector2>();
-				this.list2 = new List<Vector2>();
+				this.savedPositions = new List<Vector2>();
+				this.savedHeadings = new List<Vector2>();
 				this.lenModSave = hubRule.StreetGenData.LengthMultiplier;
 				this.paths = new List<Path>();
 				this.axiom = startAxiom;
@@ -801,18 +801,18 @@ namespace WorldGenerationEngine
 					// '[' pushes position and heading. lenModSave is a single value, not a stack,
 					// so nested brackets restore only the last saved LenMod.
 					case '[':
-						this.list1.Add(this.currentPosition);
-						this.list2.Add(this.movementVector);
+						this.savedPositions.Add(this.currentPosition);
+						this.savedHeadings.Add(this.movementVector);
 						this.lenModSave = SocketUtils.RoadCreator.LenMod;
 						break;
 					// An unmatched ']' indexes an empty list and throws, so the rule sets must
 					// keep brackets balanced.
 					case ']':
-						this.currentPosition = this.list1[this.list1.Count - 1];
-						this.movementVector = this.list2[this.list2.Count - 1];
+						this.currentPosition = this.savedPositions[this.savedPositions.Count - 1];
+						this.movementVector = this.savedHeadings[this.savedHeadings.Count - 1];
 						SocketUtils.RoadCreator.LenMod = this.lenModSave;
-						this.list1.RemoveAt(this.list1.Count - 1);
-						this.list2.RemoveAt(this.list2.Count - 1);
+						this.savedPositions.RemoveAt(this.savedPositions.Count - 1);
+						this.savedHeadings.RemoveAt(this.savedHeadings.Count - 1);
 						break;
 					}
 				}
@@ -830,32 +830,32 @@ namespace WorldGenerationEngine
 			private int maxDistance;
 			public List<Path> CreateRoads(Socket startPosition, HubRule hubRule, int maxDistance)
 			{
-				List<Path> list = new List<Path>();
+				List<Path> roads = new List<Path>();
 				this.startPosition = startPosition.Index;
 				this.maxDistance = maxDistance;
-				int num = 4;
-				int num2 = 6;
-				int num3 = 8;
-				List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem> list2 = new List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>
+				int minSteps = 4;
+				int maxSteps = 6;
+				int stepLength = 8;
+				List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem> queue = new List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>
 				{
-					new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(startPosition.Index, startPosition.Index + new Vector2i(1, 0) * (num3 * GenerationRules.Instance.Random.NextInt(num, num2)), 2, 0)
+					new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(startPosition.Index, startPosition.Index + new Vector2i(1, 0) * (stepLength * GenerationRules.Instance.Random.NextInt(minSteps, maxSteps)), 2, 0)
 				};
-				while (list2.Count > 0 && list.Count < 2000)
+				while (queue.Count > 0 && roads.Count < 2000)
 				{
 					// Sorted again on every iteration, so lower Priority values are taken first.
-					list2 = list2.OrderBy((SocketUtils.PopDensityRoadCreator.PriorityQueueItem qi) => qi.Priority).ToList<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>();
-					SocketUtils.PopDensityRoadCreator.PriorityQueueItem priorityQueueItem = list2[0];
-					list2.RemoveAt(0);
+					queue = queue.OrderBy((SocketUtils.PopDensityRoadCreator.PriorityQueueItem qi) => qi.Priority).ToList<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>();
+					SocketUtils.PopDensityRoadCreator.PriorityQueueItem priorityQueueItem = queue[0];
+					queue.RemoveAt(0);
 					if (this.localConstraintsValid(priorityQueueItem))
 					{
-						list.Add(new Path(priorityQueueItem.PathStart, priorityQueueItem.PathEnd, priorityQueueItem.Lanes, Socket.TypeFlags.Street));
-						list2.AddRange(this.getGlobalGoals(priorityQueueItem));
+						roads.Add(new Path(priorityQueueItem.PathStart, priorityQueueItem.PathEnd, priorityQueueItem.Lanes, Socket.TypeFlags.Street));
+						queue.AddRange(this.getGlobalGoals(priorityQueueItem));
 						// Toggles after each accepted segment, so the next branches alternate
 						// between running along the flow and across it.
 						this.major = !this.major;
 					}
 				}
-				return list;
+				return roads;
 			}
 			/// <summary>
 			/// Proposes one branch from each end of the segment. Each branch is 6 × a random factor
@@ -863,61 +863,61 @@ namespace WorldGenerationEngine
 			/// </summary>
 			private List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem> getGlobalGoals(SocketUtils.PopDensityRoadCreator.PriorityQueueItem _pqi)
 			{
-				List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem> list = new List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>();
+				List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem> goals = new List<SocketUtils.PopDensityRoadCreator.PriorityQueueItem>();
 				Socket socket;
-				Vector2i vector2i = _pqi.PathEnd - _pqi.PathStart;
+				Vector2i direction = _pqi.PathEnd - _pqi.PathStart;
 				// Reduces the direction to a unit axis vector, with X taking precedence. A zero
 				// vector becomes (0,−1).
-				if (vector2i.x == 0)
+				if (direction.x == 0)
 				{
-					vector2i.y = ((vector2i.y > 0) ? 1 : -1);
-					vector2i.x = 0;
+					direction.y = ((direction.y > 0) ? 1 : -1);
+					direction.x = 0;
 				}
 				else
 				{
-					vector2i.x = ((vector2i.x > 0) ? 1 : -1);
-					vector2i.y = 0;
+					direction.x = ((direction.x > 0) ? 1 : -1);
+					direction.y = 0;
 				}
-				int num = 1;
-				int num2 = 2;
-				int num3 = 4;
-				int num4 = 6;
-				Socket socket2;
+				int priorityOffset = 1;
+				int minSteps = 2;
+				int maxSteps = 4;
+				int stepLength = 6;
+				Socket endSocket;
 				if (GenerationRules.Instance.TryGetSocketByGridPos(_pqi.PathEnd.x, _pqi.PathEnd.y, out socket))
 				{
 					if (this.major)
 					{
-						vector2i = XUtils.GetNormalRight(socket.DownhillFlowVector);
+						direction = XUtils.GetNormalRight(socket.DownhillFlowVector);
 					}
 					else
 					{
-						vector2i = socket.DownhillFlowVector;
+						direction = socket.DownhillFlowVector;
 					}
-					Vector2i vector2i2 = socket.Index + vector2i * (num4 * GenerationRules.Instance.Random.NextInt(num2, num3));
-					if (GenerationRules.Instance.TryGetSocketByGridPos(vector2i2.x, vector2i2.y, out socket2))
+					Vector2i branchEnd = socket.Index + direction * (stepLength * GenerationRules.Instance.Random.NextInt(minSteps, maxSteps));
+					if (GenerationRules.Instance.TryGetSocketByGridPos(branchEnd.x, branchEnd.y, out endSocket))
 					{
-						list.Add(new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(socket.Index, socket2.Index, 2, _pqi.Priority + 1 + num));
-						num++;
+						goals.Add(new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(socket.Index, endSocket.Index, 2, _pqi.Priority + 1 + priorityOffset));
+						priorityOffset++;
 					}
 				}
 				if (GenerationRules.Instance.TryGetSocketByGridPos(_pqi.PathStart.x, _pqi.PathStart.y, out socket))
 				{
 					if (this.major)
 					{
-						vector2i = XUtils.GetNormalLeft(socket.DownhillFlowVector);
+						direction = XUtils.GetNormalLeft(socket.DownhillFlowVector);
 					}
 					else
 					{
-						vector2i = socket.DownhillFlowVector * -1;
+						direction = socket.DownhillFlowVector * -1;
 					}
-					Vector2i vector2i3 = socket.Index + vector2i * (num4 * GenerationRules.Instance.Random.NextInt(num2, num3));
-					if (GenerationRules.Instance.TryGetSocketByGridPos(vector2i3.x, vector2i3.y, out socket2))
+					Vector2i branchEnd = socket.Index + direction * (stepLength * GenerationRules.Instance.Random.NextInt(minSteps, maxSteps));
+					if (GenerationRules.Instance.TryGetSocketByGridPos(branchEnd.x, branchEnd.y, out endSocket))
 					{
-						list.Add(new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(socket.Index, socket2.Index, 2, _pqi.Priority + 1 + num));
-						num++;
+						goals.Add(new SocketUtils.PopDensityRoadCreator.PriorityQueueItem(socket.Index, endSocket.Index, 2, _pqi.Priority + 1 + priorityOffset));
+						priorityOffset++;
 					}
 				}
-				return list;
+				return goals;
 			}
 			/// <summary>
 			/// Accepts, truncates or rejects a proposed segment. Truncating calls
@@ -926,16 +926,16 @@ namespace WorldGenerationEngine
 			/// </summary>
 			private bool localConstraintsValid(SocketUtils.PopDensityRoadCreator.PriorityQueueItem _pqi)
 			{
-				Vector2i b = _pqi.PathEnd - _pqi.PathStart;
-				if (b.x == 0)
+				Vector2i direction = _pqi.PathEnd - _pqi.PathStart;
+				if (direction.x == 0)
 				{
-					b.y = ((b.y > 0) ? 1 : -1);
-					b.x = 0;
+					direction.y = ((direction.y > 0) ? 1 : -1);
+					direction.x = 0;
 				}
 				else
 				{
-					b.x = ((b.x > 0) ? 1 : -1);
-					b.y = 0;
+					direction.x = ((direction.x > 0) ? 1 : -1);
+					direction.y = 0;
 				}
 				if (Vector2.Distance(new Vector2((float)this.startPosition.x, (float)this.startPosition.y), new Vector2((float)_pqi.PathStart.x, (float)_pqi.PathStart.y)) > (float)this.maxDistance)
 				{
@@ -946,7 +946,7 @@ namespace WorldGenerationEngine
 					int nextCount = Mathf.Min(5, _pqi.Length);
 					// Interior cells with more than one street cell beside them, across the
 					// segment's direction, reject it. This keeps parallel streets apart.
-					if (i > 0 && i < _pqi.Length - 1 && this.GetNeighborCountWithRoad(_pqi.SocketPath[i].IndexX, _pqi.SocketPath[i].IndexY, b, nextCount) > 1)
+					if (i > 0 && i < _pqi.Length - 1 && this.GetNeighborCountWithRoad(_pqi.SocketPath[i].IndexX, _pqi.SocketPath[i].IndexY, direction, nextCount) > 1)
 					{
 						return false;
 					}
@@ -985,9 +985,9 @@ namespace WorldGenerationEngine
 						// onto it.
 						if (i == _pqi.Length - 1)
 						{
-							Vector2i vector2i = _pqi.SocketPath[i].Index + _pqi.Normal;
+							Vector2i beyondEnd = _pqi.SocketPath[i].Index + _pqi.Normal;
 							Socket socket;
-							if (GenerationRules.Instance.TryGetSocketByGridPos(vector2i.x, vector2i.y, out socket) && socket.HasFlag(Socket.TypeFlags.Road))
+							if (GenerationRules.Instance.TryGetSocketByGridPos(beyondEnd.x, beyondEnd.y, out socket) && socket.HasFlag(Socket.TypeFlags.Road))
 							{
 								_pqi.ModifyPathEndIndex(socket.Index);
 								return _pqi.Length > 3;
@@ -999,7 +999,7 @@ namespace WorldGenerationEngine
 			}
 			private int GetNeighborCountWithHeight(int _x, int _y, byte height, int radius = 1)
 			{
-				int num = 0;
+				int count = 0;
 				Socket socket;
 				for (int i = _x - radius; i <= _x + radius; i++)
 				{
@@ -1007,11 +1007,11 @@ namespace WorldGenerationEngine
 					{
 						if ((_x != i || _y != j) && GenerationRules.Instance.TryGetSocketByGridPos(i, j, out socket) && socket.Height == (float)height)
 						{
-							num++;
+							count++;
 						}
 					}
 				}
-				return num;
+				return count;
 			}
 			/// <summary>
 			/// Counts street cells on the line through (_x,_y) perpendicular to _dir, out to radius
@@ -1019,7 +1019,7 @@ namespace WorldGenerationEngine
 			/// </summary>
 			private int GetNeighborCountWithRoad(int _x, int _y, Vector2i _dir, int radius = 1)
 			{
-				int num = 0;
+				int count = 0;
 				Socket socket;
 				Vector2i normalRight = XUtils.GetNormalRight(_dir);
 				Vector2i normalLeft = XUtils.GetNormalLeft(_dir);
@@ -1029,11 +1029,11 @@ namespace WorldGenerationEngine
 					{
 						if ((_x != i || _y != j) && GenerationRules.Instance.TryGetSocketByGridPos(i, j, out socket) && socket.HasFlag(Socket.TypeFlags.Street))
 						{
-							num++;
+							count++;
 						}
 					}
 				}
-				return num;
+				return count;
 			}
 			private bool major = true;
 			/// <summary>

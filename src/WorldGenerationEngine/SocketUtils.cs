@@ -343,20 +343,20 @@ namespace WorldGenerationEngine
 			int borderWidth = socketArray.GetLength(0) / 8;
 			if (neighborPosition.x < borderWidth)
 			{
-				nodeCost += (int)(200f * (1f - (float)neighborPosition.x / (float)borderWidth));
+				nodeCost += (int)(200f * (1f - neighborPosition.x / (float)borderWidth));
 			}
 			if (neighborPosition.y < borderWidth)
 			{
-				nodeCost += (int)(200f * (1f - (float)neighborPosition.y / (float)borderWidth));
+				nodeCost += (int)(200f * (1f - neighborPosition.y / (float)borderWidth));
 			}
 			int farBorderStart = socketArray.GetLength(0) - borderWidth;
 			if (neighborPosition.x > farBorderStart)
 			{
-				nodeCost += (int)(200f * ((float)(neighborPosition.x - farBorderStart) / (float)borderWidth));
+				nodeCost += (int)(200f * ((neighborPosition.x - farBorderStart) / (float)borderWidth));
 			}
 			if (neighborPosition.y > farBorderStart)
 			{
-				nodeCost += (int)(200f * ((float)(neighborPosition.y - farBorderStart) / (float)borderWidth));
+				nodeCost += (int)(200f * ((neighborPosition.y - farBorderStart) / (float)borderWidth));
 			}
 		}
 		/// <summary>
@@ -419,7 +419,7 @@ namespace WorldGenerationEngine
 						}
 						// The new value is (own + neighbour mean) / 2. For example, own 10 with
 						// mean 6 gives 8.
-						Sockets[i, j].Height = (Sockets[i, j].Height + neighborHeightSum / (float)neighborCount) * 0.5f;
+						Sockets[i, j].Height = (Sockets[i, j].Height + neighborHeightSum / neighborCount) * 0.5f;
 					}
 				}
 			}
@@ -442,7 +442,7 @@ namespace WorldGenerationEngine
 			existingLots.AddRange(GenerationManager.Instance.lots);
 			// The second-to-last argument is the height inverted into a 0..255 range. For example,
 			// height 40 gives 255 − 41 = 214. Biome 255 means no biome and sends an empty name.
-			return SocketUtils.placePrefab(prefabSpawnRule.GetRandomPrefab(lotPlaceCandidate.Area.center, _seed, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots), lotPlaceCandidate, rotationToRoad, _desiredHeight);
+			return SocketUtils.placePrefab(prefabSpawnRule.GetRandomPrefab(lotPlaceCandidate.Area.center, _seed, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[lotPlaceCandidate.Biome] : "", default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots), lotPlaceCandidate, rotationToRoad, _desiredHeight);
 		}
 		/// <summary>
 		/// Same as PlaceRandomPOI, but only the first prefab whose name contains _name is used.
@@ -457,7 +457,7 @@ namespace WorldGenerationEngine
 			}
 			List<Lot> existingLots = new List<Lot>(GenerationManager.Instance.wildernessPOIs);
 			existingLots.AddRange(GenerationManager.Instance.lots);
-			List<PrefabInfo> prefabsContaining = prefabSpawnRule.GetPrefabsContaining(_name, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[(int)lotPlaceCandidate.Biome] : "", lotPlaceCandidate.Area.center, default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots);
+			List<PrefabInfo> prefabsContaining = prefabSpawnRule.GetPrefabsContaining(_name, _townshipType, _zoningType, (lotPlaceCandidate.Biome != 255) ? BiomeDefinition.BiomeNames[lotPlaceCandidate.Biome] : "", lotPlaceCandidate.Area.center, default(Vector2), 255 - (int)(lotPlaceCandidate.Height + 1f), existingLots);
 			if (prefabsContaining.Count == 0)
 			{
 				return null;
@@ -507,23 +507,23 @@ namespace WorldGenerationEngine
 			}
 			Prefab prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(prefabInfo.Name, false, false, true);
 			int roadRotation = (rotationToRoad == -1) ? SocketUtils.getRotationToRoad(lotPlaceCandidate) : rotationToRoad;
-			if ((int)(lotPlaceCandidate.IndexX + SocketUtils.socketNeighbors[roadRotation].x) >= GenerationRules.Instance.Sockets.GetLength(0))
+			if (lotPlaceCandidate.IndexX + SocketUtils.socketNeighbors[roadRotation].x >= GenerationRules.Instance.Sockets.GetLength(0))
 			{
 				return null;
 			}
-			if ((int)(lotPlaceCandidate.IndexY + SocketUtils.socketNeighbors[roadRotation].y) >= GenerationRules.Instance.Sockets.GetLength(1))
+			if (lotPlaceCandidate.IndexY + SocketUtils.socketNeighbors[roadRotation].y >= GenerationRules.Instance.Sockets.GetLength(1))
 			{
 				return null;
 			}
 			// Effective rotation is the prefab's own north offset plus the road direction, taken
 			// mod 4. Odd rotations swap the X and Z sizes.
 			byte rotation = (byte)(((byte)prefab.rotationToFaceNorth + roadRotation) % 4);
-			int sizeX = ((int)rotation % 2 == 0) ? prefab.size.x : prefab.size.z;
-			int sizeZ = ((int)rotation % 2 == 0) ? prefab.size.z : prefab.size.x;
+			int sizeX = (rotation % 2 == 0) ? prefab.size.x : prefab.size.z;
+			int sizeZ = (rotation % 2 == 0) ? prefab.size.z : prefab.size.x;
 			// Footprint in sockets with one block of margin on each side and 8 blocks per socket.
 			// For example, size 30 gives ceil(32/8) = 4 sockets.
-			Vector2i sizeInSockets = new Vector2i(Mathf.CeilToInt((float)(sizeX + 2) / 8f), Mathf.CeilToInt((float)(sizeZ + 2) / 8f));
-			Vector2i placeIndex = new Vector2i((int)lotPlaceCandidate.IndexX, (int)lotPlaceCandidate.IndexY);
+			Vector2i sizeInSockets = new Vector2i(Mathf.CeilToInt((sizeX + 2) / 8f), Mathf.CeilToInt((sizeZ + 2) / 8f));
+			Vector2i placeIndex = new Vector2i(lotPlaceCandidate.IndexX, lotPlaceCandidate.IndexY);
 			// For up and right facings the footprint is shifted back, so it ends at the candidate
 			// socket instead of starting there.
 			if (roadRotation == 0)
@@ -571,7 +571,7 @@ namespace WorldGenerationEngine
 			lotPlaceCandidate.Height = _desiredHeight;
 			// World coordinates are centred, so half of WorldSize is subtracted. The stored
 			// rotation is the inverse of the effective rotation.
-			Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), prefab.location, new Vector3i(spawnPosition.x - GenerationRules.Instance.WorldSize / 2, Mathf.CeilToInt(_desiredHeight + 1f + prefab.yOffset), spawnPosition.y - GenerationRules.Instance.WorldSize / 2), (byte)((4 - (int)rotation) % 4), prefab, 0));
+			Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), prefab.location, new Vector3i(spawnPosition.x - GenerationRules.Instance.WorldSize / 2, Mathf.CeilToInt(_desiredHeight + 1f + prefab.yOffset), spawnPosition.y - GenerationRules.Instance.WorldSize / 2), (byte)((4 - rotation) % 4), prefab, 0));
 			lot.SizeInSockets = sizeInSockets;
 			lot.SpawnSocketIndex = placeIndex;
 			lot.WorldSpawnCenter = lotPlaceCandidate.Area.center;
@@ -582,13 +582,12 @@ namespace WorldGenerationEngine
 				{
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.Lot);
 					GenerationRules.Instance.Sockets[k, l].AddFlag(Socket.TypeFlags.UseSocketHeight);
-					GenerationRules.Instance.Sockets[k, l].Height = (float)Mathf.CeilToInt(_desiredHeight);
+					GenerationRules.Instance.Sockets[k, l].Height = Mathf.CeilToInt(_desiredHeight);
 					GenerationRules.Instance.Sockets[k, l].Flatten();
 					lot.UsedSockets.Add(GenerationRules.Instance.Sockets[k, l]);
 				}
 			}
-			int spawnedCount = prefabInfo.SpawnedCount;
-			prefabInfo.SpawnedCount = spawnedCount + 1;
+			prefabInfo.SpawnedCount++;
 			return lot;
 		}
 		/// <summary>
@@ -746,10 +745,10 @@ namespace WorldGenerationEngine
 					this.rand.SetSeed(GenerationRules.Instance.Seed + string.Format("x:{0} y:{1}", startPosition.Area.center.x.ToCultureInvariantString(), startPosition.Area.center.y.ToCultureInvariantString()).GetHashCode());
 				}
 				this.generateAxiom(hubRule);
-				this.currentPosition = new Vector2((float)startPosition.IndexX, (float)startPosition.IndexY);
+				this.currentPosition = new Vector2(startPosition.IndexX, startPosition.IndexY);
 				// The turtle starts at the hub socket heading +y, moving length sockets per F
 				// (times LenMod).
-				this.movementVector = new Vector2(0f, (float)this.length);
+				this.movementVector = new Vector2(0f, this.length);
 				startPosition.AddFlag(Socket.TypeFlags.Road);
 				if (this.rand == null)
 				{
@@ -764,13 +763,13 @@ namespace WorldGenerationEngine
 					switch (this.axiom[i])
 					{
 					case 'F':
-						this.moveVect = this.movementVector * (float)SocketUtils.RoadCreator.LenMod;
+						this.moveVect = this.movementVector * SocketUtils.RoadCreator.LenMod;
 						this.nextPos = this.currentPosition + this.moveVect;
 						if (GenerationRules.Instance.TryGetSocketByGridPos(Mathf.FloorToInt(this.currentPosition.x), Mathf.FloorToInt(this.currentPosition.y), out this.currSocket) && GenerationRules.Instance.TryGetSocketByGridPos(Mathf.FloorToInt(this.nextPos.x), Mathf.FloorToInt(this.nextPos.y), out this.nextSocket))
 						{
 							// A move whose target lies beyond maxDistance is not taken. The
 							// current cell is marked PavedRoad and the turtle stays where it is.
-							if (Vector2.Distance(new Vector2((float)startPosition.Index.x, (float)startPosition.Index.y), new Vector2((float)this.nextSocket.Index.x, (float)this.nextSocket.Index.y)) > (float)maxDistance)
+							if (Vector2.Distance(new Vector2(startPosition.Index.x, startPosition.Index.y), new Vector2(this.nextSocket.Index.x, this.nextSocket.Index.y)) > maxDistance)
 							{
 								this.currSocket.AddFlag(Socket.TypeFlags.PavedRoad);
 							}
@@ -781,7 +780,7 @@ namespace WorldGenerationEngine
 								// The hash is a sum of the two endpoint hashes, so A→B and B→A
 								// give the same key, and a segment is only emitted once in either
 								// direction.
-								this.roadHash = new Vector2((float)this.currSocket.IndexX, (float)this.currSocket.IndexY).ToCultureInvariantString().GetHashCode() + new Vector2((float)this.nextSocket.IndexX, (float)this.nextSocket.IndexY).ToCultureInvariantString().GetHashCode();
+								this.roadHash = new Vector2(this.currSocket.IndexX, this.currSocket.IndexY).ToCultureInvariantString().GetHashCode() + new Vector2(this.nextSocket.IndexX, this.nextSocket.IndexY).ToCultureInvariantString().GetHashCode();
 								if (!this.roadCache.Contains(this.roadHash))
 								{
 									this.roadCache.Add(this.roadHash);
@@ -937,7 +936,7 @@ namespace WorldGenerationEngine
 					direction.x = ((direction.x > 0) ? 1 : -1);
 					direction.y = 0;
 				}
-				if (Vector2.Distance(new Vector2((float)this.startPosition.x, (float)this.startPosition.y), new Vector2((float)_pqi.PathStart.x, (float)_pqi.PathStart.y)) > (float)this.maxDistance)
+				if (Vector2.Distance(new Vector2(this.startPosition.x, this.startPosition.y), new Vector2(_pqi.PathStart.x, _pqi.PathStart.y)) > this.maxDistance)
 				{
 					return false;
 				}
@@ -1005,7 +1004,7 @@ namespace WorldGenerationEngine
 				{
 					for (int j = _y - radius; j <= _y + radius; j++)
 					{
-						if ((_x != i || _y != j) && GenerationRules.Instance.TryGetSocketByGridPos(i, j, out socket) && socket.Height == (float)height)
+						if ((_x != i || _y != j) && GenerationRules.Instance.TryGetSocketByGridPos(i, j, out socket) && socket.Height == height)
 						{
 							count++;
 						}

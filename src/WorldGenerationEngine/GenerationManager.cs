@@ -200,7 +200,7 @@ namespace WorldGenerationEngine
 
         private void InitializeSocketData()
         {
-            MicroStopwatch generationStopwatchSmall2 = new MicroStopwatch(true);
+            MicroStopwatch socketStopwatch = new MicroStopwatch(true);
 
             GenerationRules.Instance.HeightData = new float[GenerationRules.Instance.WorldSize, GenerationRules.Instance.WorldSize];
 
@@ -311,13 +311,13 @@ namespace WorldGenerationEngine
 
             GC.Collect();
 
-            int runningDetailThreads2 = 0;
+            int runningBiomeThreads = 0;
 
 
 
-            int detailCount2 = 0;
+            int biomeDetailCount = 0;
 
-            int lastFullPerc2 = 0;
+            int lastBiomePerc = 0;
 
             string biomeReadout = Localization.Get("xuiWorldGenerationDetailBiomeData");
 
@@ -331,7 +331,7 @@ namespace WorldGenerationEngine
                         {
                             int arrayPosX = ((Vector2i)_taskInfo.parameter).x;
                             int arrayPosY = ((Vector2i)_taskInfo.parameter).y;
-                            System.Threading.Interlocked.Increment(ref runningDetailThreads2);
+                            System.Threading.Interlocked.Increment(ref runningBiomeThreads);
 
                             for (int k = 0; k < 8; k++)
                             {
@@ -351,17 +351,17 @@ namespace WorldGenerationEngine
 
                         }, new Vector2i(i, j), (_taskInfo, _exception) =>
                         {
-                            detailCount2++;
-                            System.Threading.Interlocked.Decrement(ref runningDetailThreads2);
+                            biomeDetailCount++;
+                            System.Threading.Interlocked.Decrement(ref runningBiomeThreads);
 
-                            int perc = Mathf.FloorToInt((detailCount2 / (float)maxDetailCount) * 100);
-                            GenerationManager.Instance.SetMessage(String.Format(biomeReadout, perc), GenerationRules.Instance.DediVerbose && GameManager.IsDedicatedServer && lastFullPerc2 != perc);
-                            lastFullPerc2 = perc;
+                            int perc = Mathf.FloorToInt((biomeDetailCount / (float)maxDetailCount) * 100);
+                            GenerationManager.Instance.SetMessage(String.Format(biomeReadout, perc), GenerationRules.Instance.DediVerbose && GameManager.IsDedicatedServer && lastBiomePerc != perc);
+                            lastBiomePerc = perc;
 
                         }, true, true);
 
                         //multi-thread limiter
-                        while (runningDetailThreads2 > maxThreadCount)
+                        while (runningBiomeThreads > maxThreadCount)
                         {
 
                         }
@@ -372,11 +372,11 @@ namespace WorldGenerationEngine
             {
                 Log.Error(e.Message);
                 Log.Error(e.StackTrace);
-                detailCount2 = maxDetailCount;
+                biomeDetailCount = maxDetailCount;
             }
             // Biome data must be complete before the sockets are built, and before the biome
             // caches and stamps are released below.
-            while (detailCount2 < maxDetailCount)
+            while (biomeDetailCount < maxDetailCount)
             {
 
             }
@@ -600,9 +600,9 @@ namespace WorldGenerationEngine
                 }
             }
 
-            generationStopwatchSmall2.Stop();
+            socketStopwatch.Stop();
 
-            SetMessage(String.Format(Localization.Get("xuiWorldGenerationSocketGenerationFinal"), (int)generationStopwatchSmall2.Elapsed.TotalMinutes, generationStopwatchSmall2.Elapsed.Seconds), true);
+            SetMessage(String.Format(Localization.Get("xuiWorldGenerationSocketGenerationFinal"), (int)socketStopwatch.Elapsed.TotalMinutes, socketStopwatch.Elapsed.Seconds), true);
         }
 
         private void GenerateInterstates()
@@ -742,7 +742,7 @@ namespace WorldGenerationEngine
             int playerRoadSpacing = Mathf.RoundToInt(40f * (GenerationRules.Instance.WorldSize / 8192f));
 
             //Maximum number of player spawns
-            int hwiy = Mathf.CeilToInt(GenerationRules.Instance.WorldSize * 0.0057f);
+            int playerSpawnsLeft = Mathf.CeilToInt(GenerationRules.Instance.WorldSize * 0.0057f);
 
             //Generate Player Spawn Locations
             GenerationRules.Instance.PlayerSpawns = new List<GenerationRules.PlayerSpawn>();
@@ -789,9 +789,9 @@ namespace WorldGenerationEngine
                         if (highways[i].SocketPath[j].IndexX > 100 && highways[i].SocketPath[j].IndexX < GenerationRules.Instance.Sockets.GetLength(0) - 100 && highways[i].SocketPath[j].IndexY > 100 && highways[i].SocketPath[j].IndexY < GenerationRules.Instance.Sockets.GetLength(1) - 100)
                         {
                             //If the current index is within bounds.
-                            if (hwiy > 0 && GenerationRules.Instance.Random.Range(0, 1f) > .5f && highways[i].SocketPath[j].Biome == PINE_FOREST)
+                            if (playerSpawnsLeft > 0 && GenerationRules.Instance.Random.Range(0, 1f) > .5f && highways[i].SocketPath[j].Biome == PINE_FOREST)
                             {
-                                hwiy--;
+                                playerSpawnsLeft--;
                                 // Spawn points use the socket area position and socket height,
                                 // with a random yaw in [0, 360).
                                 GenerationRules.Instance.PlayerSpawns.Add(new GenerationRules.PlayerSpawn(new Vector3(highways[i].SocketPath[j].Area.x, highways[i].SocketPath[j].Height, highways[i].SocketPath[j].Area.y), GenerationRules.Instance.Random.Range(0, 360)));
@@ -818,7 +818,7 @@ namespace WorldGenerationEngine
             //Neighbors
             Vector2i neighbor = Vector2i.zero;
 
-            int lastX = 100;
+            int edgeMargin = 100;
             int ix;
             int j = 10;
             // Country roads must exist before wilderness POIs, because the POIs are placed along
@@ -843,8 +843,8 @@ namespace WorldGenerationEngine
 
                     // Roads closer than 100 sockets to any edge get no POIs, which also keeps the
                     // offset and driveway lookups below within the grid.
-                    if (countryRoads[i].SocketPath[ix].IndexX >= lastX && countryRoads[i].SocketPath[ix].IndexX < GenerationRules.Instance.Sockets.GetLength(0) - lastX
-                        && countryRoads[i].SocketPath[ix].IndexY >= lastX && countryRoads[i].SocketPath[ix].IndexY < GenerationRules.Instance.Sockets.GetLength(1) - lastX
+                    if (countryRoads[i].SocketPath[ix].IndexX >= edgeMargin && countryRoads[i].SocketPath[ix].IndexX < GenerationRules.Instance.Sockets.GetLength(0) - edgeMargin
+                        && countryRoads[i].SocketPath[ix].IndexY >= edgeMargin && countryRoads[i].SocketPath[ix].IndexY < GenerationRules.Instance.Sockets.GetLength(1) - edgeMargin
                         && !countryRoads[i].SocketPath[ix].HasFlag(Socket.TypeFlags.Street) && !countryRoads[i].SocketPath[ix].HasFlag(Socket.TypeFlags.Bridge) && !countryRoads[i].SocketPath[ix].HasFlag(Socket.TypeFlags.Hub))
                     {
                         Lot lot;
@@ -1117,18 +1117,18 @@ namespace WorldGenerationEngine
                 int cityMax = 1024;
                 int townMax = 768;
                 int ruralMax = 512;
-                int rng = GenerationRules.Instance.Random.NextInt(ruralMax, cityMax);
+                int townSize = GenerationRules.Instance.Random.NextInt(ruralMax, cityMax);
                 bool isCity = false;
                 bool isTown = false;
                 bool isRural = false;
 
 
 
-                if (rng >= ruralMax + (cityMax - ruralMax) * .66666666f)
+                if (townSize >= ruralMax + (cityMax - ruralMax) * .66666666f)
                 {
                     isCity = true;
                 }
-                else if (rng >= ruralMax + (cityMax - ruralMax) * .33333333f)
+                else if (townSize >= ruralMax + (cityMax - ruralMax) * .33333333f)
                 {
                     isTown = true;
                 }
@@ -1137,13 +1137,13 @@ namespace WorldGenerationEngine
                 // cap is reached it is downgraded to rural, resizing it each time.
                 if (isCity && cityCount >= maxCity)
                 {
-                    rng = townMax;
+                    townSize = townMax;
                     isTown = true;
                     isCity = false;
                 }
                 if (isTown && townCount >= maxTown)
                 {
-                    rng = ruralMax;
+                    townSize = ruralMax;
                     isTown = false;
                     isRural = true;
                 }
@@ -1181,9 +1181,9 @@ namespace WorldGenerationEngine
                 }
 
                 //This also gets the ruleset based off valid cells.
-                townBuilder = new SocketTownBuilder(townSocket.Index, new Vector2i(rng / 8, rng / 8), WorldGenerationRules.Instance.CurrentRuleset.GetRandomCellRule(townSocket.Index, GenerationRules.Instance.Seed).GetRandomHubRule(new Vector2(townSocket.Index.x, townSocket.Index.y), GenerationRules.Instance.Seed), townName);
+                townBuilder = new SocketTownBuilder(townSocket.Index, new Vector2i(townSize / 8, townSize / 8), WorldGenerationRules.Instance.CurrentRuleset.GetRandomCellRule(townSocket.Index, GenerationRules.Instance.Seed).GetRandomHubRule(new Vector2(townSocket.Index.x, townSocket.Index.y), GenerationRules.Instance.Seed), townName);
 
-                bool check = true;
+                bool noOverlap = true;
 
                 //Checks for town overlaps.
                 for (int k = 0; k < TownBuilders.Count; k++)
@@ -1191,13 +1191,13 @@ namespace WorldGenerationEngine
                     // A town is rejected if any earlier town contains its centre or overlaps it.
                     if (TownBuilders[k].townBounds.Contains(townBuilder.townBounds.center) || TownBuilders[k].townBounds.Overlaps(townBuilder.townBounds))
                     {
-                        check = false;
+                        noOverlap = false;
                         break;
                     }
                 }
 
                 //Generates the town blueprint
-                if (check && townBuilder.GenerateTownLayout(townHeightMap[x, z] + 1))
+                if (noOverlap && townBuilder.GenerateTownLayout(townHeightMap[x, z] + 1))
                 {
                     if (isCity)
                         cityCount++;
@@ -1223,9 +1223,9 @@ namespace WorldGenerationEngine
             {
                 // Each town's highway link is also added to highways, so country roads branch from
                 // it later.
-                List<Path> highway1 = TownBuilders[i].RunHighway();
-                paths.AddRange(highway1);
-                highways.AddRange(highway1);
+                List<Path> townHighways = TownBuilders[i].RunHighway();
+                paths.AddRange(townHighways);
+                highways.AddRange(townHighways);
 
                 TownBuilders[i].GenerateLots();
                 lots.AddRange(TownBuilders[i].getLots());
@@ -1357,13 +1357,13 @@ namespace WorldGenerationEngine
 
                 // The count uses width twice, so the percentage is right only for square maps.
                 count = GenerationRules.Instance.BiomeMap.width * GenerationRules.Instance.BiomeMap.width;
-                int pixelCount2 = 0;
+                int pixelCount = 0;
                 writePercentReadout = Localization.Get("xuiWorldGenerationWritingBiome");
                 for (int i = 0; i < GenerationRules.Instance.BiomeMap.width; i++)
                 {
                     for (int j = 0; j < GenerationRules.Instance.BiomeMap.height; j++)
                     {
-                        pixelCount2++;
+                        pixelCount++;
 
                         // BiomeData values are used directly as indexes into BiomeColors.
                         Color biomeColor = GameUtils.UIntToColor(BiomeDefinition.BiomeColors[GenerationRules.Instance.BiomeData[i, j]], false);
@@ -1372,7 +1372,7 @@ namespace WorldGenerationEngine
                         if (stopWatchDisplay.ElapsedMilliseconds >= 2000)
                         {
                             stopWatchDisplay.ResetAndRestart();
-                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount2 / (float)count) * 100)), true);
+                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount / (float)count) * 100)), true);
 
                             if (!GameManager.IsDedicatedServer)
                                 yield return null;
@@ -1382,8 +1382,8 @@ namespace WorldGenerationEngine
                 if (GenerationRules.Instance.OutputBiomes)
                 {
                     GenerationRules.Instance.BiomeMap.Apply();
-                    byte[] bytes2 = GenerationRules.Instance.BiomeMap.EncodeToPNG();
-                    File.WriteAllBytes(_worldpath + "/biomes.png", bytes2);
+                    byte[] biomePng = GenerationRules.Instance.BiomeMap.EncodeToPNG();
+                    File.WriteAllBytes(_worldpath + "/biomes.png", biomePng);
                 }
 
                 //radiation map
@@ -1391,13 +1391,13 @@ namespace WorldGenerationEngine
                     yield return null;
 
                 count = GenerationRules.Instance.RadiationMap.width * GenerationRules.Instance.RadiationMap.width;
-                pixelCount2 = 0;
+                pixelCount = 0;
                 writePercentReadout = Localization.Get("xuiWorldGenerationWritingRadiation");
                 for (int i = 0; i < GenerationRules.Instance.RadiationMap.width; i++)
                 {
                     for (int j = 0; j < GenerationRules.Instance.RadiationMap.height; j++)
                     {
-                        pixelCount2++;
+                        pixelCount++;
 
                         if (GenerationRules.Instance.RadiationData[i, j] == 0)
                         {
@@ -1446,7 +1446,7 @@ namespace WorldGenerationEngine
                         if (stopWatchDisplay.ElapsedMilliseconds >= 2000)
                         {
                             stopWatchDisplay.ResetAndRestart();
-                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount2 / (float)count) * 100)), true);
+                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount / (float)count) * 100)), true);
 
                             if (!GameManager.IsDedicatedServer)
                                 yield return null;
@@ -1455,8 +1455,8 @@ namespace WorldGenerationEngine
                 }
 
                 GenerationRules.Instance.RadiationMap.Apply();
-                byte[] bytes3 = GenerationRules.Instance.RadiationMap.EncodeToPNG();
-                File.WriteAllBytes(_worldpath + "/radiation.png", bytes3);
+                byte[] radiationPng = GenerationRules.Instance.RadiationMap.EncodeToPNG();
+                File.WriteAllBytes(_worldpath + "/radiation.png", radiationPng);
             }
 
 
@@ -1555,7 +1555,7 @@ namespace WorldGenerationEngine
 
                 float[] heightDataCopy = new float[GenerationRules.Instance.HeightData.GetLength(0) * GenerationRules.Instance.HeightData.GetLength(1)];
                 count = GenerationRules.Instance.HeightData.GetLength(0) * GenerationRules.Instance.HeightData.GetLength(1);
-                int pixelCount2 = 1;
+                int pixelCount = 1;
                 writePercentReadout = Localization.Get("xuiWorldGenerationWritingTerrainToFile");
                 for (int i = 0; i < GenerationRules.Instance.HeightData.GetLength(0); i++)
                 {
@@ -1576,12 +1576,12 @@ namespace WorldGenerationEngine
                             GenerationRules.Instance.TerrainMap.SetPixel(i, j, new UnityEngine.Color(color, color, color));
                         }
 
-                        pixelCount2++;
+                        pixelCount++;
 
                         if (stopWatchDisplay.ElapsedMilliseconds >= 2000)
                         {
                             stopWatchDisplay.ResetAndRestart();
-                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount2 / (float)count) * 100)), true);
+                            GenerationManager.Instance.SetMessage(String.Format(writePercentReadout, (int)((pixelCount / (float)count) * 100)), true);
 
                             if (!GameManager.IsDedicatedServer)
                                 yield return null;

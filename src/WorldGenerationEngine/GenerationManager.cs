@@ -494,7 +494,7 @@ namespace WorldGenerationEngine
                     for (int k = 0; k < Socket.NeighborsEightWay.Count; k++)
                     {
                         Socket s2;
-                        if (s.GetNeighborSocket((Socket.DirEightWay)(sbyte)k, out s2))
+                        if (s.GetNeighborSocket((Socket.DirEightWay)k, out s2))
                         {
 
                             // Adds the direction toward every lower neighbour, so the flow vector
@@ -543,7 +543,7 @@ namespace WorldGenerationEngine
                 {
                     for (int j = 0; j < GenerationRules.Instance.RadiationData.GetLength(1); j++)
                     {
-                        GenerationRules.Instance.RadiationData[i, j] = (byte)0;
+                        GenerationRules.Instance.RadiationData[i, j] = 0;
 
                         Socket s;
 
@@ -1497,11 +1497,11 @@ namespace WorldGenerationEngine
                         case 0:
                             drawDebugOverlayData(i, j);
                             break;
-                        case (byte)1:
+                        case 1:
                             detailColor = GenerationRules.Instance.ASPHALTGROUND;
                             GenerationRules.Instance.SplatMap3DisplayTex.SetPixel(i, j, new Color(0.0f, 0.0f, 0.0f, 1f));
                             break;
-                        case (byte)2:
+                        case 2:
                             detailColor = GenerationRules.Instance.GRAVELGROUND;
                             GenerationRules.Instance.SplatMap3DisplayTex.SetPixel(i, j, new Color(0.5f, 0.5f, 0.5f, 1f));
                             break;

@@ -507,7 +507,7 @@ namespace WorldGenerationEngine
             {
                 if (NeighborsEightWay[i] == _normal)
                 {
-                    return (DirEightWay)(sbyte)i;
+                    return (DirEightWay)i;
                 }
             }
             return DirEightWay.None;

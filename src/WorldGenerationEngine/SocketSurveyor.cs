@@ -96,10 +96,10 @@ namespace WorldGenerationEngine
                 
                 if (found)
                 {
-                    seedPosition = new Vector2i((int)socket.IndexX, (int)socket.IndexY);
+                    seedPosition = new Vector2i(socket.IndexX, socket.IndexY);
 
                     //Finds bounding box for city
-                    area = new Rect((int)socket.IndexX, (int)socket.IndexY, 0, 0);
+                    area = new Rect(socket.IndexX, socket.IndexY, 0, 0);
                     // Clearing the visited list here frees it; floodFill allocates a fresh one on
                     // its next call.
                     checkedSockets = null;

@@ -517,10 +517,10 @@ namespace WorldGenerationEngine
             {
                 for (int j = 0; j < paths[i].SocketPath.Count; j++)
                 {
-                    minX = Mathf.Min(minX, (int)paths[i].SocketPath[j].IndexX);
-                    maxX = Mathf.Max(maxX, (int)paths[i].SocketPath[j].IndexX);
-                    minY = Mathf.Min(minY, (int)paths[i].SocketPath[j].IndexY);
-                    maxY = Mathf.Max(maxY, (int)paths[i].SocketPath[j].IndexY);
+                    minX = Mathf.Min(minX, paths[i].SocketPath[j].IndexX);
+                    maxX = Mathf.Max(maxX, paths[i].SocketPath[j].IndexX);
+                    minY = Mathf.Min(minY, paths[i].SocketPath[j].IndexY);
+                    maxY = Mathf.Max(maxY, paths[i].SocketPath[j].IndexY);
                     valid = true;
                 }
             }

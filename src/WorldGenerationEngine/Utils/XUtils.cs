@@ -85,7 +85,7 @@ namespace WorldGenerationEngine.Utils
 
         public static Vector2 ToVector2(Vector2i input)
         {
-            return new Vector2((float)input.x, (float)input.y);
+            return new Vector2(input.x, input.y);
         }
 
         public static Vector2i ToVector2i(Vector2 input)

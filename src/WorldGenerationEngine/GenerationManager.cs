@@ -820,7 +820,7 @@ namespace WorldGenerationEngine
 
             int edgeMargin = 100;
             int ix;
-            int j = 10;
+            int step = 10;
             // Country roads must exist before wilderness POIs, because the POIs are placed along
             // them.
             GenerateCountryRoads();
@@ -839,7 +839,7 @@ namespace WorldGenerationEngine
 
                     // The default step is 10 sockets; a placed lot sets the step to five times its
                     // size so the next lot does not crowd it.
-                    j = 10;
+                    step = 10;
 
                     // Roads closer than 100 sockets to any edge get no POIs, which also keeps the
                     // offset and driveway lookups below within the grid.
@@ -860,7 +860,7 @@ namespace WorldGenerationEngine
                             if (lot != null)
                             {
                                 // A 4-socket-wide lot moves the next try 20 sockets down the road.
-                                j = lot.SizeInSockets.x * 5;
+                                step = lot.SizeInSockets.x * 5;
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
                             }
@@ -868,7 +868,7 @@ namespace WorldGenerationEngine
                             lot = SocketUtils.PlaceRandomPOI(GenerationRules.Instance.Sockets[countryRoads[i].SocketPath[ix].IndexX, countryRoads[i].SocketPath[ix].IndexY - 2], GenerationRules.Instance.Seed, null, 0, "wilderness", "", true, height);
                             if (lot != null)
                             {
-                                j = Mathf.Max(j, lot.SizeInSockets.x * 5);
+                                step = Mathf.Max(step, lot.SizeInSockets.x * 5);
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
                             }
@@ -880,7 +880,7 @@ namespace WorldGenerationEngine
                             lot = SocketUtils.PlaceRandomPOI(GenerationRules.Instance.Sockets[countryRoads[i].SocketPath[ix].IndexX + 2, countryRoads[i].SocketPath[ix].IndexY], GenerationRules.Instance.Seed, null, 1, "wilderness", "", true, height);
                             if (lot != null)
                             {
-                                j = lot.SizeInSockets.y * 5;
+                                step = lot.SizeInSockets.y * 5;
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
                             }
@@ -889,7 +889,7 @@ namespace WorldGenerationEngine
                             lot = SocketUtils.PlaceRandomPOI(GenerationRules.Instance.Sockets[countryRoads[i].SocketPath[ix].IndexX - 2, countryRoads[i].SocketPath[ix].IndexY], GenerationRules.Instance.Seed, null, 3, "wilderness", "", true, height);
                             if (lot != null)
                             {
-                                j = Mathf.Max(j, lot.SizeInSockets.y * 5);
+                                step = Mathf.Max(step, lot.SizeInSockets.y * 5);
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
                             }
@@ -904,7 +904,7 @@ namespace WorldGenerationEngine
                             {
                                 // For diagonal roads the step comes from the lot's geometric mean
                                 // side; a 4x9 lot gives sqrt(36) = 6, so the step is 30.
-                                j = (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5;
+                                step = (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5;
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
 
@@ -922,7 +922,7 @@ namespace WorldGenerationEngine
                                 lot = SocketUtils.PlaceRandomPOI(GenerationRules.Instance.Sockets[countryRoads[i].SocketPath[ix].IndexX + 2, countryRoads[i].SocketPath[ix].IndexY - 2], GenerationRules.Instance.Seed, null, 0, "wilderness", "", true, height);
                                 if (lot != null)
                                 {
-                                    j = Mathf.Max(j, (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5);
+                                    step = Mathf.Max(step, (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5);
                                     lots.Add(lot);
                                     wildernessPOIs.Add(lot);
 
@@ -943,7 +943,7 @@ namespace WorldGenerationEngine
 
                             if (lot != null)
                             {
-                                j = (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5;
+                                step = (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5;
                                 lots.Add(lot);
                                 wildernessPOIs.Add(lot);
 
@@ -957,7 +957,7 @@ namespace WorldGenerationEngine
                                 lot = SocketUtils.PlaceRandomPOI(GenerationRules.Instance.Sockets[countryRoads[i].SocketPath[ix].IndexX - 2, countryRoads[i].SocketPath[ix].IndexY - 2], GenerationRules.Instance.Seed, null, 0, "wilderness", "", true, height);
                                 if (lot != null)
                                 {
-                                    j = Mathf.Max(j, (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5);
+                                    step = Mathf.Max(step, (int)Mathf.Sqrt(lot.SizeInSockets.x * lot.SizeInSockets.y) * 5);
                                     lots.Add(lot);
                                     wildernessPOIs.Add(lot);
 
@@ -975,7 +975,7 @@ namespace WorldGenerationEngine
                     }
                     // Advances along the road even when no lot was placed, so the while loop
                     // always moves forward.
-                    ix += j;
+                    ix += step;
                 }
             }
 

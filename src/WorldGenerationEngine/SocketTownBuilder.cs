@@ -61,7 +61,7 @@ namespace WorldGenerationEngine
         Vector2i spawnPosition;
 
         Socket tmpSkt;
-        Prefab tmpP;
+        Prefab prefab;
         PrefabInfo prefabInfo;
 
         List<Lot> lots = new List<Lot>();                           //List of lots in this hub
@@ -179,7 +179,7 @@ namespace WorldGenerationEngine
                         continue;
                     }
 
-                    tmpP = GenerationRules.Instance.PrefabDecorator.GetPrefab(prefabInfo.Name, false, false, true);
+                    prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(prefabInfo.Name, false, false, true);
 
                     int road = getRotationToRoad(socket);
 
@@ -188,15 +188,15 @@ namespace WorldGenerationEngine
                     if (socket.IndexX + neighbors[road].x >= GenerationRules.Instance.Sockets.GetLength(0) || socket.IndexY + neighbors[road].y >= GenerationRules.Instance.Sockets.GetLength(1))
                         continue;
                     
-                    rotToNorth = (byte)tmpP.rotationToFaceNorth;
+                    rotToNorth = (byte)prefab.rotationToFaceNorth;
                     
                     // Masking with 3 keeps the rotation in 0..3 even when road exceeds rotToNorth,
                     // e.g. (1 - 3) & 3 = 2.
                     fullLeftRotations = (byte)((rotToNorth - road) & 3);
 
                     // Odd rotations turn the prefab a quarter turn, so its X and Z sizes swap.
-                    prefabSizeX = (fullLeftRotations == 0 || fullLeftRotations == 2) ? tmpP.size.x : tmpP.size.z;
-                    prefabSizeZ = (fullLeftRotations == 0 || fullLeftRotations == 2) ? tmpP.size.z : tmpP.size.x;
+                    prefabSizeX = (fullLeftRotations == 0 || fullLeftRotations == 2) ? prefab.size.x : prefab.size.z;
+                    prefabSizeZ = (fullLeftRotations == 0 || fullLeftRotations == 2) ? prefab.size.z : prefab.size.x;
 
                     // One socket is taken as 8 units; two units of margin are added before
                     // rounding up, e.g. a 14-unit prefab needs 2 sockets.
@@ -310,7 +310,7 @@ namespace WorldGenerationEngine
                                 {
                                     place = false; break;
                                 }
-                                if (Mathf.Abs(tmpSkt.Height - height) > tmpP.size.y / 2)
+                                if (Mathf.Abs(tmpSkt.Height - height) > prefab.size.y / 2)
                                 {
                                     place = false; break;
                                 }
@@ -338,7 +338,7 @@ namespace WorldGenerationEngine
 
                         // World position is centred on the world by subtracting half its size; Y
                         // sits one unit above street height plus the prefab offset.
-                        Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), tmpP.location, new Vector3i(spawnPosition.x - (GenerationRules.Instance.WorldSize / 2), height + tmpP.yOffset + 1, spawnPosition.y - (GenerationRules.Instance.WorldSize / 2)), fullLeftRotations, tmpP, 0));   //create lot history
+                        Lot lot = new Lot(new PrefabInstance(GenerationRules.Instance.PrefabDecorator.GetNextId(), prefab.location, new Vector3i(spawnPosition.x - (GenerationRules.Instance.WorldSize / 2), height + prefab.yOffset + 1, spawnPosition.y - (GenerationRules.Instance.WorldSize / 2)), fullLeftRotations, prefab, 0));   //create lot history
 
                         lot.SizeInSockets = gridSize;
                         lot.SpawnSocketIndex = placePoint;
@@ -358,7 +358,7 @@ namespace WorldGenerationEngine
                             }
                         }
 
-                        var allowedZones = tmpP.GetAllowedZones();
+                        var allowedZones = prefab.GetAllowedZones();
                         foreach (var zone in allowedZones)
                         {
                             // Only the first residential zone counts, so a prefab is added to

@@ -193,7 +193,7 @@ namespace WorldGenerationEngine
             Random = new Utils.RandomNumberGenerator(Seed);
             TownNameGenerator = new RandomTownNameGenerator();
             TownStreetGenerator = new SocketUtils.RoadCreator();
-            Sockets = new Socket[WorldSize / 8, WorldSize / 8];
+            Sockets = new Socket[WorldSize / Socket.Size, WorldSize / Socket.Size];
             TotalSocketCount = Sockets.GetLength(0) * Sockets.GetLength(1);
             WaterSources = new List<WaterInfo>();
             TerrainMap = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, false);
@@ -215,7 +215,7 @@ namespace WorldGenerationEngine
             Random = new Utils.RandomNumberGenerator(Seed);
             TownNameGenerator = new RandomTownNameGenerator();
             TownStreetGenerator = new SocketUtils.RoadCreator();
-            Sockets = new Socket[WorldSize / 8, WorldSize / 8];
+            Sockets = new Socket[WorldSize / Socket.Size, WorldSize / Socket.Size];
             TotalSocketCount = Sockets.GetLength(0) * Sockets.GetLength(1);
             WaterSources = new List<WaterInfo>();
             // The old maps hold native memory until they are destroyed.

@@ -173,7 +173,7 @@ namespace WorldGenerationEngine
 
             // Grid index times Size gives the world-space footprint; index (3, 5) covers x 24 to
             // 31 and y 40 to 47.
-            this.Area = new RectInt(_indexX * 8, _indexY * 8, 8, 8);
+            this.Area = new RectInt(_indexX * Size, _indexY * Size, Size, Size);
             if (_generateDetailTerrain)
             {
                 // Height and Biome are filled in later on a background thread, so until onFinish

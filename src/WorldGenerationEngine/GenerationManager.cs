@@ -489,7 +489,7 @@ namespace WorldGenerationEngine
                     }
 
                     //calculate smoothness and downhill vector
-                    Vector2i tmpVector = Vector2i.zero;
+                    Vector2i downhillSum = Vector2i.zero;
                     int neighborCount = 0;
                     for (int k = 0; k < Socket.NeighborsEightWay.Count; k++)
                     {
@@ -501,7 +501,7 @@ namespace WorldGenerationEngine
                             // points along the average downhill direction.
                             if (s2.Height < s.Height)
                             {
-                                tmpVector += Socket.NeighborsEightWay[k];
+                                downhillSum += Socket.NeighborsEightWay[k];
                                 neighborCount++;
                             }
 
@@ -525,7 +525,7 @@ namespace WorldGenerationEngine
                     {
                         // Integer division truncates toward zero; two lower neighbours at (1,0)
                         // and (1,1) sum to (2,1) and give (1,0).
-                        s.DownhillFlowVector = new Vector2i(tmpVector.x / neighborCount, tmpVector.y / neighborCount);
+                        s.DownhillFlowVector = new Vector2i(downhillSum.x / neighborCount, downhillSum.y / neighborCount);
                     }
 
                     // Fraction of land neighbours within 1 height unit, scaled to 0-255; 6 of 8
@@ -1886,26 +1886,26 @@ namespace WorldGenerationEngine
                     for (int i = 0; i < GenerationRules.Instance.WaterSources.Count; i++)
                     {
                         WaterInfo waterInfo = GenerationRules.Instance.WaterSources[i];
-                        string str = "    <Water pos=\"" + waterInfo.pos.x + ", " + waterInfo.pos.y + ", " + waterInfo.pos.z + "\"";
+                        string line = "    <Water pos=\"" + waterInfo.pos.x + ", " + waterInfo.pos.y + ", " + waterInfo.pos.z + "\"";
                         // Bounds that are exactly zero are left out of the file.
                         if (waterInfo.minX != 0)
                         {
-                            str = str + " minx=\"" + waterInfo.minX + "\"";
+                            line += " minx=\"" + waterInfo.minX + "\"";
                         }
                         if (waterInfo.maxX != 0)
                         {
-                            str = str + " maxx=\"" + waterInfo.maxX + "\"";
+                            line += " maxx=\"" + waterInfo.maxX + "\"";
                         }
                         if (waterInfo.minZ != 0)
                         {
-                            str = str + " minz=\"" + waterInfo.minZ + "\"";
+                            line += " minz=\"" + waterInfo.minZ + "\"";
                         }
                         if (waterInfo.maxZ != 0)
                         {
-                            str = str + " maxz=\"" + waterInfo.maxZ + "\"";
+                            line += " maxz=\"" + waterInfo.maxZ + "\"";
                         }
-                        str += "/>";
-                        sw.WriteLine(str);
+                        line += "/>";
+                        sw.WriteLine(line);
                     }
                 }
                 sw.WriteLine("</WaterSources>");

@@ -539,7 +539,7 @@ namespace WorldGenerationEngine
 
         int GetNeighborCountWithRoad(int _x, int _y, int radius=1)
         {
-            int neighbors = 0;
+            int roadNeighborCount = 0;
             for (int x = _x - radius; x <= _x + radius; x++)
             {
                 for (int y = _y - radius; y <= _y + radius; y++)
@@ -552,13 +552,13 @@ namespace WorldGenerationEngine
                     {
                         if (socket.HasFlag(Socket.TypeFlags.Road))
                         {
-                            neighbors++;
+                            roadNeighborCount++;
                         }
                     }
                 }
             }
 
-            return neighbors;
+            return roadNeighborCount;
         }
 
         /// <summary>

@@ -142,11 +142,11 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num = 0f;
+                            float prob = 0f;
                             // A prob that fails to parse leaves the FilterData default in place.
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num, 0, -1, NumberStyles.Any))
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num;
+                                filterData.Probability = prob;
                             }
                         }
                         // Only a value with a comma and no dot counts as a grid position, so
@@ -213,10 +213,10 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = cellRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = cellRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            cellRule.PathRadius = num;
+                            cellRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("hub_rule"))
@@ -227,10 +227,10 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                probability = num2;
+                                probability = prob;
                             }
                         }
                         // Within one cell rule, the first occurrence of a name wins and later
@@ -248,10 +248,10 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num3 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num3, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                probability = num3;
+                                probability = prob;
                             }
                         }
                         if (cellRuleName != string.Empty && !cellRule.WildernessRules.ContainsKey(cellRuleName))
@@ -322,10 +322,10 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = hubRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = hubRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            hubRule.PathRadius = num;
+                            hubRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("prefab_rule"))
@@ -340,10 +340,10 @@ namespace WorldGenerationEngine.Input
                         filterData.Probability = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num2;
+                                filterData.Probability = prob;
                             }
                         }
                         if (prefabRuleName != string.Empty && !hubRule.PrefabSpawnRules.ContainsKey(prefabRuleName))
@@ -359,19 +359,19 @@ namespace WorldGenerationEngine.Input
                         hubRule.StreetGenData.Level = RoadCreator.Level;
                         if (ics.HasAttribute("level"))
                         {
-                            int result = 0;
-                            if (int.TryParse(ics.GetAttribute("level"), out result))
+                            int level = 0;
+                            if (int.TryParse(ics.GetAttribute("level"), out level))
                             {
-                                hubRule.StreetGenData.Level = result;
+                                hubRule.StreetGenData.Level = level;
                             }
                         }
                         hubRule.StreetGenData.LengthMultiplier = RoadCreator.LenMod;
                         if (ics.HasAttribute("length_multiplier"))
                         {
-                            int result2 = 0;
-                            if (int.TryParse(ics.GetAttribute("length_multiplier"), out result2))
+                            int lengthMultiplier = 0;
+                            if (int.TryParse(ics.GetAttribute("length_multiplier"), out lengthMultiplier))
                             {
-                                hubRule.StreetGenData.LengthMultiplier = result2;
+                                hubRule.StreetGenData.LengthMultiplier = lengthMultiplier;
                             }
                         }
                         RulesFromXml.parseStreetGenData(hubRule.StreetGenData, ics, ref _rulesFound);
@@ -456,10 +456,10 @@ namespace WorldGenerationEngine.Input
                     XmlElement ics = (XmlElement)childNode2;
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = wildernessRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = wildernessRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            wildernessRule.PathRadius = num;
+                            wildernessRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("prefab_rule"))
@@ -473,10 +473,10 @@ namespace WorldGenerationEngine.Input
                         filterData.Probability = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num2;
+                                filterData.Probability = prob;
                             }
                         }
                         if (prefabRuleName != string.Empty && !wildernessRule.PrefabSpawnRules.ContainsKey(prefabRuleName))
@@ -534,10 +534,10 @@ namespace WorldGenerationEngine.Input
                         item.Prob = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                item.Prob = num;
+                                item.Prob = prob;
                             }
                         }
                         // Defaults when the attributes are absent or unparsable: minimum repeat
@@ -546,28 +546,28 @@ namespace WorldGenerationEngine.Input
                         item.MinRepeatDistance = 300;
                         if (ics.HasAttribute("min_repeat_distance"))
                         {
-                            int num2 = 0;
-                            if (StringParsers.TryParseSInt32(ics.GetAttribute("min_repeat_distance"), out num2, 0, -1, NumberStyles.Integer))
+                            int minRepeatDistance = 0;
+                            if (StringParsers.TryParseSInt32(ics.GetAttribute("min_repeat_distance"), out minRepeatDistance, 0, -1, NumberStyles.Integer))
                             {
-                                item.MinRepeatDistance = num2;
+                                item.MinRepeatDistance = minRepeatDistance;
                             }
                         }
                         item.MinCount = 1;
                         if (ics.HasAttribute("min_count"))
                         {
-                            int result = 0;
-                            if (int.TryParse(ics.GetAttribute("min_count"), out result))
+                            int minCount = 0;
+                            if (int.TryParse(ics.GetAttribute("min_count"), out minCount))
                             {
-                                item.MinCount = result;
+                                item.MinCount = minCount;
                             }
                         }
                         item.MaxCount = 10;
                         if (ics.HasAttribute("max_count"))
                         {
-                            int result2 = 0;
-                            if (int.TryParse(ics.GetAttribute("max_count"), out result2))
+                            int maxCount = 0;
+                            if (int.TryParse(ics.GetAttribute("max_count"), out maxCount))
                             {
-                                item.MaxCount = result2;
+                                item.MaxCount = maxCount;
                             }
                         }
                         prefabSpawnRule.prefabs.Add(item);
@@ -718,10 +718,10 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("path_radius"))
                         {
-                            int num = item.PathRadius;
-                            if (int.TryParse(ics.GetAttribute("path_radius"), out num))
+                            int pathRadius = item.PathRadius;
+                            if (int.TryParse(ics.GetAttribute("path_radius"), out pathRadius))
                             {
-                                item.PathRadius = num;
+                                item.PathRadius = pathRadius;
                             }
                         }
                         hubLayout.Streets.Add(item);
@@ -749,10 +749,10 @@ namespace WorldGenerationEngine.Input
                         // that does not parse as an int leaves it at 0.
                         if (ics.HasAttribute("rotation_to_road"))
                         {
-                            int num2 = item2.RotationFromNorth;
-                            if (int.TryParse(ics.GetAttribute("rotation_to_road"), out num2))
+                            int rotation = item2.RotationFromNorth;
+                            if (int.TryParse(ics.GetAttribute("rotation_to_road"), out rotation))
                             {
-                                item2.RotationFromNorth = num2;
+                                item2.RotationFromNorth = rotation;
                             }
                         }
                         // A lot naming a prefab takes neither size nor zoning; only prefab-less
@@ -988,17 +988,17 @@ namespace WorldGenerationEngine.Input
                 XmlElement line = (XmlElement)childNode;
                 if (line.Name.Equals("property"))
                 {
-                    string empty = string.Empty;
+                    string propertyName = string.Empty;
                     string value = string.Empty;
                     if (line.HasAttribute("name"))
                     {
-                        empty = line.GetAttribute("name");
+                        propertyName = line.GetAttribute("name");
                         if (line.HasAttribute("value"))
                         {
                             value = line.GetAttribute("value");
                             // A repeated property name keeps its last value; a property with a
                             // name but no value is left out.
-                            dictionary[empty] = value;
+                            dictionary[propertyName] = value;
                         }
                     }
                 }

@@ -858,23 +858,23 @@ namespace WorldGenerationEngine.Input
                             }
                             // The type is matched case-sensitively, so the XML must spell it
                             // exactly as the enum member.
-                            LibNoiseModuleTypes libNoiseModuleTypes = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
+                            LibNoiseModuleTypes moduleType = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
                             // Modules can only refer to modules defined earlier in the same
                             // generator, because parseModule looks up sources in ModuleDataDict as
                             // it stands now. A forward reference makes parseModule return null,
                             // and that null is still stored under the name.
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, libNoiseModuleTypes);
+                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, moduleType);
                             if (name != "")
                             {
-                                TGMCustom.IModuleData item = default(TGMCustom.IModuleData);
-                                item.module = module;
-                                item.type = libNoiseModuleTypes;
-                                item.seedAdditive = addSeed;
-                                item.noSeed = noseed;
+                                TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
+                                moduleData.module = module;
+                                moduleData.type = moduleType;
+                                moduleData.seedAdditive = addSeed;
+                                moduleData.noSeed = noseed;
                                 // A later module with the same name overwrites the earlier entry;
                                 // modules built before that keep their reference to the earlier
                                 // object.
-                                tGMCustom.ModuleDataDict[name] = item;
+                                tGMCustom.ModuleDataDict[name] = moduleData;
                             }
                         }
                         // Output is resolved at the point the element appears, so it has to follow
@@ -945,16 +945,16 @@ namespace WorldGenerationEngine.Input
                             {
                                 continue;
                             }
-                            LibNoiseModuleTypes libNoiseModuleTypes = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, libNoiseModuleTypes);
+                            LibNoiseModuleTypes moduleType = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
+                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, moduleType);
                             if (name != "")
                             {
-                                TGMCustom.IModuleData item = default(TGMCustom.IModuleData);
-                                item.module = module;
-                                item.type = libNoiseModuleTypes;
-                                item.seedAdditive = addSeed;
-                                item.noSeed = noseed;
-                                tGMCustom.ModuleDataDict[name] = item;
+                                TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
+                                moduleData.module = module;
+                                moduleData.type = moduleType;
+                                moduleData.seedAdditive = addSeed;
+                                moduleData.noSeed = noseed;
+                                tGMCustom.ModuleDataDict[name] = moduleData;
                             }
                         }
                         if (ics.Name.Equals("output") && ics.HasAttribute("module"))
@@ -1104,8 +1104,8 @@ namespace WorldGenerationEngine.Input
                         {
                             // "bounds" is read as a pair, x giving the lower and y the upper bound
                             // passed to SetBounds.
-                            Vector2 vector = StringParsers.ParseVector2(dictionary["bounds"]);
-                            clampOutput.SetBounds(vector.x, vector.y);
+                            Vector2 bounds = StringParsers.ParseVector2(dictionary["bounds"]);
+                            clampOutput.SetBounds(bounds.x, bounds.y);
                         }
                         return clampOutput;
                     }
@@ -1119,14 +1119,14 @@ namespace WorldGenerationEngine.Input
                             curveOutput.ControlPoints = new List<CurveControlPoint>();
                             // Control points are written as "in,out" pairs joined by ';', for
                             // example "-1,0;0,0.5;1,1" gives three points.
-                            string[] array = dictionary["controlPoints"].Split(';');
-                            foreach (string s in array)
+                            string[] controlPoints = dictionary["controlPoints"].Split(';');
+                            foreach (string s in controlPoints)
                             {
-                                Vector2 vector2 = StringParsers.ParseVector2(s);
-                                CurveControlPoint item = default(CurveControlPoint);
-                                item.Input = vector2.x;
-                                item.Output = vector2.y;
-                                curveOutput.ControlPoints.Add(item);
+                                Vector2 point = StringParsers.ParseVector2(s);
+                                CurveControlPoint controlPoint = default(CurveControlPoint);
+                                controlPoint.Input = point.x;
+                                controlPoint.Output = point.y;
+                                curveOutput.ControlPoints.Add(controlPoint);
                             }
                         }
                         return curveOutput;
@@ -1247,8 +1247,8 @@ namespace WorldGenerationEngine.Input
                         Select select = new Select(customTG.ModuleDataDict[dictionary["controlModule"]].module, customTG.ModuleDataDict[dictionary["sourceModule1"]].module, customTG.ModuleDataDict[dictionary["sourceModule2"]].module);
                         if (dictionary.ContainsKey("bounds"))
                         {
-                            Vector2 vector3 = StringParsers.ParseVector2(dictionary["bounds"]);
-                            select.SetBounds(vector3.x, vector3.y);
+                            Vector2 bounds = StringParsers.ParseVector2(dictionary["bounds"]);
+                            select.SetBounds(bounds.x, bounds.y);
                         }
                         if (dictionary.ContainsKey("edgeFalloff"))
                         {
@@ -1304,12 +1304,12 @@ namespace WorldGenerationEngine.Input
                 case LibNoiseModuleTypes.Constant:
                     {
                         // Constant starts at 0 when no constant property is given.
-                        Constant constant2 = new Constant(0.0);
+                        Constant constant = new Constant(0.0);
                         if (dictionary.ContainsKey("constant"))
                         {
-                            constant2.Value = StringParsers.ParseFloat(dictionary["constant"], 0, -1, NumberStyles.Any);
+                            constant.Value = StringParsers.ParseFloat(dictionary["constant"], 0, -1, NumberStyles.Any);
                         }
-                        return constant2;
+                        return constant;
                     }
                 case LibNoiseModuleTypes.Billow:
                     // Billow, FastBillow, FastNoise and Perlin take all five shared settings;
@@ -1459,12 +1459,12 @@ namespace WorldGenerationEngine.Input
                         {
                             if (dictionary.ContainsKey("biomemap" + k + ".ID") && dictionary.ContainsKey("biomemap" + k + ".Range"))
                             {
-                                BiomeOutputMapper.BiomeRange item = default(BiomeOutputMapper.BiomeRange);
+                                BiomeOutputMapper.BiomeRange biomeRange = default(BiomeOutputMapper.BiomeRange);
                                 // The ID goes through an 8-bit unsigned parse before the cast to
                                 // the biome enum, so values outside 0..255 are not accepted.
-                                item.ID = (BiomeOutputMapper.BiomeRange.BiomeIDs)StringParsers.ParseUInt8(dictionary["biomemap" + k + ".ID"], 0, -1, NumberStyles.Integer);
-                                item.Range = StringParsers.ParseVector2(dictionary["biomemap" + k + ".Range"]);
-                                biomeOutputMapper.BiomeRanges2.Add(item);
+                                biomeRange.ID = (BiomeOutputMapper.BiomeRange.BiomeIDs)StringParsers.ParseUInt8(dictionary["biomemap" + k + ".ID"], 0, -1, NumberStyles.Integer);
+                                biomeRange.Range = StringParsers.ParseVector2(dictionary["biomemap" + k + ".Range"]);
+                                biomeOutputMapper.BiomeRanges2.Add(biomeRange);
                             }
                         }
                         return biomeOutputMapper;

@@ -517,60 +517,60 @@ namespace WorldGenerationEngine.Input
                     XmlElement ics = (XmlElement)childNode2;
                     if (childNode2.Name.Equals("prefab"))
                     {
-                        PrefabInfo item = new PrefabInfo();
-                        item.Biome = string.Empty;
-                        item.Name = string.Empty;
+                        PrefabInfo prefab = new PrefabInfo();
+                        prefab.Biome = string.Empty;
+                        prefab.Name = string.Empty;
                         if (ics.HasAttribute("name"))
                         {
-                            item.Name = ics.GetAttribute("name");
+                            prefab.Name = ics.GetAttribute("name");
                         }
                         // When rule is present it replaces any name, and the entry refers to a
                         // filtered list rather than a single prefab.
                         if (ics.HasAttribute("rule"))
                         {
-                            item.FilteredList = true;
-                            item.Name = ics.GetAttribute("rule");
+                            prefab.FilteredList = true;
+                            prefab.Name = ics.GetAttribute("rule");
                         }
-                        item.Prob = 1f;
+                        prefab.Prob = 1f;
                         if (ics.HasAttribute("prob"))
                         {
                             float prob = 0f;
                             if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                item.Prob = prob;
+                                prefab.Prob = prob;
                             }
                         }
                         // Defaults when the attributes are absent or unparsable: minimum repeat
                         // distance 300, minimum count 1, maximum count 10. No check keeps min at
                         // or below max.
-                        item.MinRepeatDistance = 300;
+                        prefab.MinRepeatDistance = 300;
                         if (ics.HasAttribute("min_repeat_distance"))
                         {
                             int minRepeatDistance = 0;
                             if (StringParsers.TryParseSInt32(ics.GetAttribute("min_repeat_distance"), out minRepeatDistance, 0, -1, NumberStyles.Integer))
                             {
-                                item.MinRepeatDistance = minRepeatDistance;
+                                prefab.MinRepeatDistance = minRepeatDistance;
                             }
                         }
-                        item.MinCount = 1;
+                        prefab.MinCount = 1;
                         if (ics.HasAttribute("min_count"))
                         {
                             int minCount = 0;
                             if (int.TryParse(ics.GetAttribute("min_count"), out minCount))
                             {
-                                item.MinCount = minCount;
+                                prefab.MinCount = minCount;
                             }
                         }
-                        item.MaxCount = 10;
+                        prefab.MaxCount = 10;
                         if (ics.HasAttribute("max_count"))
                         {
                             int maxCount = 0;
                             if (int.TryParse(ics.GetAttribute("max_count"), out maxCount))
                             {
-                                item.MaxCount = maxCount;
+                                prefab.MaxCount = maxCount;
                             }
                         }
-                        prefabSpawnRule.prefabs.Add(item);
+                        prefabSpawnRule.prefabs.Add(prefab);
                     }
                 }
                 _rules.PrefabSpawnRules[prefabSpawnRule.Name] = prefabSpawnRule;
@@ -682,18 +682,18 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("street") || ics.Name.Equals("path"))
                     {
-                        HubLayout.StreetInfo item = default(HubLayout.StreetInfo);
+                        HubLayout.StreetInfo street = default(HubLayout.StreetInfo);
                         // Every street or path starts with block value 29 and radius 7;
                         // path_material and path_radius override these.
-                        item.PathMaterial = Block.GetBlockValue(29);
-                        item.PathRadius = 7;
+                        street.PathMaterial = Block.GetBlockValue(29);
+                        street.PathRadius = 7;
                         if (ics.HasAttribute("name"))
                         {
-                            item.Name = ics.GetAttribute("name");
+                            street.Name = ics.GetAttribute("name");
                         }
                         if (ics.HasAttribute("start_point"))
                         {
-                            item.StartPoint = StringParsers.ParseVector2(ics.GetAttribute("start_point"));
+                            street.StartPoint = StringParsers.ParseVector2(ics.GetAttribute("start_point"));
                         }
                         else
                         {
@@ -705,7 +705,7 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("end_point"))
                         {
-                            item.EndPoint = StringParsers.ParseVector2(ics.GetAttribute("end_point"));
+                            street.EndPoint = StringParsers.ParseVector2(ics.GetAttribute("end_point"));
                         }
                         else
                         {
@@ -714,28 +714,28 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("path_material"))
                         {
-                            item.PathMaterial = Block.GetBlockValue(ics.GetAttribute("path_material"), false);
+                            street.PathMaterial = Block.GetBlockValue(ics.GetAttribute("path_material"), false);
                         }
                         if (ics.HasAttribute("path_radius"))
                         {
-                            int pathRadius = item.PathRadius;
+                            int pathRadius = street.PathRadius;
                             if (int.TryParse(ics.GetAttribute("path_radius"), out pathRadius))
                             {
-                                item.PathRadius = pathRadius;
+                                street.PathRadius = pathRadius;
                             }
                         }
-                        hubLayout.Streets.Add(item);
+                        hubLayout.Streets.Add(street);
                     }
                     if (ics.Name.Equals("lot"))
                     {
-                        HubLayout.LotInfo item2 = default(HubLayout.LotInfo);
+                        HubLayout.LotInfo lot = default(HubLayout.LotInfo);
                         if (ics.HasAttribute("name"))
                         {
-                            item2.Name = ics.GetAttribute("name");
+                            lot.Name = ics.GetAttribute("name");
                         }
                         if (ics.HasAttribute("min_x_y"))
                         {
-                            item2.Position = StringParsers.ParseVector2(ics.GetAttribute("min_x_y"));
+                            lot.Position = StringParsers.ParseVector2(ics.GetAttribute("min_x_y"));
                         }
                         else
                         {
@@ -744,15 +744,15 @@ namespace WorldGenerationEngine.Input
                             Log.Out("Spawn point not found for lot in hub layout: " + hubLayout.Name);
                             break;
                         }
-                        item2.RotationFromNorth = 0;
+                        lot.RotationFromNorth = 0;
                         // The rotation_to_road attribute is stored as RotationFromNorth; a value
                         // that does not parse as an int leaves it at 0.
                         if (ics.HasAttribute("rotation_to_road"))
                         {
-                            int rotation = item2.RotationFromNorth;
+                            int rotation = lot.RotationFromNorth;
                             if (int.TryParse(ics.GetAttribute("rotation_to_road"), out rotation))
                             {
-                                item2.RotationFromNorth = rotation;
+                                lot.RotationFromNorth = rotation;
                             }
                         }
                         // A lot naming a prefab takes neither size nor zoning; only prefab-less
@@ -760,26 +760,26 @@ namespace WorldGenerationEngine.Input
                         // missing point does.
                         if (ics.HasAttribute("prefab"))
                         {
-                            item2.PrefabName = ics.GetAttribute("prefab");
+                            lot.PrefabName = ics.GetAttribute("prefab");
                         }
                         else
                         {
                             if (ics.HasAttribute("size"))
                             {
-                                item2.Size = StringParsers.ParseVector2(ics.GetAttribute("size"));
+                                lot.Size = StringParsers.ParseVector2(ics.GetAttribute("size"));
                             }
                             else
                             {
                                 Log.Out("Size not found for lot in hub layout: " + hubLayout.Name);
                                 break;
                             }
-                            item2.Zoning = string.Empty;
+                            lot.Zoning = string.Empty;
                             if (ics.HasAttribute("zoning"))
                             {
-                                item2.Zoning = ics.GetAttribute("zoning");
+                                lot.Zoning = ics.GetAttribute("zoning");
                             }
                         }
-                        hubLayout.Lots.Add(item2);
+                        hubLayout.Lots.Add(lot);
                     }
                 }
                 _rules.HubLayouts[hubLayout.Name] = hubLayout;

@@ -35,7 +35,6 @@ namespace WorldGenerationEngine.Input
             // filled rules object in place.
             WorldGenerationRules.Instance = rules;
 
-            WorldGenerationRules _rules = rules;
             // Only an empty root is rejected; a root with children but none of the known sections
             // still yields an empty rules object.
             if (root.ChildNodes.Count == 0)
@@ -55,44 +54,44 @@ namespace WorldGenerationEngine.Input
                     XmlElement line = (XmlElement)childNode;
                     if (line.HasAttribute("ruleset"))
                     {
-                        _rules.RulesetName = line.GetAttribute("ruleset");
+                        rules.RulesetName = line.GetAttribute("ruleset");
                     }
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("rulesets"))
                 {
-                    RulesFromXml.loadRulesets(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadRulesets(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("cell_rules"))
                 {
-                    RulesFromXml.loadCellRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadCellRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("hub_rules"))
                 {
-                    RulesFromXml.loadHubRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadHubRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("wilderness_rules"))
                 {
-                    RulesFromXml.loadWildernessRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadWildernessRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("prefab_rules"))
                 {
-                    RulesFromXml.loadPrefabRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadPrefabRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("biome_spawn_rules"))
                 {
-                    RulesFromXml.loadBiomeSpawnRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadBiomeSpawnRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("hub_layouts"))
                 {
-                    RulesFromXml.loadHubLayouts(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadHubLayouts(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("terrain_generators"))
                 {
-                    RulesFromXml.loadTerrainGenerators(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadTerrainGenerators(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("biome_generators"))
                 {
-                    RulesFromXml.loadBiomeGenerators(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadBiomeGenerators(rules, (XmlElement)childNode);
                 }
             }
             yield break;

@@ -179,7 +179,7 @@ namespace WorldGenerationEngine.Input
             else
                 random.SetSeed(_seed + _gridPos.ToString().GetHashCode());
 
-            Vector2 gridPos = new Vector2((float)_gridPos.x, (float)_gridPos.y);
+            Vector2 gridPos = new Vector2(_gridPos.x, _gridPos.y);
 
             float totalProb = 0;
             foreach (KeyValuePair<string, FilterData> kv in CellRules)
@@ -484,7 +484,7 @@ namespace WorldGenerationEngine.Input
                 totalProb += (int)(pf.Prob * 100);
             }
 
-            int num = random.NextInt(0, totalProb);
+            int roll = random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
@@ -492,8 +492,8 @@ namespace WorldGenerationEngine.Input
                 // prefabProb out of totalProb cases. With Prob 0.25 (25) after entries weighing 50
                 // in a total of 100, the rolls 50..74 accept it. Names containing "trader" are
                 // always accepted, and with no weight at all the result is null.
-                num -= prefabProb;
-                if (num >= 0 && !pf.Name.Contains("trader"))
+                roll -= prefabProb;
+                if (roll >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 return pf;
@@ -807,14 +807,14 @@ namespace WorldGenerationEngine.Input
             // Traders are sorted to the front. They are always accepted, so the first trader in
             // the list wins whenever one is valid.
             validPrefabs = validPrefabs.OrderBy(x => x.Name.Contains("trader") ? 0 : 1).ToList();
-            int num = this.random.NextInt(0, totalProb);
+            int roll = this.random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
                 // Same acceptance test as PrefabSpawnRule.GetRandomPrefab: one roll below the
                 // total weight, used up weight by weight.
-                num -= prefabProb;
-                if (num >= 0 && !pf.Name.Contains("trader"))
+                roll -= prefabProb;
+                if (roll >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 // The chosen entry may itself be a group, so the pick recurses with the same seed
@@ -878,12 +878,12 @@ namespace WorldGenerationEngine.Input
             string startPath = global::Utils.GetGameDir("Data/Prefabs");
             // Only files directly in the folder are read, and only those whose extension is
             // exactly ".xml".
-            System.Collections.Generic.List<string> list = System.IO.Directory.GetFiles(startPath, "*.*", System.IO.SearchOption.TopDirectoryOnly).Where(s => ext.Contains(System.IO.Path.GetExtension(s))).ToList<string>();
-            for (int j = 0; j < list.Count; j++)
+            System.Collections.Generic.List<string> files = System.IO.Directory.GetFiles(startPath, "*.*", System.IO.SearchOption.TopDirectoryOnly).Where(s => ext.Contains(System.IO.Path.GetExtension(s))).ToList<string>();
+            for (int j = 0; j < files.Count; j++)
             {
-                string text = System.IO.Path.GetFileName(list[j]);
+                string fileName = System.IO.Path.GetFileName(files[j]);
                 // Everything from the first dot on is removed, so "a.b.xml" loads as "a".
-                string pname = text.Remove(text.IndexOf('.'));
+                string pname = fileName.Remove(fileName.IndexOf('.'));
                 Prefab pf = new Prefab();
                 pf.Load(pname, false, false, true);
                 

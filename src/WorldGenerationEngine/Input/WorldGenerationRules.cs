@@ -590,7 +590,7 @@ namespace WorldGenerationEngine.Input
         }
 
         private RandomNumberGenerator random;
-        private Prefab p;
+        private Prefab prefab;
 
         /// <summary>
         /// Same filters as GetPrefabs, plus a name substring. Unlike GetPrefabs, the group branch
@@ -602,7 +602,7 @@ namespace WorldGenerationEngine.Input
             List<PrefabInfo> foundPrefabs = new List<PrefabInfo>();
             // Cleared first so a prefab loaded on an earlier call is not kept when this call
             // returns early.
-            p = null;
+            prefab = null;
             if (this.FilteredList)
             {
                 for (int i = 0; i < WorldGenerationRules.Instance.PrefabSpawnRules[this.Name].prefabs.Count; i++)
@@ -618,32 +618,32 @@ namespace WorldGenerationEngine.Input
                 // applies to non-group entries.
                 if (this.SpawnedCount >= this.MaxCount)
                     return foundPrefabs;
-                p = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true);
-                if (p == null)
+                prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true);
+                if (prefab == null)
                     return foundPrefabs;
                 // An empty township, or an empty allowed list, or an "any" entry lets the prefab
                 // through. Otherwise the lowercased township must be listed.
                 if (_township != null && _township != string.Empty && _township != "" &&
-                    p.GetAllowedTownships().Length > 0 && !p.GetAllowedTownships().Contains("any") &&
-                    !p.GetAllowedTownships().Contains(_township.ToLower()))
+                    prefab.GetAllowedTownships().Length > 0 && !prefab.GetAllowedTownships().Contains("any") &&
+                    !prefab.GetAllowedTownships().Contains(_township.ToLower()))
                     return foundPrefabs;
                 if (_lotType != null && _lotType != string.Empty && _lotType != "" &&
-                    p.GetAllowedZones().Length > 0 && !p.GetAllowedZones().Contains("any") &&
-                    !p.GetAllowedZones().Contains(_lotType.ToLower()))
+                    prefab.GetAllowedZones().Length > 0 && !prefab.GetAllowedZones().Contains("any") &&
+                    !prefab.GetAllowedZones().Contains(_lotType.ToLower()))
                     return foundPrefabs;
                 if (_biomeName != null && _biomeName != string.Empty && _biomeName != "" &&
-                    p.GetAllowedBiomes().Length > 0 && !p.GetAllowedBiomes().Contains("any") &&
-                    !p.GetAllowedBiomes().Contains(_biomeName.ToLower()))
+                    prefab.GetAllowedBiomes().Length > 0 && !prefab.GetAllowedBiomes().Contains("any") &&
+                    !prefab.GetAllowedBiomes().Contains(_biomeName.ToLower()))
                     return foundPrefabs;
                 // A zero lot size (the default) turns off the footprint check.
                 if(_lotSize!= default(Vector2))
                 {
                     // Each footprint side must fit both lot sides, so the check holds for any
                     // rotation. A 20x30 lot accepts footprints up to 20x20 only.
-                    if(p.size.x > _lotSize.x || p.size.x > _lotSize.y || p.size.z > _lotSize.x || p.size.z > _lotSize.y)
+                    if(prefab.size.x > _lotSize.x || prefab.size.x > _lotSize.y || prefab.size.z > _lotSize.x || prefab.size.z > _lotSize.y)
                         return foundPrefabs;
                 }
-                if (p.size.y > _maxHeight)
+                if (prefab.size.y > _maxHeight)
                     return foundPrefabs;
                 if (_lots != null)
                 {
@@ -694,7 +694,7 @@ namespace WorldGenerationEngine.Input
             Vector2 _lotSize, int _maxHeight, List<Lot> _lots = null, Vector2 _pos = default(Vector2))
         {
             List<PrefabInfo> foundPrefabs = new List<PrefabInfo>();
-            p = null;
+            prefab = null;
             
             // Checked before the group branch. A group's SpawnedCount is always 0, so this never
             // excludes a group itself.
@@ -717,27 +717,27 @@ namespace WorldGenerationEngine.Input
             }
             else
             {
-                p = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true); 
-                if (p == null)
+                prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true); 
+                if (prefab == null)
                     return foundPrefabs;
                 if (_township != null && _township != string.Empty && _township != "" && 
-                    p.GetAllowedTownships().Length > 0 && !p.GetAllowedTownships().Contains("any") &&
-                    !p.GetAllowedTownships().Contains(_township.ToLower()))
+                    prefab.GetAllowedTownships().Length > 0 && !prefab.GetAllowedTownships().Contains("any") &&
+                    !prefab.GetAllowedTownships().Contains(_township.ToLower()))
                     return foundPrefabs;
                 if (_lotType != null && _lotType != string.Empty && _lotType != "" &&
-                    p.GetAllowedZones().Length > 0 && !p.GetAllowedZones().Contains("any") &&
-                    !p.GetAllowedZones().Contains(_lotType.ToLower()))
+                    prefab.GetAllowedZones().Length > 0 && !prefab.GetAllowedZones().Contains("any") &&
+                    !prefab.GetAllowedZones().Contains(_lotType.ToLower()))
                     return foundPrefabs;
                 if (_biomeName != null && _biomeName != string.Empty && _biomeName != "" &&
-                    p.GetAllowedBiomes().Length > 0 && !p.GetAllowedBiomes().Contains("any") &&
-                    !p.GetAllowedBiomes().Contains(_biomeName.ToLower()))
+                    prefab.GetAllowedBiomes().Length > 0 && !prefab.GetAllowedBiomes().Contains("any") &&
+                    !prefab.GetAllowedBiomes().Contains(_biomeName.ToLower()))
                     return foundPrefabs;
                 if (_lotSize != default(Vector2))
                 {
-                    if (p.size.x > _lotSize.x || p.size.x > _lotSize.y || p.size.z > _lotSize.x || p.size.z > _lotSize.y)
+                    if (prefab.size.x > _lotSize.x || prefab.size.x > _lotSize.y || prefab.size.z > _lotSize.x || prefab.size.z > _lotSize.y)
                         return foundPrefabs;
                 }
-                if (p.size.y > _maxHeight)
+                if (prefab.size.y > _maxHeight)
                     return foundPrefabs;
                 if (_lots != null)
                 {

@@ -169,14 +169,14 @@ namespace WorldGenerationEngine
         public override void PreProcess(byte[,] dataArray)
         {
             {
-                int time = 0;
+                int idleRounds = 0;
                 byte biome = 0;
-                bool allBiomesEmpty = true;
+                bool nothingGrew = true;
                 // The loop stops when every cell is filled, or after 50 rounds in a row with no
                 // growth, so that biomes boxed in by their neighbours cannot stall it forever.
-                while (currentCount < TotalCount && time < 50)
+                while (currentCount < TotalCount && idleRounds < 50)
                 {
-                    allBiomesEmpty = true;
+                    nothingGrew = true;
                     for (int i = 0; i < Biomes.Count; i++)
                     {
                         if (FilledBiomes[Biomes[i]] != null)
@@ -211,12 +211,11 @@ namespace WorldGenerationEngine
                                 {
                                     break;
                                 }
-                                int index = j;
                                 // Each frontier cell tries one random direction per round. A miss
                                 // just waits for the next round, which gives the borders irregular
                                 // shapes.
                                 int randDir = rngTemp.NextInt(0, 100) % Directions.Length;
-                                Vector2i fill = FilledBiomes[biome][index] + Directions[randDir];
+                                Vector2i fill = FilledBiomes[biome][j] + Directions[randDir];
                                 if (fill.x >= 0 && fill.y >= 0 && fill.x < dataArray.GetLength(0) && fill.y < dataArray.GetLength(1))
                                 {
                                     if (dataArray[fill.x, fill.y] == 255)
@@ -228,19 +227,19 @@ namespace WorldGenerationEngine
                                         // quota check above.
                                         FilledBiomes[biome].Add(fill);
                                         currentCount++;
-                                        allBiomesEmpty = false;
+                                        nothingGrew = false;
                                     }
                                 }
                             }
                         }
                     }
-                    if (allBiomesEmpty == true)
+                    if (nothingGrew == true)
                     {
-                        time++;
+                        idleRounds++;
                     }
                     else
                     {
-                        time = 0;
+                        idleRounds = 0;
                     }
 
                 }

@@ -321,7 +321,7 @@ namespace WorldGenerationEngine
             return count;
         }
 
-        Dictionary<byte, int> biomeCounts;
+        Dictionary<byte, int> neighborCounts;
         /// <summary>
         /// Returns the most frequent value other than 255 in the square around the cell. The passed
         /// biome starts with a count of 1, so it wins ties against neighbours seen later. The
@@ -329,15 +329,15 @@ namespace WorldGenerationEngine
         /// </summary>
         private byte GetMostCommonNeighborBiome(int _x, int _y, byte biome, byte[,] dataArray, int radius = 1)
         {
-            if (biomeCounts == null)
+            if (neighborCounts == null)
             {
-                biomeCounts = new Dictionary<byte, int>();
+                neighborCounts = new Dictionary<byte, int>();
             }
             else
             {
-                biomeCounts.Clear();
+                neighborCounts.Clear();
             }
-            biomeCounts[biome] = 1;
+            neighborCounts[biome] = 1;
             for (int i = _x - radius; i <= _x + radius; i++)
             {
                 for (int j = _y - radius; j <= _y + radius; j++)
@@ -345,13 +345,13 @@ namespace WorldGenerationEngine
                     if (_x == i && _y == j) continue;
                     if (i >= 0 && j >= 0 && i < dataArray.GetLength(0) && j < dataArray.GetLength(1))
                     {
-                        if (biomeCounts.ContainsKey(dataArray[i, j]) == true)
+                        if (neighborCounts.ContainsKey(dataArray[i, j]) == true)
                         {
-                            biomeCounts[dataArray[i, j]]++;
+                            neighborCounts[dataArray[i, j]]++;
                         }
                         else
                         {
-                            biomeCounts.Add(dataArray[i, j], 1);
+                            neighborCounts.Add(dataArray[i, j], 1);
                         }
 
                     }
@@ -361,14 +361,14 @@ namespace WorldGenerationEngine
             int count = 0;
 
 
-            foreach (byte key in biomeCounts.Keys)
+            foreach (byte key in neighborCounts.Keys)
             {
                 {
                     // A strict comparison keeps the first key that reaches the top count, so ties
                     // depend on dictionary enumeration order.
-                    if (biomeCounts[key] > count && key != 255)
+                    if (neighborCounts[key] > count && key != 255)
                     {
-                        count = biomeCounts[key];
+                        count = neighborCounts[key];
                         returnVal = key;
                     }
                 }

@@ -797,29 +797,29 @@ namespace WorldGenerationEngine.Input
                 {
                     continue;
                 }
-                TGMCustom tGMCustom = new TGMCustom();
+                TGMCustom generator = new TGMCustom();
                 XmlElement line = (XmlElement)childNode;
                 if (line.HasAttribute("name"))
                 {
                     // The generator is registered under its name before its modules are read, so
                     // the dictionary holds the same object that the loop below fills in. An
                     // element without a name is skipped entirely.
-                    _rules.TerrainGenerators[line.GetAttribute("name")] = tGMCustom;
+                    _rules.TerrainGenerators[line.GetAttribute("name")] = generator;
                     if (line.HasAttribute("base_height"))
                     {
                         // int.Parse throws on a non-integer value and ends the load; a parsed
                         // value is clamped into 0..255, so "300" gives 255 and "-5" gives 0.
-                        tGMCustom.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
+                        generator.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
                     }
                     if (line.HasAttribute("water_level"))
                     {
-                        tGMCustom.WaterLevel = Mathf.Clamp(int.Parse(line.GetAttribute("water_level")), 0, 255);
+                        generator.WaterLevel = Mathf.Clamp(int.Parse(line.GetAttribute("water_level")), 0, 255);
                     }
                     else
                     {
                         // Without water_level the water sits at the base height; this must follow
                         // the base_height read so it picks up the parsed value.
-                        tGMCustom.WaterLevel = tGMCustom.BaseHeight;
+                        generator.WaterLevel = generator.BaseHeight;
                     }
                     foreach (XmlNode childNode2 in line.ChildNodes)
                     {
@@ -862,7 +862,7 @@ namespace WorldGenerationEngine.Input
                             // generator, because parseModule looks up sources in ModuleDataDict as
                             // it stands now. A forward reference makes parseModule return null,
                             // and that null is still stored under the name.
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, moduleType);
+                            module = RulesFromXml.parseModule(_rules, ics, generator, moduleType);
                             if (name != "")
                             {
                                 TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
@@ -873,7 +873,7 @@ namespace WorldGenerationEngine.Input
                                 // A later module with the same name overwrites the earlier entry;
                                 // modules built before that keep their reference to the earlier
                                 // object.
-                                tGMCustom.ModuleDataDict[name] = moduleData;
+                                generator.ModuleDataDict[name] = moduleData;
                             }
                         }
                         // Output is resolved at the point the element appears, so it has to follow
@@ -881,9 +881,9 @@ namespace WorldGenerationEngine.Input
                         if (ics.Name.Equals("output") && ics.HasAttribute("module"))
                         {
                             string key = ics.GetAttribute("module");
-                            if (tGMCustom.ModuleDataDict.ContainsKey(key))
+                            if (generator.ModuleDataDict.ContainsKey(key))
                             {
-                                tGMCustom.OutputModule = tGMCustom.ModuleDataDict[key].module;
+                                generator.OutputModule = generator.ModuleDataDict[key].module;
                             }
                         }
                     }
@@ -903,17 +903,17 @@ namespace WorldGenerationEngine.Input
                 {
                     continue;
                 }
-                TGMCustom tGMCustom = new TGMCustom();
+                TGMCustom generator = new TGMCustom();
                 XmlElement line = (XmlElement)childNode;
                 if (line.HasAttribute("name"))
                 {
-                    _rules.BiomeGenerators[line.GetAttribute("name")] = tGMCustom;
+                    _rules.BiomeGenerators[line.GetAttribute("name")] = generator;
                     // Biome generators default to a base height of 0 and, unlike terrain
                     // generators, set no water level.
-                    tGMCustom.BaseHeight = 0;
+                    generator.BaseHeight = 0;
                     if (line.HasAttribute("base_height"))
                     {
-                        tGMCustom.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
+                        generator.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
                     }
                     foreach (XmlNode childNode2 in line.ChildNodes)
                     {
@@ -945,7 +945,7 @@ namespace WorldGenerationEngine.Input
                                 continue;
                             }
                             LibNoiseModuleTypes moduleType = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, moduleType);
+                            module = RulesFromXml.parseModule(_rules, ics, generator, moduleType);
                             if (name != "")
                             {
                                 TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
@@ -953,15 +953,15 @@ namespace WorldGenerationEngine.Input
                                 moduleData.type = moduleType;
                                 moduleData.seedAdditive = addSeed;
                                 moduleData.noSeed = noseed;
-                                tGMCustom.ModuleDataDict[name] = moduleData;
+                                generator.ModuleDataDict[name] = moduleData;
                             }
                         }
                         if (ics.Name.Equals("output") && ics.HasAttribute("module"))
                         {
                             string key = ics.GetAttribute("module");
-                            if (tGMCustom.ModuleDataDict.ContainsKey(key))
+                            if (generator.ModuleDataDict.ContainsKey(key))
                             {
-                                tGMCustom.OutputModule = tGMCustom.ModuleDataDict[key].module;
+                                generator.OutputModule = generator.ModuleDataDict[key].module;
                             }
                         }
                     }

@@ -195,13 +195,13 @@ namespace WorldGenerationEngine.Input
                 }
                 cellRule.HubRules = new Dictionary<string, float>();
                 cellRule.WildernessRules = new Dictionary<string, float>();
-                foreach (XmlNode childNode2 in childNode.ChildNodes)
+                foreach (XmlNode innerNode in childNode.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     string cellRuleName = string.Empty;
                     // Probability is reset to 1 for every child, so a hub or wilderness rule
                     // without prob gets weight 1.
@@ -290,13 +290,13 @@ namespace WorldGenerationEngine.Input
                 // Passed by ref into parseStreetGenData and set there only when a rule element has
                 // both char and replace_with; it decides below whether the defaults are used.
                 bool _rulesFound = false;
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("downtown_zone_size_perc") && ics.HasAttribute("value"))
                     {
                         // Unlike prob, this value is parsed without a fallback, so bad text
@@ -446,13 +446,13 @@ namespace WorldGenerationEngine.Input
                 }
                 wildernessRule.PrefabSpawnRules = new Dictionary<string, FilterData>();
                 wildernessRule.PathRadius = 2;
-                foreach (XmlNode childNode2 in childNode.ChildNodes)
+                foreach (XmlNode innerNode in childNode.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
                         int pathRadius = wildernessRule.PathRadius;
@@ -507,14 +507,14 @@ namespace WorldGenerationEngine.Input
                     prefabSpawnRule.Name = line.GetAttribute("name");
                 }
                 prefabSpawnRule.prefabs = new List<PrefabInfo>();
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
-                    if (childNode2.Name.Equals("prefab"))
+                    XmlElement ics = (XmlElement)innerNode;
+                    if (innerNode.Name.Equals("prefab"))
                     {
                         PrefabInfo prefab = new PrefabInfo();
                         prefab.Biome = string.Empty;
@@ -594,13 +594,13 @@ namespace WorldGenerationEngine.Input
                 {
                     biomeSpawnRule.Name = line.GetAttribute("name");
                 }
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("biome_generator"))
                     {
                         // A list is created as soon as its element kind appears, even without a
@@ -660,13 +660,13 @@ namespace WorldGenerationEngine.Input
                 }
                 hubLayout.Streets = new List<HubLayout.StreetInfo>();
                 hubLayout.Lots = new List<HubLayout.LotInfo>();
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("township_type") && ics.HasAttribute("value"))
                     {
                         hubLayout.TownshipType = ics.GetAttribute("value");
@@ -821,13 +821,13 @@ namespace WorldGenerationEngine.Input
                         // the base_height read so it picks up the parsed value.
                         generator.WaterLevel = generator.BaseHeight;
                     }
-                    foreach (XmlNode childNode2 in line.ChildNodes)
+                    foreach (XmlNode innerNode in line.ChildNodes)
                     {
-                        if (childNode2.NodeType != XmlNodeType.Element)
+                        if (innerNode.NodeType != XmlNodeType.Element)
                         {
                             continue;
                         }
-                        XmlElement ics = (XmlElement)childNode2;
+                        XmlElement ics = (XmlElement)innerNode;
                         if (ics.Name.Equals("module"))
                         {
                             IModule module = null;
@@ -915,13 +915,13 @@ namespace WorldGenerationEngine.Input
                     {
                         generator.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
                     }
-                    foreach (XmlNode childNode2 in line.ChildNodes)
+                    foreach (XmlNode innerNode in line.ChildNodes)
                     {
-                        if (childNode2.NodeType != XmlNodeType.Element)
+                        if (innerNode.NodeType != XmlNodeType.Element)
                         {
                             continue;
                         }
-                        XmlElement ics = (XmlElement)childNode2;
+                        XmlElement ics = (XmlElement)innerNode;
                         if (ics.Name.Equals("module"))
                         {
                             IModule module = null;

@@ -232,7 +232,7 @@ namespace WorldGenerationEngine.Input
         {
             float val = (float)OutputModule.GetValue(_x * ratio, 0, _z * ratio);
 
-            return (val) * _biomeIntens;
+            return val * _biomeIntens;
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace WorldGenerationEngine.Input
         public virtual float GetValue(float _x, float _z)
         {
             float val = (float)OutputModule.GetValue(_x * ratio, 0, _z * ratio);
-            return Mathf.Max(4, BaseHeight + (((val * 255) / ratio)));
+            return Mathf.Max(4, BaseHeight + val * 255 / ratio);
         }
     }
 }

@@ -169,14 +169,14 @@ namespace WorldGenerationEngine
         public override void PreProcess(byte[,] dataArray)
         {
             {
-                int time = 0;
+                int idleRounds = 0;
                 byte biome = 0;
-                bool allBiomesEmpty = true;
+                bool nothingGrew = true;
                 // The loop stops when every cell is filled, or after 50 rounds in a row with no
                 // growth, so that biomes boxed in by their neighbours cannot stall it forever.
-                while (currentCount < TotalCount && time < 50)
+                while (currentCount < TotalCount && idleRounds < 50)
                 {
-                    allBiomesEmpty = true;
+                    nothingGrew = true;
                     for (int i = 0; i < Biomes.Count; i++)
                     {
                         if (FilledBiomes[Biomes[i]] != null)
@@ -211,12 +211,11 @@ namespace WorldGenerationEngine
                                 {
                                     break;
                                 }
-                                int index = j;
                                 // Each frontier cell tries one random direction per round. A miss
                                 // just waits for the next round, which gives the borders irregular
                                 // shapes.
                                 int randDir = rngTemp.NextInt(0, 100) % Directions.Length;
-                                Vector2i fill = FilledBiomes[biome][index] + Directions[randDir];
+                                Vector2i fill = FilledBiomes[biome][j] + Directions[randDir];
                                 if (fill.x >= 0 && fill.y >= 0 && fill.x < dataArray.GetLength(0) && fill.y < dataArray.GetLength(1))
                                 {
                                     if (dataArray[fill.x, fill.y] == 255)
@@ -228,19 +227,19 @@ namespace WorldGenerationEngine
                                         // quota check above.
                                         FilledBiomes[biome].Add(fill);
                                         currentCount++;
-                                        allBiomesEmpty = false;
+                                        nothingGrew = false;
                                     }
                                 }
                             }
                         }
                     }
-                    if (allBiomesEmpty == true)
+                    if (nothingGrew == true)
                     {
-                        time++;
+                        idleRounds++;
                     }
                     else
                     {
-                        time = 0;
+                        idleRounds = 0;
                     }
 
                 }
@@ -322,7 +321,7 @@ namespace WorldGenerationEngine
             return count;
         }
 
-        Dictionary<byte, int> biomeCounts;
+        Dictionary<byte, int> neighborCounts;
         /// <summary>
         /// Returns the most frequent value other than 255 in the square around the cell. The passed
         /// biome starts with a count of 1, so it wins ties against neighbours seen later. The
@@ -330,15 +329,15 @@ namespace WorldGenerationEngine
         /// </summary>
         private byte GetMostCommonNeighborBiome(int _x, int _y, byte biome, byte[,] dataArray, int radius = 1)
         {
-            if (biomeCounts == null)
+            if (neighborCounts == null)
             {
-                biomeCounts = new Dictionary<byte, int>();
+                neighborCounts = new Dictionary<byte, int>();
             }
             else
             {
-                biomeCounts.Clear();
+                neighborCounts.Clear();
             }
-            biomeCounts[biome] = 1;
+            neighborCounts[biome] = 1;
             for (int i = _x - radius; i <= _x + radius; i++)
             {
                 for (int j = _y - radius; j <= _y + radius; j++)
@@ -346,13 +345,13 @@ namespace WorldGenerationEngine
                     if (_x == i && _y == j) continue;
                     if (i >= 0 && j >= 0 && i < dataArray.GetLength(0) && j < dataArray.GetLength(1))
                     {
-                        if (biomeCounts.ContainsKey(dataArray[i, j]) == true)
+                        if (neighborCounts.ContainsKey(dataArray[i, j]) == true)
                         {
-                            biomeCounts[dataArray[i, j]]++;
+                            neighborCounts[dataArray[i, j]]++;
                         }
                         else
                         {
-                            biomeCounts.Add(dataArray[i, j], 1);
+                            neighborCounts.Add(dataArray[i, j], 1);
                         }
 
                     }
@@ -362,14 +361,14 @@ namespace WorldGenerationEngine
             int count = 0;
 
 
-            foreach (byte key in biomeCounts.Keys)
+            foreach (byte key in neighborCounts.Keys)
             {
                 {
                     // A strict comparison keeps the first key that reaches the top count, so ties
                     // depend on dictionary enumeration order.
-                    if (biomeCounts[key] > count && key != 255)
+                    if (neighborCounts[key] > count && key != 255)
                     {
-                        count = biomeCounts[key];
+                        count = neighborCounts[key];
                         returnVal = key;
                     }
                 }

@@ -35,7 +35,6 @@ namespace WorldGenerationEngine.Input
             // filled rules object in place.
             WorldGenerationRules.Instance = rules;
 
-            WorldGenerationRules _rules = rules;
             // Only an empty root is rejected; a root with children but none of the known sections
             // still yields an empty rules object.
             if (root.ChildNodes.Count == 0)
@@ -55,44 +54,44 @@ namespace WorldGenerationEngine.Input
                     XmlElement line = (XmlElement)childNode;
                     if (line.HasAttribute("ruleset"))
                     {
-                        _rules.RulesetName = line.GetAttribute("ruleset");
+                        rules.RulesetName = line.GetAttribute("ruleset");
                     }
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("rulesets"))
                 {
-                    RulesFromXml.loadRulesets(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadRulesets(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("cell_rules"))
                 {
-                    RulesFromXml.loadCellRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadCellRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("hub_rules"))
                 {
-                    RulesFromXml.loadHubRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadHubRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("wilderness_rules"))
                 {
-                    RulesFromXml.loadWildernessRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadWildernessRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("prefab_rules"))
                 {
-                    RulesFromXml.loadPrefabRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadPrefabRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("biome_spawn_rules"))
                 {
-                    RulesFromXml.loadBiomeSpawnRules(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadBiomeSpawnRules(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("hub_layouts"))
                 {
-                    RulesFromXml.loadHubLayouts(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadHubLayouts(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("terrain_generators"))
                 {
-                    RulesFromXml.loadTerrainGenerators(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadTerrainGenerators(rules, (XmlElement)childNode);
                 }
                 if (childNode.NodeType == XmlNodeType.Element && childNode.Name.Equals("biome_generators"))
                 {
-                    RulesFromXml.loadBiomeGenerators(_rules, (XmlElement)childNode);
+                    RulesFromXml.loadBiomeGenerators(rules, (XmlElement)childNode);
                 }
             }
             yield break;
@@ -142,11 +141,11 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num = 0f;
+                            float prob = 0f;
                             // A prob that fails to parse leaves the FilterData default in place.
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num, 0, -1, NumberStyles.Any))
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num;
+                                filterData.Probability = prob;
                             }
                         }
                         // Only a value with a comma and no dot counts as a grid position, so
@@ -196,13 +195,13 @@ namespace WorldGenerationEngine.Input
                 }
                 cellRule.HubRules = new Dictionary<string, float>();
                 cellRule.WildernessRules = new Dictionary<string, float>();
-                foreach (XmlNode childNode2 in childNode.ChildNodes)
+                foreach (XmlNode innerNode in childNode.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     string cellRuleName = string.Empty;
                     // Probability is reset to 1 for every child, so a hub or wilderness rule
                     // without prob gets weight 1.
@@ -213,10 +212,10 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = cellRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = cellRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            cellRule.PathRadius = num;
+                            cellRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("hub_rule"))
@@ -227,10 +226,10 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                probability = num2;
+                                probability = prob;
                             }
                         }
                         // Within one cell rule, the first occurrence of a name wins and later
@@ -248,10 +247,10 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("prob"))
                         {
-                            float num3 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num3, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                probability = num3;
+                                probability = prob;
                             }
                         }
                         if (cellRuleName != string.Empty && !cellRule.WildernessRules.ContainsKey(cellRuleName))
@@ -291,13 +290,13 @@ namespace WorldGenerationEngine.Input
                 // Passed by ref into parseStreetGenData and set there only when a rule element has
                 // both char and replace_with; it decides below whether the defaults are used.
                 bool _rulesFound = false;
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("downtown_zone_size_perc") && ics.HasAttribute("value"))
                     {
                         // Unlike prob, this value is parsed without a fallback, so bad text
@@ -322,10 +321,10 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = hubRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = hubRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            hubRule.PathRadius = num;
+                            hubRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("prefab_rule"))
@@ -340,10 +339,10 @@ namespace WorldGenerationEngine.Input
                         filterData.Probability = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num2;
+                                filterData.Probability = prob;
                             }
                         }
                         if (prefabRuleName != string.Empty && !hubRule.PrefabSpawnRules.ContainsKey(prefabRuleName))
@@ -359,19 +358,19 @@ namespace WorldGenerationEngine.Input
                         hubRule.StreetGenData.Level = RoadCreator.Level;
                         if (ics.HasAttribute("level"))
                         {
-                            int result = 0;
-                            if (int.TryParse(ics.GetAttribute("level"), out result))
+                            int level = 0;
+                            if (int.TryParse(ics.GetAttribute("level"), out level))
                             {
-                                hubRule.StreetGenData.Level = result;
+                                hubRule.StreetGenData.Level = level;
                             }
                         }
                         hubRule.StreetGenData.LengthMultiplier = RoadCreator.LenMod;
                         if (ics.HasAttribute("length_multiplier"))
                         {
-                            int result2 = 0;
-                            if (int.TryParse(ics.GetAttribute("length_multiplier"), out result2))
+                            int lengthMultiplier = 0;
+                            if (int.TryParse(ics.GetAttribute("length_multiplier"), out lengthMultiplier))
                             {
-                                hubRule.StreetGenData.LengthMultiplier = result2;
+                                hubRule.StreetGenData.LengthMultiplier = lengthMultiplier;
                             }
                         }
                         RulesFromXml.parseStreetGenData(hubRule.StreetGenData, ics, ref _rulesFound);
@@ -447,19 +446,19 @@ namespace WorldGenerationEngine.Input
                 }
                 wildernessRule.PrefabSpawnRules = new Dictionary<string, FilterData>();
                 wildernessRule.PathRadius = 2;
-                foreach (XmlNode childNode2 in childNode.ChildNodes)
+                foreach (XmlNode innerNode in childNode.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("path_radius") && ics.HasAttribute("value"))
                     {
-                        int num = wildernessRule.PathRadius;
-                        if (int.TryParse(ics.GetAttribute("value"), out num))
+                        int pathRadius = wildernessRule.PathRadius;
+                        if (int.TryParse(ics.GetAttribute("value"), out pathRadius))
                         {
-                            wildernessRule.PathRadius = num;
+                            wildernessRule.PathRadius = pathRadius;
                         }
                     }
                     if (ics.Name.Equals("prefab_rule"))
@@ -473,10 +472,10 @@ namespace WorldGenerationEngine.Input
                         filterData.Probability = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num2 = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num2, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                filterData.Probability = num2;
+                                filterData.Probability = prob;
                             }
                         }
                         if (prefabRuleName != string.Empty && !wildernessRule.PrefabSpawnRules.ContainsKey(prefabRuleName))
@@ -508,69 +507,69 @@ namespace WorldGenerationEngine.Input
                     prefabSpawnRule.Name = line.GetAttribute("name");
                 }
                 prefabSpawnRule.prefabs = new List<PrefabInfo>();
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
-                    if (childNode2.Name.Equals("prefab"))
+                    XmlElement ics = (XmlElement)innerNode;
+                    if (innerNode.Name.Equals("prefab"))
                     {
-                        PrefabInfo item = new PrefabInfo();
-                        item.Biome = string.Empty;
-                        item.Name = string.Empty;
+                        PrefabInfo prefab = new PrefabInfo();
+                        prefab.Biome = string.Empty;
+                        prefab.Name = string.Empty;
                         if (ics.HasAttribute("name"))
                         {
-                            item.Name = ics.GetAttribute("name");
+                            prefab.Name = ics.GetAttribute("name");
                         }
                         // When rule is present it replaces any name, and the entry refers to a
                         // filtered list rather than a single prefab.
                         if (ics.HasAttribute("rule"))
                         {
-                            item.FilteredList = true;
-                            item.Name = ics.GetAttribute("rule");
+                            prefab.FilteredList = true;
+                            prefab.Name = ics.GetAttribute("rule");
                         }
-                        item.Prob = 1f;
+                        prefab.Prob = 1f;
                         if (ics.HasAttribute("prob"))
                         {
-                            float num = 0f;
-                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out num, 0, -1, NumberStyles.Any))
+                            float prob = 0f;
+                            if (StringParsers.TryParseFloat(ics.GetAttribute("prob"), out prob, 0, -1, NumberStyles.Any))
                             {
-                                item.Prob = num;
+                                prefab.Prob = prob;
                             }
                         }
                         // Defaults when the attributes are absent or unparsable: minimum repeat
                         // distance 300, minimum count 1, maximum count 10. No check keeps min at
                         // or below max.
-                        item.MinRepeatDistance = 300;
+                        prefab.MinRepeatDistance = 300;
                         if (ics.HasAttribute("min_repeat_distance"))
                         {
-                            int num2 = 0;
-                            if (StringParsers.TryParseSInt32(ics.GetAttribute("min_repeat_distance"), out num2, 0, -1, NumberStyles.Integer))
+                            int minRepeatDistance = 0;
+                            if (StringParsers.TryParseSInt32(ics.GetAttribute("min_repeat_distance"), out minRepeatDistance, 0, -1, NumberStyles.Integer))
                             {
-                                item.MinRepeatDistance = num2;
+                                prefab.MinRepeatDistance = minRepeatDistance;
                             }
                         }
-                        item.MinCount = 1;
+                        prefab.MinCount = 1;
                         if (ics.HasAttribute("min_count"))
                         {
-                            int result = 0;
-                            if (int.TryParse(ics.GetAttribute("min_count"), out result))
+                            int minCount = 0;
+                            if (int.TryParse(ics.GetAttribute("min_count"), out minCount))
                             {
-                                item.MinCount = result;
+                                prefab.MinCount = minCount;
                             }
                         }
-                        item.MaxCount = 10;
+                        prefab.MaxCount = 10;
                         if (ics.HasAttribute("max_count"))
                         {
-                            int result2 = 0;
-                            if (int.TryParse(ics.GetAttribute("max_count"), out result2))
+                            int maxCount = 0;
+                            if (int.TryParse(ics.GetAttribute("max_count"), out maxCount))
                             {
-                                item.MaxCount = result2;
+                                prefab.MaxCount = maxCount;
                             }
                         }
-                        prefabSpawnRule.prefabs.Add(item);
+                        prefabSpawnRule.prefabs.Add(prefab);
                     }
                 }
                 _rules.PrefabSpawnRules[prefabSpawnRule.Name] = prefabSpawnRule;
@@ -595,13 +594,13 @@ namespace WorldGenerationEngine.Input
                 {
                     biomeSpawnRule.Name = line.GetAttribute("name");
                 }
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("biome_generator"))
                     {
                         // A list is created as soon as its element kind appears, even without a
@@ -661,13 +660,13 @@ namespace WorldGenerationEngine.Input
                 }
                 hubLayout.Streets = new List<HubLayout.StreetInfo>();
                 hubLayout.Lots = new List<HubLayout.LotInfo>();
-                foreach (XmlNode childNode2 in line.ChildNodes)
+                foreach (XmlNode innerNode in line.ChildNodes)
                 {
-                    if (childNode2.NodeType != XmlNodeType.Element)
+                    if (innerNode.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
-                    XmlElement ics = (XmlElement)childNode2;
+                    XmlElement ics = (XmlElement)innerNode;
                     if (ics.Name.Equals("township_type") && ics.HasAttribute("value"))
                     {
                         hubLayout.TownshipType = ics.GetAttribute("value");
@@ -682,18 +681,18 @@ namespace WorldGenerationEngine.Input
                     }
                     if (ics.Name.Equals("street") || ics.Name.Equals("path"))
                     {
-                        HubLayout.StreetInfo item = default(HubLayout.StreetInfo);
+                        HubLayout.StreetInfo street = default(HubLayout.StreetInfo);
                         // Every street or path starts with block value 29 and radius 7;
                         // path_material and path_radius override these.
-                        item.PathMaterial = Block.GetBlockValue(29);
-                        item.PathRadius = 7;
+                        street.PathMaterial = Block.GetBlockValue(29);
+                        street.PathRadius = 7;
                         if (ics.HasAttribute("name"))
                         {
-                            item.Name = ics.GetAttribute("name");
+                            street.Name = ics.GetAttribute("name");
                         }
                         if (ics.HasAttribute("start_point"))
                         {
-                            item.StartPoint = StringParsers.ParseVector2(ics.GetAttribute("start_point"));
+                            street.StartPoint = StringParsers.ParseVector2(ics.GetAttribute("start_point"));
                         }
                         else
                         {
@@ -705,7 +704,7 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("end_point"))
                         {
-                            item.EndPoint = StringParsers.ParseVector2(ics.GetAttribute("end_point"));
+                            street.EndPoint = StringParsers.ParseVector2(ics.GetAttribute("end_point"));
                         }
                         else
                         {
@@ -714,28 +713,28 @@ namespace WorldGenerationEngine.Input
                         }
                         if (ics.HasAttribute("path_material"))
                         {
-                            item.PathMaterial = Block.GetBlockValue(ics.GetAttribute("path_material"), false);
+                            street.PathMaterial = Block.GetBlockValue(ics.GetAttribute("path_material"), false);
                         }
                         if (ics.HasAttribute("path_radius"))
                         {
-                            int num = item.PathRadius;
-                            if (int.TryParse(ics.GetAttribute("path_radius"), out num))
+                            int pathRadius = street.PathRadius;
+                            if (int.TryParse(ics.GetAttribute("path_radius"), out pathRadius))
                             {
-                                item.PathRadius = num;
+                                street.PathRadius = pathRadius;
                             }
                         }
-                        hubLayout.Streets.Add(item);
+                        hubLayout.Streets.Add(street);
                     }
                     if (ics.Name.Equals("lot"))
                     {
-                        HubLayout.LotInfo item2 = default(HubLayout.LotInfo);
+                        HubLayout.LotInfo lot = default(HubLayout.LotInfo);
                         if (ics.HasAttribute("name"))
                         {
-                            item2.Name = ics.GetAttribute("name");
+                            lot.Name = ics.GetAttribute("name");
                         }
                         if (ics.HasAttribute("min_x_y"))
                         {
-                            item2.Position = StringParsers.ParseVector2(ics.GetAttribute("min_x_y"));
+                            lot.Position = StringParsers.ParseVector2(ics.GetAttribute("min_x_y"));
                         }
                         else
                         {
@@ -744,15 +743,15 @@ namespace WorldGenerationEngine.Input
                             Log.Out("Spawn point not found for lot in hub layout: " + hubLayout.Name);
                             break;
                         }
-                        item2.RotationFromNorth = 0;
+                        lot.RotationFromNorth = 0;
                         // The rotation_to_road attribute is stored as RotationFromNorth; a value
                         // that does not parse as an int leaves it at 0.
                         if (ics.HasAttribute("rotation_to_road"))
                         {
-                            int num2 = item2.RotationFromNorth;
-                            if (int.TryParse(ics.GetAttribute("rotation_to_road"), out num2))
+                            int rotation = lot.RotationFromNorth;
+                            if (int.TryParse(ics.GetAttribute("rotation_to_road"), out rotation))
                             {
-                                item2.RotationFromNorth = num2;
+                                lot.RotationFromNorth = rotation;
                             }
                         }
                         // A lot naming a prefab takes neither size nor zoning; only prefab-less
@@ -760,26 +759,26 @@ namespace WorldGenerationEngine.Input
                         // missing point does.
                         if (ics.HasAttribute("prefab"))
                         {
-                            item2.PrefabName = ics.GetAttribute("prefab");
+                            lot.PrefabName = ics.GetAttribute("prefab");
                         }
                         else
                         {
                             if (ics.HasAttribute("size"))
                             {
-                                item2.Size = StringParsers.ParseVector2(ics.GetAttribute("size"));
+                                lot.Size = StringParsers.ParseVector2(ics.GetAttribute("size"));
                             }
                             else
                             {
                                 Log.Out("Size not found for lot in hub layout: " + hubLayout.Name);
                                 break;
                             }
-                            item2.Zoning = string.Empty;
+                            lot.Zoning = string.Empty;
                             if (ics.HasAttribute("zoning"))
                             {
-                                item2.Zoning = ics.GetAttribute("zoning");
+                                lot.Zoning = ics.GetAttribute("zoning");
                             }
                         }
-                        hubLayout.Lots.Add(item2);
+                        hubLayout.Lots.Add(lot);
                     }
                 }
                 _rules.HubLayouts[hubLayout.Name] = hubLayout;
@@ -798,37 +797,37 @@ namespace WorldGenerationEngine.Input
                 {
                     continue;
                 }
-                TGMCustom tGMCustom = new TGMCustom();
+                TGMCustom generator = new TGMCustom();
                 XmlElement line = (XmlElement)childNode;
                 if (line.HasAttribute("name"))
                 {
                     // The generator is registered under its name before its modules are read, so
                     // the dictionary holds the same object that the loop below fills in. An
                     // element without a name is skipped entirely.
-                    _rules.TerrainGenerators[line.GetAttribute("name")] = tGMCustom;
+                    _rules.TerrainGenerators[line.GetAttribute("name")] = generator;
                     if (line.HasAttribute("base_height"))
                     {
                         // int.Parse throws on a non-integer value and ends the load; a parsed
                         // value is clamped into 0..255, so "300" gives 255 and "-5" gives 0.
-                        tGMCustom.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
+                        generator.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
                     }
                     if (line.HasAttribute("water_level"))
                     {
-                        tGMCustom.WaterLevel = Mathf.Clamp(int.Parse(line.GetAttribute("water_level")), 0, 255);
+                        generator.WaterLevel = Mathf.Clamp(int.Parse(line.GetAttribute("water_level")), 0, 255);
                     }
                     else
                     {
                         // Without water_level the water sits at the base height; this must follow
                         // the base_height read so it picks up the parsed value.
-                        tGMCustom.WaterLevel = tGMCustom.BaseHeight;
+                        generator.WaterLevel = generator.BaseHeight;
                     }
-                    foreach (XmlNode childNode2 in line.ChildNodes)
+                    foreach (XmlNode innerNode in line.ChildNodes)
                     {
-                        if (childNode2.NodeType != XmlNodeType.Element)
+                        if (innerNode.NodeType != XmlNodeType.Element)
                         {
                             continue;
                         }
-                        XmlElement ics = (XmlElement)childNode2;
+                        XmlElement ics = (XmlElement)innerNode;
                         if (ics.Name.Equals("module"))
                         {
                             IModule module = null;
@@ -858,23 +857,23 @@ namespace WorldGenerationEngine.Input
                             }
                             // The type is matched case-sensitively, so the XML must spell it
                             // exactly as the enum member.
-                            LibNoiseModuleTypes libNoiseModuleTypes = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
+                            LibNoiseModuleTypes moduleType = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
                             // Modules can only refer to modules defined earlier in the same
                             // generator, because parseModule looks up sources in ModuleDataDict as
                             // it stands now. A forward reference makes parseModule return null,
                             // and that null is still stored under the name.
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, libNoiseModuleTypes);
+                            module = RulesFromXml.parseModule(_rules, ics, generator, moduleType);
                             if (name != "")
                             {
-                                TGMCustom.IModuleData item = default(TGMCustom.IModuleData);
-                                item.module = module;
-                                item.type = libNoiseModuleTypes;
-                                item.seedAdditive = addSeed;
-                                item.noSeed = noseed;
+                                TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
+                                moduleData.module = module;
+                                moduleData.type = moduleType;
+                                moduleData.seedAdditive = addSeed;
+                                moduleData.noSeed = noseed;
                                 // A later module with the same name overwrites the earlier entry;
                                 // modules built before that keep their reference to the earlier
                                 // object.
-                                tGMCustom.ModuleDataDict[name] = item;
+                                generator.ModuleDataDict[name] = moduleData;
                             }
                         }
                         // Output is resolved at the point the element appears, so it has to follow
@@ -882,9 +881,9 @@ namespace WorldGenerationEngine.Input
                         if (ics.Name.Equals("output") && ics.HasAttribute("module"))
                         {
                             string key = ics.GetAttribute("module");
-                            if (tGMCustom.ModuleDataDict.ContainsKey(key))
+                            if (generator.ModuleDataDict.ContainsKey(key))
                             {
-                                tGMCustom.OutputModule = tGMCustom.ModuleDataDict[key].module;
+                                generator.OutputModule = generator.ModuleDataDict[key].module;
                             }
                         }
                     }
@@ -904,25 +903,25 @@ namespace WorldGenerationEngine.Input
                 {
                     continue;
                 }
-                TGMCustom tGMCustom = new TGMCustom();
+                TGMCustom generator = new TGMCustom();
                 XmlElement line = (XmlElement)childNode;
                 if (line.HasAttribute("name"))
                 {
-                    _rules.BiomeGenerators[line.GetAttribute("name")] = tGMCustom;
+                    _rules.BiomeGenerators[line.GetAttribute("name")] = generator;
                     // Biome generators default to a base height of 0 and, unlike terrain
                     // generators, set no water level.
-                    tGMCustom.BaseHeight = 0;
+                    generator.BaseHeight = 0;
                     if (line.HasAttribute("base_height"))
                     {
-                        tGMCustom.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
+                        generator.BaseHeight = Mathf.Clamp(int.Parse(line.GetAttribute("base_height")), 0, 255);
                     }
-                    foreach (XmlNode childNode2 in line.ChildNodes)
+                    foreach (XmlNode innerNode in line.ChildNodes)
                     {
-                        if (childNode2.NodeType != XmlNodeType.Element)
+                        if (innerNode.NodeType != XmlNodeType.Element)
                         {
                             continue;
                         }
-                        XmlElement ics = (XmlElement)childNode2;
+                        XmlElement ics = (XmlElement)innerNode;
                         if (ics.Name.Equals("module"))
                         {
                             IModule module = null;
@@ -945,24 +944,24 @@ namespace WorldGenerationEngine.Input
                             {
                                 continue;
                             }
-                            LibNoiseModuleTypes libNoiseModuleTypes = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
-                            module = RulesFromXml.parseModule(_rules, ics, tGMCustom, libNoiseModuleTypes);
+                            LibNoiseModuleTypes moduleType = EnumUtils.Parse<LibNoiseModuleTypes>(ics.GetAttribute("type"), _ignoreCase: false);
+                            module = RulesFromXml.parseModule(_rules, ics, generator, moduleType);
                             if (name != "")
                             {
-                                TGMCustom.IModuleData item = default(TGMCustom.IModuleData);
-                                item.module = module;
-                                item.type = libNoiseModuleTypes;
-                                item.seedAdditive = addSeed;
-                                item.noSeed = noseed;
-                                tGMCustom.ModuleDataDict[name] = item;
+                                TGMCustom.IModuleData moduleData = default(TGMCustom.IModuleData);
+                                moduleData.module = module;
+                                moduleData.type = moduleType;
+                                moduleData.seedAdditive = addSeed;
+                                moduleData.noSeed = noseed;
+                                generator.ModuleDataDict[name] = moduleData;
                             }
                         }
                         if (ics.Name.Equals("output") && ics.HasAttribute("module"))
                         {
                             string key = ics.GetAttribute("module");
-                            if (tGMCustom.ModuleDataDict.ContainsKey(key))
+                            if (generator.ModuleDataDict.ContainsKey(key))
                             {
-                                tGMCustom.OutputModule = tGMCustom.ModuleDataDict[key].module;
+                                generator.OutputModule = generator.ModuleDataDict[key].module;
                             }
                         }
                     }
@@ -988,17 +987,17 @@ namespace WorldGenerationEngine.Input
                 XmlElement line = (XmlElement)childNode;
                 if (line.Name.Equals("property"))
                 {
-                    string empty = string.Empty;
+                    string propertyName = string.Empty;
                     string value = string.Empty;
                     if (line.HasAttribute("name"))
                     {
-                        empty = line.GetAttribute("name");
+                        propertyName = line.GetAttribute("name");
                         if (line.HasAttribute("value"))
                         {
                             value = line.GetAttribute("value");
                             // A repeated property name keeps its last value; a property with a
                             // name but no value is left out.
-                            dictionary[empty] = value;
+                            dictionary[propertyName] = value;
                         }
                     }
                 }
@@ -1104,8 +1103,8 @@ namespace WorldGenerationEngine.Input
                         {
                             // "bounds" is read as a pair, x giving the lower and y the upper bound
                             // passed to SetBounds.
-                            Vector2 vector = StringParsers.ParseVector2(dictionary["bounds"]);
-                            clampOutput.SetBounds(vector.x, vector.y);
+                            Vector2 bounds = StringParsers.ParseVector2(dictionary["bounds"]);
+                            clampOutput.SetBounds(bounds.x, bounds.y);
                         }
                         return clampOutput;
                     }
@@ -1119,14 +1118,14 @@ namespace WorldGenerationEngine.Input
                             curveOutput.ControlPoints = new List<CurveControlPoint>();
                             // Control points are written as "in,out" pairs joined by ';', for
                             // example "-1,0;0,0.5;1,1" gives three points.
-                            string[] array = dictionary["controlPoints"].Split(';');
-                            foreach (string s in array)
+                            string[] controlPoints = dictionary["controlPoints"].Split(';');
+                            foreach (string s in controlPoints)
                             {
-                                Vector2 vector2 = StringParsers.ParseVector2(s);
-                                CurveControlPoint item = default(CurveControlPoint);
-                                item.Input = vector2.x;
-                                item.Output = vector2.y;
-                                curveOutput.ControlPoints.Add(item);
+                                Vector2 point = StringParsers.ParseVector2(s);
+                                CurveControlPoint controlPoint = default(CurveControlPoint);
+                                controlPoint.Input = point.x;
+                                controlPoint.Output = point.y;
+                                curveOutput.ControlPoints.Add(controlPoint);
                             }
                         }
                         return curveOutput;
@@ -1247,8 +1246,8 @@ namespace WorldGenerationEngine.Input
                         Select select = new Select(customTG.ModuleDataDict[dictionary["controlModule"]].module, customTG.ModuleDataDict[dictionary["sourceModule1"]].module, customTG.ModuleDataDict[dictionary["sourceModule2"]].module);
                         if (dictionary.ContainsKey("bounds"))
                         {
-                            Vector2 vector3 = StringParsers.ParseVector2(dictionary["bounds"]);
-                            select.SetBounds(vector3.x, vector3.y);
+                            Vector2 bounds = StringParsers.ParseVector2(dictionary["bounds"]);
+                            select.SetBounds(bounds.x, bounds.y);
                         }
                         if (dictionary.ContainsKey("edgeFalloff"))
                         {
@@ -1304,12 +1303,12 @@ namespace WorldGenerationEngine.Input
                 case LibNoiseModuleTypes.Constant:
                     {
                         // Constant starts at 0 when no constant property is given.
-                        Constant constant2 = new Constant(0.0);
+                        Constant constant = new Constant(0.0);
                         if (dictionary.ContainsKey("constant"))
                         {
-                            constant2.Value = StringParsers.ParseFloat(dictionary["constant"], 0, -1, NumberStyles.Any);
+                            constant.Value = StringParsers.ParseFloat(dictionary["constant"], 0, -1, NumberStyles.Any);
                         }
-                        return constant2;
+                        return constant;
                     }
                 case LibNoiseModuleTypes.Billow:
                     // Billow, FastBillow, FastNoise and Perlin take all five shared settings;
@@ -1459,12 +1458,12 @@ namespace WorldGenerationEngine.Input
                         {
                             if (dictionary.ContainsKey("biomemap" + k + ".ID") && dictionary.ContainsKey("biomemap" + k + ".Range"))
                             {
-                                BiomeOutputMapper.BiomeRange item = default(BiomeOutputMapper.BiomeRange);
+                                BiomeOutputMapper.BiomeRange biomeRange = default(BiomeOutputMapper.BiomeRange);
                                 // The ID goes through an 8-bit unsigned parse before the cast to
                                 // the biome enum, so values outside 0..255 are not accepted.
-                                item.ID = (BiomeOutputMapper.BiomeRange.BiomeIDs)StringParsers.ParseUInt8(dictionary["biomemap" + k + ".ID"], 0, -1, NumberStyles.Integer);
-                                item.Range = StringParsers.ParseVector2(dictionary["biomemap" + k + ".Range"]);
-                                biomeOutputMapper.BiomeRanges2.Add(item);
+                                biomeRange.ID = (BiomeOutputMapper.BiomeRange.BiomeIDs)StringParsers.ParseUInt8(dictionary["biomemap" + k + ".ID"], 0, -1, NumberStyles.Integer);
+                                biomeRange.Range = StringParsers.ParseVector2(dictionary["biomemap" + k + ".Range"]);
+                                biomeOutputMapper.BiomeRanges2.Add(biomeRange);
                             }
                         }
                         return biomeOutputMapper;

@@ -179,7 +179,7 @@ namespace WorldGenerationEngine.Input
             else
                 random.SetSeed(_seed + _gridPos.ToString().GetHashCode());
 
-            Vector2 gridPos = new Vector2((float)_gridPos.x, (float)_gridPos.y);
+            Vector2 gridPos = new Vector2(_gridPos.x, _gridPos.y);
 
             float totalProb = 0;
             foreach (KeyValuePair<string, FilterData> kv in CellRules)
@@ -484,7 +484,7 @@ namespace WorldGenerationEngine.Input
                 totalProb += (int)(pf.Prob * 100);
             }
 
-            int num = random.NextInt(0, totalProb);
+            int roll = random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
@@ -492,8 +492,8 @@ namespace WorldGenerationEngine.Input
                 // prefabProb out of totalProb cases. With Prob 0.25 (25) after entries weighing 50
                 // in a total of 100, the rolls 50..74 accept it. Names containing "trader" are
                 // always accepted, and with no weight at all the result is null.
-                num -= prefabProb;
-                if (num >= 0 && !pf.Name.Contains("trader"))
+                roll -= prefabProb;
+                if (roll >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 return pf;
@@ -590,7 +590,7 @@ namespace WorldGenerationEngine.Input
         }
 
         private RandomNumberGenerator random;
-        private Prefab p;
+        private Prefab prefab;
 
         /// <summary>
         /// Same filters as GetPrefabs, plus a name substring. Unlike GetPrefabs, the group branch
@@ -602,7 +602,7 @@ namespace WorldGenerationEngine.Input
             List<PrefabInfo> foundPrefabs = new List<PrefabInfo>();
             // Cleared first so a prefab loaded on an earlier call is not kept when this call
             // returns early.
-            p = null;
+            prefab = null;
             if (this.FilteredList)
             {
                 for (int i = 0; i < WorldGenerationRules.Instance.PrefabSpawnRules[this.Name].prefabs.Count; i++)
@@ -618,32 +618,32 @@ namespace WorldGenerationEngine.Input
                 // applies to non-group entries.
                 if (this.SpawnedCount >= this.MaxCount)
                     return foundPrefabs;
-                p = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true);
-                if (p == null)
+                prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true);
+                if (prefab == null)
                     return foundPrefabs;
                 // An empty township, or an empty allowed list, or an "any" entry lets the prefab
                 // through. Otherwise the lowercased township must be listed.
                 if (_township != null && _township != string.Empty && _township != "" &&
-                    p.GetAllowedTownships().Length > 0 && !p.GetAllowedTownships().Contains("any") &&
-                    !p.GetAllowedTownships().Contains(_township.ToLower()))
+                    prefab.GetAllowedTownships().Length > 0 && !prefab.GetAllowedTownships().Contains("any") &&
+                    !prefab.GetAllowedTownships().Contains(_township.ToLower()))
                     return foundPrefabs;
                 if (_lotType != null && _lotType != string.Empty && _lotType != "" &&
-                    p.GetAllowedZones().Length > 0 && !p.GetAllowedZones().Contains("any") &&
-                    !p.GetAllowedZones().Contains(_lotType.ToLower()))
+                    prefab.GetAllowedZones().Length > 0 && !prefab.GetAllowedZones().Contains("any") &&
+                    !prefab.GetAllowedZones().Contains(_lotType.ToLower()))
                     return foundPrefabs;
                 if (_biomeName != null && _biomeName != string.Empty && _biomeName != "" &&
-                    p.GetAllowedBiomes().Length > 0 && !p.GetAllowedBiomes().Contains("any") &&
-                    !p.GetAllowedBiomes().Contains(_biomeName.ToLower()))
+                    prefab.GetAllowedBiomes().Length > 0 && !prefab.GetAllowedBiomes().Contains("any") &&
+                    !prefab.GetAllowedBiomes().Contains(_biomeName.ToLower()))
                     return foundPrefabs;
                 // A zero lot size (the default) turns off the footprint check.
                 if(_lotSize!= default(Vector2))
                 {
                     // Each footprint side must fit both lot sides, so the check holds for any
                     // rotation. A 20x30 lot accepts footprints up to 20x20 only.
-                    if(p.size.x > _lotSize.x || p.size.x > _lotSize.y || p.size.z > _lotSize.x || p.size.z > _lotSize.y)
+                    if(prefab.size.x > _lotSize.x || prefab.size.x > _lotSize.y || prefab.size.z > _lotSize.x || prefab.size.z > _lotSize.y)
                         return foundPrefabs;
                 }
-                if (p.size.y > _maxHeight)
+                if (prefab.size.y > _maxHeight)
                     return foundPrefabs;
                 if (_lots != null)
                 {
@@ -694,7 +694,7 @@ namespace WorldGenerationEngine.Input
             Vector2 _lotSize, int _maxHeight, List<Lot> _lots = null, Vector2 _pos = default(Vector2))
         {
             List<PrefabInfo> foundPrefabs = new List<PrefabInfo>();
-            p = null;
+            prefab = null;
             
             // Checked before the group branch. A group's SpawnedCount is always 0, so this never
             // excludes a group itself.
@@ -717,27 +717,27 @@ namespace WorldGenerationEngine.Input
             }
             else
             {
-                p = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true); 
-                if (p == null)
+                prefab = GenerationRules.Instance.PrefabDecorator.GetPrefab(this.Name, false, false, true); 
+                if (prefab == null)
                     return foundPrefabs;
                 if (_township != null && _township != string.Empty && _township != "" && 
-                    p.GetAllowedTownships().Length > 0 && !p.GetAllowedTownships().Contains("any") &&
-                    !p.GetAllowedTownships().Contains(_township.ToLower()))
+                    prefab.GetAllowedTownships().Length > 0 && !prefab.GetAllowedTownships().Contains("any") &&
+                    !prefab.GetAllowedTownships().Contains(_township.ToLower()))
                     return foundPrefabs;
                 if (_lotType != null && _lotType != string.Empty && _lotType != "" &&
-                    p.GetAllowedZones().Length > 0 && !p.GetAllowedZones().Contains("any") &&
-                    !p.GetAllowedZones().Contains(_lotType.ToLower()))
+                    prefab.GetAllowedZones().Length > 0 && !prefab.GetAllowedZones().Contains("any") &&
+                    !prefab.GetAllowedZones().Contains(_lotType.ToLower()))
                     return foundPrefabs;
                 if (_biomeName != null && _biomeName != string.Empty && _biomeName != "" &&
-                    p.GetAllowedBiomes().Length > 0 && !p.GetAllowedBiomes().Contains("any") &&
-                    !p.GetAllowedBiomes().Contains(_biomeName.ToLower()))
+                    prefab.GetAllowedBiomes().Length > 0 && !prefab.GetAllowedBiomes().Contains("any") &&
+                    !prefab.GetAllowedBiomes().Contains(_biomeName.ToLower()))
                     return foundPrefabs;
                 if (_lotSize != default(Vector2))
                 {
-                    if (p.size.x > _lotSize.x || p.size.x > _lotSize.y || p.size.z > _lotSize.x || p.size.z > _lotSize.y)
+                    if (prefab.size.x > _lotSize.x || prefab.size.x > _lotSize.y || prefab.size.z > _lotSize.x || prefab.size.z > _lotSize.y)
                         return foundPrefabs;
                 }
-                if (p.size.y > _maxHeight)
+                if (prefab.size.y > _maxHeight)
                     return foundPrefabs;
                 if (_lots != null)
                 {
@@ -807,14 +807,14 @@ namespace WorldGenerationEngine.Input
             // Traders are sorted to the front. They are always accepted, so the first trader in
             // the list wins whenever one is valid.
             validPrefabs = validPrefabs.OrderBy(x => x.Name.Contains("trader") ? 0 : 1).ToList();
-            int num = this.random.NextInt(0, totalProb);
+            int roll = this.random.NextInt(0, totalProb);
             foreach (PrefabInfo pf in validPrefabs)
             {
                 int prefabProb = (int)(pf.Prob * 100);
                 // Same acceptance test as PrefabSpawnRule.GetRandomPrefab: one roll below the
                 // total weight, used up weight by weight.
-                num -= prefabProb;
-                if (num >= 0 && !pf.Name.Contains("trader"))
+                roll -= prefabProb;
+                if (roll >= 0 && !pf.Name.Contains("trader"))
                     continue;
 
                 // The chosen entry may itself be a group, so the pick recurses with the same seed
@@ -878,12 +878,12 @@ namespace WorldGenerationEngine.Input
             string startPath = global::Utils.GetGameDir("Data/Prefabs");
             // Only files directly in the folder are read, and only those whose extension is
             // exactly ".xml".
-            System.Collections.Generic.List<string> list = System.IO.Directory.GetFiles(startPath, "*.*", System.IO.SearchOption.TopDirectoryOnly).Where(s => ext.Contains(System.IO.Path.GetExtension(s))).ToList<string>();
-            for (int j = 0; j < list.Count; j++)
+            System.Collections.Generic.List<string> files = System.IO.Directory.GetFiles(startPath, "*.*", System.IO.SearchOption.TopDirectoryOnly).Where(s => ext.Contains(System.IO.Path.GetExtension(s))).ToList<string>();
+            for (int j = 0; j < files.Count; j++)
             {
-                string text = System.IO.Path.GetFileName(list[j]);
+                string fileName = System.IO.Path.GetFileName(files[j]);
                 // Everything from the first dot on is removed, so "a.b.xml" loads as "a".
-                string pname = text.Remove(text.IndexOf('.'));
+                string pname = fileName.Remove(fileName.IndexOf('.'));
                 Prefab pf = new Prefab();
                 pf.Load(pname, false, false, true);
                 

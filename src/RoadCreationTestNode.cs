@@ -45,16 +45,16 @@ public class RoadCreationTestNode : BaseRWGNode
 				Module.SocketData[i, j].RemoveFlag(RoadFlag);
 			}
 		}
-		List<Vector2i> list = WorldGenerationEngine.SocketUtils.CreatePath(Module.SocketData, new Vector2i(StartPosition) / 8, new Vector2i(EndPosition) / 8, RoadFlag);
-		if (list.Count == 0)
+		List<Vector2i> path = WorldGenerationEngine.SocketUtils.CreatePath(Module.SocketData, new Vector2i(StartPosition) / 8, new Vector2i(EndPosition) / 8, RoadFlag);
+		if (path.Count == 0)
 		{
 			UnityEngine.Debug.LogError("No road created!");
 		}
-		for (int k = 0; k < list.Count; k++)
+		for (int i = 0; i < path.Count; i++)
 		{
-			WorldGenerationEngine.Socket socketByGridPos = Module.GetSocketByGridPos(list[k].x, list[k].y);
-			socketByGridPos.AddFlag(WorldGenerationEngine.Socket.TypeFlags.Road);
-			socketByGridPos.AddFlag(RoadFlag);
+			WorldGenerationEngine.Socket socket = Module.GetSocketByGridPos(path[i].x, path[i].y);
+			socket.AddFlag(WorldGenerationEngine.Socket.TypeFlags.Road);
+			socket.AddFlag(RoadFlag);
 		}
 		CreateRoad = false;
 	}

@@ -41,13 +41,13 @@ public class BillowNode : BaseLibNoiseModuleNode
         if (module == null)
             module = new Billow();
 
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
                 // A connected seed value is cast to int, so the upstream node must provide an int
                 // boxed as object.
-                if (item.fieldName == "Seed") Seed = (int)item.Connection.node.GetValue(item.Connection);
+                if (port.fieldName == "Seed") Seed = (int)port.Connection.node.GetValue(port.Connection);
             }
         }
         // Octaves is limited to 1 through 16 before it is applied, for example 20 becomes 16 and 0

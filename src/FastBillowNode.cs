@@ -41,13 +41,13 @@ public class FastBillowNode : BaseLibNoiseModuleNode
         if (module == null)
             module = new FastBillow();
 
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
                 // The connected node's value is cast straight to int, and any other boxed type
                 // makes the cast fail.
-                if (item.fieldName == "Seed") Seed = (int)item.Connection.node.GetValue(item.Connection);
+                if (port.fieldName == "Seed") Seed = (int)port.Connection.node.GetValue(port.Connection);
             }
         }
         // Clamped into 1 through 16, and the stored field itself is rewritten, so the inspector

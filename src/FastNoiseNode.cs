@@ -40,13 +40,13 @@ public class FastNoiseNode : BaseLibNoiseModuleNode
         if (module == null)
             module = new FastNoise();
 
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
                 // A connected seed replaces the inline Seed field; the upstream value must unbox
                 // to int.
-                if (item.fieldName == "Seed") Seed = (int)item.Connection.node.GetValue(item.Connection);
+                if (port.fieldName == "Seed") Seed = (int)port.Connection.node.GetValue(port.Connection);
             }
         }
         // Octaves is forced into 1 through 16 and stored back into the field, so the XML also gets

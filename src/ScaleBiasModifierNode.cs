@@ -31,10 +31,10 @@ public class ScaleBiasModifierNode : BaseLibNoiseModuleNode
 
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
-                if (item.fieldName == "SourceModule") SourceModule = item.Connection.node as BaseLibNoiseModuleNode;
+            if (port.Connection != null)
+                if (port.fieldName == "SourceModule") SourceModule = port.Connection.node as BaseLibNoiseModuleNode;
         }
         // Leaves the cached module as it was until a source that can build a generator is
         // connected, so GetGenerator may return null.

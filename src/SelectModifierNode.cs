@@ -53,13 +53,13 @@ public class SelectModifierNode : BaseLibNoiseModuleNode
     /// </summary>
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
-                if (item.fieldName == "OutOfBoundsModule") OutOfBoundsModule = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "InBoundsModule") InBoundsModule = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "ControlModule") ControlModule = item.Connection.node as BaseLibNoiseModuleNode;
+                if (port.fieldName == "OutOfBoundsModule") OutOfBoundsModule = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "InBoundsModule") InBoundsModule = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "ControlModule") ControlModule = port.Connection.node as BaseLibNoiseModuleNode;
             }
         }
         // All three inputs must yield a generator; if any is missing, the module keeps its

@@ -30,10 +30,10 @@ public class SlopeNode : BaseLibNoiseModuleNode
     /// </summary>
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
-                if (item.fieldName == "SourceModule") SourceModule = item.Connection.node as BaseLibNoiseModuleNode;
+            if (port.Connection != null)
+                if (port.fieldName == "SourceModule") SourceModule = port.Connection.node as BaseLibNoiseModuleNode;
         }
         if (SourceModule == null || SourceModule.GetGenerator() == null) return;
 

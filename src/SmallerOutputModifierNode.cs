@@ -33,12 +33,12 @@ public class SmallerOutputModifierNode : BaseLibNoiseModuleNode
     /// </summary>
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
-                if (item.fieldName == "SourceModule1") SourceModule1 = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "SourceModule2") SourceModule2 = item.Connection.node as BaseLibNoiseModuleNode;
+                if (port.fieldName == "SourceModule1") SourceModule1 = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "SourceModule2") SourceModule2 = port.Connection.node as BaseLibNoiseModuleNode;
             }
         }
         // If either source is missing, the method returns early and the existing module keeps its

@@ -29,14 +29,14 @@ public class SplatMapperNode : BaseLibNoiseModuleNode
 
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
+            if (port.Connection != null)
             {
-                if (item.fieldName == "SourceModuleR") SourceModuleR = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "SourceModuleG") SourceModuleG = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "SourceModuleB") SourceModuleB = item.Connection.node as BaseLibNoiseModuleNode;
-                else if (item.fieldName == "SourceModuleA") SourceModuleA = item.Connection.node as BaseLibNoiseModuleNode;
+                if (port.fieldName == "SourceModuleR") SourceModuleR = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "SourceModuleG") SourceModuleG = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "SourceModuleB") SourceModuleB = port.Connection.node as BaseLibNoiseModuleNode;
+                else if (port.fieldName == "SourceModuleA") SourceModuleA = port.Connection.node as BaseLibNoiseModuleNode;
             }
         }
         // Any one connected channel is enough; only when all four are null is nothing built.

@@ -28,10 +28,10 @@ public class TranslateInputModifierNode : BaseLibNoiseModuleNode
     /// </summary>
     public override void UpdateValues()
     {
-        foreach (var item in Inputs)
+        foreach (var port in Inputs)
         {
-            if (item.Connection != null)
-                if (item.fieldName == "SourceModule") SourceModule = item.Connection.node as BaseLibNoiseModuleNode;
+            if (port.Connection != null)
+                if (port.fieldName == "SourceModule") SourceModule = port.Connection.node as BaseLibNoiseModuleNode;
         }
         // Without a source generator the offset is not applied and the cached module, possibly
         // null, is returned unchanged.

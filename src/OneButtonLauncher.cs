@@ -202,42 +202,42 @@ public class OneButtonLauncher : BaseRWGNode
 					Vector2i blockStart = (Vector2i)_taskInfo.parameter;
 					List<Vector2i> visitedCells = new List<Vector2i>();
 					List<WaterInfo> waterInfos = new List<WaterInfo>();
-					for (int k = blockStart.y; k < blockStart.y + blockSizeY; k++)
+					for (int z = blockStart.y; z < blockStart.y + blockSizeY; z++)
 					{
-						for (int l = blockStart.x; l < blockStart.x + blockSizeX; l++)
+						for (int x = blockStart.x; x < blockStart.x + blockSizeX; x++)
 						{
-							if (l >= WorldSize || k >= WorldSize)
+							if (x >= WorldSize || z >= WorldSize)
 							{
 								continue;
 							}
 							// Height is noise clamped to 0..1 and scaled to 0..255, with a floor
 							// of 4.
-							heightDataCopy[l + k * WorldSize] = Mathf.Max(4f, Mathf.Clamp01((float)terrainModule.GetValue(l, 0.0, k)) * 255f);
+							heightDataCopy[x + z * WorldSize] = Mathf.Max(4f, Mathf.Clamp01((float)terrainModule.GetValue(x, 0.0, z)) * 255f);
 							// The biome value is truncated to a byte key; keys missing from
 							// BiomeColors are painted red.
-							byte key = (byte)biomeModule.GetValue(l, 0.0, k);
+							byte key = (byte)biomeModule.GetValue(x, 0.0, z);
 							if (PreviewNodeBiome.BiomeColors.ContainsKey(key))
 							{
-								biomeDataCopy[l + k * WorldSize] = PreviewNodeBiome.BiomeColors[key];
+								biomeDataCopy[x + z * WorldSize] = PreviewNodeBiome.BiomeColors[key];
 							}
 							else
 							{
-								biomeDataCopy[l + k * WorldSize] = Color.red;
+								biomeDataCopy[x + z * WorldSize] = Color.red;
 							}
 							// Splats are cleared here so maps stay clear when the splat pass does
 							// not run; when it runs, it alone writes them (it runs alongside).
 							if (splat1Module == null && splat2Module == null && splat3Module == null)
 							{
-								splat1DataCopy[l + k * WorldSize] = Color.clear;
-								splat2DataCopy[l + k * WorldSize] = Color.clear;
-								splat3DataCopy[l + k * WorldSize] = Color.clear;
+								splat1DataCopy[x + z * WorldSize] = Color.clear;
+								splat2DataCopy[x + z * WorldSize] = Color.clear;
+								splat3DataCopy[x + z * WorldSize] = Color.clear;
 							}
 							// Water is sampled once per 8x8 cell at its corner; the position is
 							// shifted so the world centre is 0,0 and spans 16 blocks each way.
-							int gridX = Mathf.FloorToInt(l / 8);
-							int gridZ = Mathf.FloorToInt(k / 8);
+							int gridX = Mathf.FloorToInt(x / 8);
+							int gridZ = Mathf.FloorToInt(z / 8);
 							Vector3i waterPos = new Vector3i(gridX * 8 - WorldSize / 2, WaterLevelGlobal, gridZ * 8 - WorldSize / 2);
-							if (l % 8 == 0 && k % 8 == 0 && heightDataCopy[l + k * WorldSize] <= (float)WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
+							if (x % 8 == 0 && z % 8 == 0 && heightDataCopy[x + z * WorldSize] <= (float)WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
 							{
 								waterInfos.Add(new WaterInfo
 								{
@@ -269,23 +269,23 @@ public class OneButtonLauncher : BaseRWGNode
 				ThreadManager.AddSingleTask(delegate(ThreadManager.TaskInfo _taskInfo)
 				{
 					Vector2i blockStart = (Vector2i)_taskInfo.parameter;
-					for (int m = blockStart.y; m < blockStart.y + blockSizeY; m++)
+					for (int z = blockStart.y; z < blockStart.y + blockSizeY; z++)
 					{
-						for (int n = blockStart.x; n < blockStart.x + blockSizeX; n++)
+						for (int x = blockStart.x; x < blockStart.x + blockSizeX; x++)
 						{
-							if (n < WorldSize && m < WorldSize)
+							if (x < WorldSize && z < WorldSize)
 							{
 								if (splat1Module != null)
 								{
-									splat1DataCopy[n + m * WorldSize] = splat1Module.GetColor(n, m);
+									splat1DataCopy[x + z * WorldSize] = splat1Module.GetColor(x, z);
 								}
 								if (splat2Module != null)
 								{
-									splat2DataCopy[n + m * WorldSize] = splat2Module.GetColor(n, m);
+									splat2DataCopy[x + z * WorldSize] = splat2Module.GetColor(x, z);
 								}
 								if (splat3Module != null)
 								{
-									splat3DataCopy[n + m * WorldSize] = splat3Module.GetColor(n, m);
+									splat3DataCopy[x + z * WorldSize] = splat3Module.GetColor(x, z);
 								}
 								System.Threading.Interlocked.Increment(ref currentComplete);
 							}

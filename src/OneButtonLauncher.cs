@@ -189,11 +189,11 @@ public class OneButtonLauncher : BaseRWGNode
 				// Only the third column widens. The lambdas capture the variables blockSizeX and
 				// blockSizeY themselves, not their current values, so a task may read a later
 				// size; the bounds check below keeps indices inside the map.
-				if (columnCounter == 3)
+				if (columnCounter == blockCount)
 				{
 					blockSizeX = WorldSize - j;
 				}
-				if (rowCounter == 3)
+				if (rowCounter == blockCount)
 				{
 					blockSizeY = WorldSize - i;
 				}

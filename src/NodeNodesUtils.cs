@@ -98,7 +98,7 @@ public class SocketGridNode : BaseRWGNode
 			{
 				if (input.fieldName == "WorldSize")
 				{
-					WorldSize = (int)(object)input.Connection.node.GetValue(input.Connection);
+					WorldSize = (int)input.Connection.node.GetValue(input.Connection);
 				}
 				else if (input.fieldName == "TerrainInput")
 				{

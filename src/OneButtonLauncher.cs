@@ -55,9 +55,9 @@ public class OneButtonLauncher : BaseRWGNode
 			{
 				if (input.fieldName == "WorldSize")
 				{
-					// The double cast unboxes the port value, so the connected output must supply
+					// The cast unboxes the port value, so the connected output must supply
 					// a boxed int or the cast throws.
-					WorldSize = (int)(object)input.Connection.node.GetValue(input.Connection);
+					WorldSize = (int)input.Connection.node.GetValue(input.Connection);
 				}
 				else if (input.fieldName == "TerrainModule")
 				{
@@ -92,7 +92,7 @@ public class OneButtonLauncher : BaseRWGNode
 			return "";
 		}
 		float elapsedSeconds = (float)processTimer.Elapsed.TotalSeconds;
-		float percent = (float)currentComplete / (float)totalSize * 100f;
+		float percent = (float)currentComplete / totalSize * 100f;
 		// Remaining time is extrapolated from the rate so far; at 0% this is an infinity or NaN,
 		// which is why each displayed part is clamped by the elapsed-time check.
 		float secondsLeft = elapsedSeconds / percent * (100f - percent);
@@ -237,7 +237,7 @@ public class OneButtonLauncher : BaseRWGNode
 							int gridX = Mathf.FloorToInt(x / 8);
 							int gridZ = Mathf.FloorToInt(z / 8);
 							Vector3i waterPos = new Vector3i(gridX * 8 - WorldSize / 2, WaterLevelGlobal, gridZ * 8 - WorldSize / 2);
-							if (x % 8 == 0 && z % 8 == 0 && heightDataCopy[x + z * WorldSize] <= (float)WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
+							if (x % 8 == 0 && z % 8 == 0 && heightDataCopy[x + z * WorldSize] <= WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
 							{
 								waterInfos.Add(new WaterInfo
 								{
@@ -393,7 +393,7 @@ public class OneButtonLauncher : BaseRWGNode
 					WorldGenerationEngine.GenerationRules.PlayerSpawn playerSpawn = PlayerSpawns[i];
 					// Spawn positions are shifted by half the world size so the output is centred
 					// on 0,0; the invariant formatting keeps decimal points independent of locale.
-					streamWriter.WriteLine($"    <spawnpoint position=\"{(playerSpawn.Position.x - (float)WorldSize / 2f).ToCultureInvariantString()},{playerSpawn.Position.y.ToCultureInvariantString()},{(playerSpawn.Position.z - (float)WorldSize / 2f).ToCultureInvariantString()}\" rotation=\"0,{playerSpawn.Rotation},0\"/>");
+					streamWriter.WriteLine($"    <spawnpoint position=\"{(playerSpawn.Position.x - WorldSize / 2f).ToCultureInvariantString()},{playerSpawn.Position.y.ToCultureInvariantString()},{(playerSpawn.Position.z - WorldSize / 2f).ToCultureInvariantString()}\" rotation=\"0,{playerSpawn.Rotation},0\"/>");
 				}
 			}
 			streamWriter.WriteLine("</spawnpoints>");
@@ -420,7 +420,7 @@ public class OneButtonLauncher : BaseRWGNode
 	{
 		// One radiation pixel per 16 cells, rounded down; border pixels are red, the rest black.
 		// Example: 8192 / 16 = 512 pixels per side.
-		RadiationMap = new Texture2D(Mathf.FloorToInt((float)WorldSize / 16f), Mathf.FloorToInt((float)WorldSize / 16f), TextureFormat.RGBA32, mipChain: false);
+		RadiationMap = new Texture2D(Mathf.FloorToInt(WorldSize / 16f), Mathf.FloorToInt(WorldSize / 16f), TextureFormat.RGBA32, mipChain: false);
 		for (int i = 0; i < RadiationMap.width; i++)
 		{
 			for (int j = 0; j < RadiationMap.height; j++)

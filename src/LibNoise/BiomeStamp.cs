@@ -168,7 +168,7 @@ namespace LibNoise
             QueryPosition.y = _y / MinScale;
             if (WorldSize != heightMap.GetLength(0) || WorldSize != heightMap.GetLength(1))
             {
-                QueryPosition /= 8192;
+                QueryPosition /= WorldSize;
                 QueryPosition.x *= heightMap.GetLength(0)-1;
                 QueryPosition.y *= heightMap.GetLength(1)-1;
             }

@@ -806,7 +806,7 @@ namespace LibNoise
                         // Positions are normalised by 8192, which equals WorldSize, and then
                         // mapped onto the stamp's pixel range. For a 1024 stamp, 4096 maps to
                         // 4096/8192*1023 = 511.5.
-                        localPos /= 8192;
+                        localPos /= WorldSize;
                         localPos.x *= heightMap.GetLength(0) - 1;
                         localPos.y *= heightMap.GetLength(1) - 1;
                     }

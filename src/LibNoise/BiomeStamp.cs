@@ -33,13 +33,13 @@ namespace LibNoise
                     cachedHeightMap = new float[1024, 1024];
                     lastBlurRadius = 0;
 
-                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate((seed), 1024, 1024);
 
                     for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
                     {
                         for (int y = 0; y < cachedHeightMap.GetLength(1); y++)
                         {
-                            cachedHeightMap[x, y] = p[x, y];
+                            cachedHeightMap[x, y] = biomeMap[x, y];
                         }
                     }
                     // The blur runs once on each fresh map, which holds it unblurred (lastBlurRadius
@@ -103,16 +103,16 @@ namespace LibNoise
                 else
                 {
 
-                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate((seed), 1024, 1024);
 
-                    stampDataGPU = new float[p.GetLength(0) * p.GetLength(1)];
+                    stampDataGPU = new float[biomeMap.GetLength(0) * biomeMap.GetLength(1)];
                     int index = 0;
-                    for (int y = 0; y < (p.GetLength(1)); y++)
+                    for (int y = 0; y < (biomeMap.GetLength(1)); y++)
                     {
-                        for (int x = 0; x < (p.GetLength(0)); x++)
+                        for (int x = 0; x < (biomeMap.GetLength(0)); x++)
                         {
 
-                            stampDataGPU[index] = ((p[x, y]));
+                            stampDataGPU[index] = ((biomeMap[x, y]));
                             index++;
 
                         }

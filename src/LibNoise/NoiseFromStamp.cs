@@ -412,7 +412,7 @@ namespace LibNoise
                 // side is 4, giving 16 entries. The array size must match this loop count exactly.
                 int popRange = (int)Frequency - 1;
 
-                var StampGridPosData = new StampGridPosData[(popRange * 2 + 2) * (popRange * 2 + 2)];
+                var gridPosData = new StampGridPosData[(popRange * 2 + 2) * (popRange * 2 + 2)];
 
                 int index = 0;
                 for (int y = -popRange; y <= popRange + 1; y++)
@@ -428,7 +428,7 @@ namespace LibNoise
                         // cell's values depend only on its coordinates and the seed, never on
                         // visiting order. This field layout and these offsets must stay identical
                         // to the CPU path in GetValue(float, float).
-                        StampGridPosData[index] = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed+1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed+2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount: (rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed+4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
+                        gridPosData[index] = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed+1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed+2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount: (rngTemp.SetState(hash + seed+3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed+4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
 
                         index++;
 
@@ -437,7 +437,7 @@ namespace LibNoise
 
                 // The stride of seven floats must match the seven float fields of StampGridPosData
                 // and the struct layout the shader reads.
-                ComputeBuffer buffer = new ComputeBuffer(StampGridPosData.Length, sizeof(float) * 7);
+                ComputeBuffer buffer = new ComputeBuffer(gridPosData.Length, sizeof(float) * 7);
                 ComputeBuffer output = new ComputeBuffer(cachedHeightOutput.Length, sizeof(float));
                 ComputeBuffer stamp = new ComputeBuffer(stampDataGPU.Length, sizeof(float));
                 int kernelHandle = shader.FindKernel("CSMain");
@@ -445,7 +445,7 @@ namespace LibNoise
                 shader.SetBuffer(kernelHandle, "dataBuffer", output);
                 stamp.SetData(stampDataGPU);
                 shader.SetBuffer(kernelHandle, "stampBuffer", stamp);
-                buffer.SetData(StampGridPosData);
+                buffer.SetData(gridPosData);
 
                 shader.SetBuffer(kernelHandle, "stampGridPosDataBuffer", buffer);
                 shader.SetInt("WorldSize", WorldSize);
@@ -770,23 +770,23 @@ namespace LibNoise
             {
                 for (int y = gridPositionZ - popRange; y <= gridPositionZ + popRange; y++)
                 {
-                    StampGridPosData sgpd = new StampGridPosData();
+                    StampGridPosData cellData = new StampGridPosData();
                     // A Scale of 0 marks an unfilled cache slot. A cell that genuinely rolls a
                     // scale of 0 is regenerated every time.
                     if (x < 0 || x >= stampGridData.GetLength(0) || y < 0 || y >= stampGridData.GetLength(1) || stampGridData[x, y].Scale==0)
                     {
                         var rngTemp = new WorldGenerationEngine.Utils.RandomNumberGenerator();
                         int hash = new Vector2i(x, y).GetHashCode();
-                        sgpd = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed + 1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed + 2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount : (rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed + 4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
+                        cellData = new StampGridPosData { Scale = (rngTemp.SetState(hash + seed).Range(MinScale, MaxScale)), OffsetX = (rngTemp.SetState(hash + seed + 1).Range(MinOffset.x, MaxOffset.x) * 4096), OffsetY = (rngTemp.SetState(hash + seed + 2).Range(MinOffset.y, MaxOffset.y) * 4096), Rotation = (RotationStepAmount > 0 ? Mathf.CeilToInt(rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation) / RotationStepAmount) * RotationStepAmount : (rngTemp.SetState(hash + seed + 3).Range(MinRotation, MaxRotation))), OutputMultiplier = (rngTemp.SetState(hash + seed + 4).Range(MinOutputMultiplier, MaxOutputMultiplier)), FlipX = XFlip == FlipOption.Yes || (XFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 5).Range(0f, 1f) > 0.5f) ? 1 : 0, FlipY = YFlip == FlipOption.Yes || (YFlip == FlipOption.Random && rngTemp.SetState(hash + seed + 6).Range(0f, 1f) > 0.5f) ? 1 : 0 };
 
                         if (x >= 0 && x < stampGridData.GetLength(0) && y >= 0 && y < stampGridData.GetLength(1))
                         {
-                            stampGridData[x, y] = sgpd;
+                            stampGridData[x, y] = cellData;
                         }
                     }
                     else
                     {
-                        sgpd = stampGridData[x, y];
+                        cellData = stampGridData[x, y];
                     }
                     Vector2 localPos;
                     // This is the point's position relative to the cell's own origin, in scaled
@@ -795,11 +795,11 @@ namespace LibNoise
                     localPos.y = _y - y * WorldSize;
 
                     //Get Local Position of point around Pivot 0f,+/-4096f (based on origin)
-                    localPos.x -= sgpd.OffsetX;
-                    localPos.y -= sgpd.OffsetY;
+                    localPos.x -= cellData.OffsetX;
+                    localPos.y -= cellData.OffsetY;
 
                     //Rotate Around Pivot, then add for output pixel
-                    localPos = RotatePointAroundPivot(localPos, new Vector2(halfWorldGridSize, halfWorldGridSize), sgpd.Rotation, sgpd.Scale);
+                    localPos = RotatePointAroundPivot(localPos, new Vector2(halfWorldGridSize, halfWorldGridSize), cellData.Rotation, cellData.Scale);
 
                     if (WorldSize != heightMap.GetLength(0) || WorldSize != heightMap.GetLength(1))
                     {
@@ -815,21 +815,21 @@ namespace LibNoise
                     {
                         // Flipping happens after the bounds test, and the test is symmetric, so a
                         // flipped index stays in range.
-                        if (sgpd.FlipX>0.5f)
+                        if (cellData.FlipX>0.5f)
                         {
                             localPos.x = heightMap.GetLength(0) - 1 - localPos.x;
                         }
-                        if (sgpd.FlipY > 0.5f)
+                        if (cellData.FlipY > 0.5f)
                         {
                             localPos.y = heightMap.GetLength(1) - 1 - localPos.y;
                         }
-                        float res = heightMap[(int)localPos.x, (int)localPos.y] * sgpd.OutputMultiplier;
+                        float res = heightMap[(int)localPos.x, (int)localPos.y] * cellData.OutputMultiplier;
 
                         if (Upscale == UpscaleStyle.Closest)
                         {
                             localPos.x = (Mathf.Clamp(Mathf.RoundToInt(localPos.x), 0, heightMap.GetLength(0) - 1));
                             localPos.y = (Mathf.Clamp(Mathf.RoundToInt(localPos.y), 0, heightMap.GetLength(1) - 1));
-                            res = heightMap[(int)localPos.x, (int)localPos.y] * sgpd.OutputMultiplier;
+                            res = heightMap[(int)localPos.x, (int)localPos.y] * cellData.OutputMultiplier;
                         }
                         else if (Upscale == UpscaleStyle.Lerp)
                         {
@@ -843,16 +843,16 @@ namespace LibNoise
                                 float p3 = p1;
                                 float p4 = p1;
                                 if (localPos.y + 1 < heightMap.GetLength(1))
-                                    p2 = heightMap[(int)localPos.x, (int)localPos.y + 1] * sgpd.OutputMultiplier;
+                                    p2 = heightMap[(int)localPos.x, (int)localPos.y + 1] * cellData.OutputMultiplier;
 
                                 if (localPos.x + 1 < heightMap.GetLength(0))
-                                    p4 = heightMap[(int)localPos.x + 1, (int)localPos.y] * sgpd.OutputMultiplier;
+                                    p4 = heightMap[(int)localPos.x + 1, (int)localPos.y] * cellData.OutputMultiplier;
 
                                 if (localPos.y + 1 < heightMap.GetLength(1) && localPos.x + 1 < heightMap.GetLength(0))
-                                    p3 = heightMap[(int)localPos.x + 1, (int)localPos.y + 1] * sgpd.OutputMultiplier;
+                                    p3 = heightMap[(int)localPos.x + 1, (int)localPos.y + 1] * cellData.OutputMultiplier;
 
                                 res = XUtils.QuadLerp(p1, p4, p3, p2, localPos.x - (int)localPos.x, localPos.y - (int)localPos.y);
-                            } else { res = heightMap[(int)localPos.x, (int)localPos.y] * sgpd.OutputMultiplier; }
+                            } else { res = heightMap[(int)localPos.x, (int)localPos.y] * cellData.OutputMultiplier; }
                         }
 
                         // NaN marks "no stamp covered this point yet". The first stamp sets the

@@ -15,17 +15,17 @@ public class BaseRWGNode : Node
     {
         // Walks every node reachable downstream of this one and calls UpdateValues on each, so
         // edits reach the whole chain, not just direct children.
-        Stack<Node> prevNodes = new Stack<Node>();
+        Stack<Node> nodesToVisit = new Stack<Node>();
         Dictionary<Node, bool> visited = new Dictionary<Node, bool>();
 
-        prevNodes.Push(this);
+        nodesToVisit.Push(this);
         // DFS
-        while (prevNodes.Count != 0)
+        while (nodesToVisit.Count != 0)
         {
 
             // A node reachable by two paths can be pushed twice before it is popped, so it may be
             // updated more than once per call.
-            Node node = prevNodes.Pop();
+            Node node = nodesToVisit.Pop();
             //Mark visited
             if (!visited.ContainsKey(node) || !visited[node])
                 visited[node] = true;
@@ -48,7 +48,7 @@ public class BaseRWGNode : Node
                         continue;
                     // If unvisited, check the node out
                     if (!visited.ContainsKey(connectedNode) || !visited[connectedNode])
-                        prevNodes.Push(connectedNode);
+                        nodesToVisit.Push(connectedNode);
                 }
 
             }

@@ -81,16 +81,15 @@ public class BlendModifierNode : BaseLibNoiseModuleNode
         if (ControlModule == null || ControlModule.GetGenerator() == null)
             return;
 
-        // global:: keeps the LibNoise namespace from resolving against a nested or local name.
         if (module == null)
-            module = new global::LibNoise.Blender();
+            module = new Blender();
 
-        (module as global::LibNoise.Blender).ControlModule = ControlModule.GetGenerator();
-        (module as global::LibNoise.Blender).SourceModuleLower = LowerBoundModule.GetGenerator();
-        (module as global::LibNoise.Blender).SourceModuleUpper = UpperBoundModule.GetGenerator();
-        (module as global::LibNoise.Blender).LowerBound = LowerBound;
-        (module as global::LibNoise.Blender).UpperBound = UpperBound;
-        (module as global::LibNoise.Blender).SmoothStep = SmoothStep;
+        (module as Blender).ControlModule = ControlModule.GetGenerator();
+        (module as Blender).SourceModuleLower = LowerBoundModule.GetGenerator();
+        (module as Blender).SourceModuleUpper = UpperBoundModule.GetGenerator();
+        (module as Blender).LowerBound = LowerBound;
+        (module as Blender).UpperBound = UpperBound;
+        (module as Blender).SmoothStep = SmoothStep;
     }
 
     public override string GetTooltip()

@@ -37,11 +37,11 @@ public class ClampModifierNode : BaseLibNoiseModuleNode
         // This node does not override GetGenerator, so parents get the module as last updated, not
         // rebuilt on each call.
         if (module == null)
-            module = new global::LibNoise.Modifiers.ClampOutput(SourceModule.GetGenerator());
+            module = new ClampOutput(SourceModule.GetGenerator());
         else
-            (module as global::LibNoise.Modifiers.ClampOutput).SourceModule = SourceModule.GetGenerator();
+            (module as ClampOutput).SourceModule = SourceModule.GetGenerator();
 
-        (module as global::LibNoise.Modifiers.ClampOutput).SetBounds(LowerBound, UpperBound);
+        (module as ClampOutput).SetBounds(LowerBound, UpperBound);
     }
 
     public override System.Text.StringBuilder WriteXML(System.Text.StringBuilder _sb)

@@ -28,7 +28,7 @@ public class ConstantModifierNode : BaseLibNoiseModuleNode
     {
         if (module == null)
             module = new Constant(Value);
-        (module as LibNoise.Modifiers.Constant).Value = Value;
+        (module as Constant).Value = Value;
     }
 
     public override System.Text.StringBuilder WriteXML(System.Text.StringBuilder _sb)

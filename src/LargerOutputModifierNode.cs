@@ -54,10 +54,10 @@ public class LargerOutputModifierNode : BaseLibNoiseModuleNode
         // The Max module is built empty and then given both sources, so first and later calls take
         // the same path.
         if (module == null)
-            module = new LibNoise.MaxValue();
+            module = new MaxValue();
 
-        (module as LibNoise.MaxValue).SourceModule1 = SourceModule1.GetGenerator();
-        (module as LibNoise.MaxValue).SourceModule2 = SourceModule2.GetGenerator();
+        (module as MaxValue).SourceModule1 = SourceModule1.GetGenerator();
+        (module as MaxValue).SourceModule2 = SourceModule2.GetGenerator();
     }
 
     public override System.Text.StringBuilder WriteXML(System.Text.StringBuilder _sb)

@@ -54,11 +54,11 @@ public class MultiplyModifierNode : BaseLibNoiseModuleNode
         // them on the existing module.
         if (module == null)
         {
-            module = new global::LibNoise.Modifiers.Multiply(SourceModule1.GetGenerator(), SourceModule2.GetGenerator());
+            module = new Multiply(SourceModule1.GetGenerator(), SourceModule2.GetGenerator());
             return;
         }
-        (module as global::LibNoise.Modifiers.Multiply).SourceModule1 = SourceModule1.GetGenerator();
-        (module as global::LibNoise.Modifiers.Multiply).SourceModule2 = SourceModule2.GetGenerator();
+        (module as Multiply).SourceModule1 = SourceModule1.GetGenerator();
+        (module as Multiply).SourceModule2 = SourceModule2.GetGenerator();
     }
 
     public override System.Text.StringBuilder WriteXML(System.Text.StringBuilder _sb)

@@ -440,14 +440,14 @@ public class OneButtonLauncher : BaseRWGNode
 
 	private void saveSplatMap3Data(string _worldPath)
 	{
-		Texture2D texture2D = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, mipChain: false);
-		for (int i = 0; i < texture2D.width; i++)
+		Texture2D splatMap = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, mipChain: false);
+		for (int i = 0; i < splatMap.width; i++)
 		{
-			for (int j = 0; j < texture2D.height; j++)
+			for (int j = 0; j < splatMap.height; j++)
 			{
-				texture2D.SetPixel(i, j, new Color(0f, 0f, 0f, 0f));
+				splatMap.SetPixel(i, j, new Color(0f, 0f, 0f, 0f));
 			}
 		}
-		File.WriteAllBytes(_worldPath + "/splat3.png", texture2D.EncodeToPNG());
+		File.WriteAllBytes(_worldPath + "/splat3.png", splatMap.EncodeToPNG());
 	}
 }

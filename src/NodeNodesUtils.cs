@@ -92,7 +92,7 @@ public class SocketGridNode : BaseRWGNode
 	public override void UpdateValues()
 	{
 		base.UpdateValues();
-		foreach (NodePort input in base.Inputs)
+		foreach (NodePort input in Inputs)
 		{
 			if (input.Connection != null)
 			{

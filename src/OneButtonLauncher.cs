@@ -49,7 +49,7 @@ public class OneButtonLauncher : BaseRWGNode
 	/// </summary>
 	public override void UpdateValues()
 	{
-		foreach (NodePort input in base.Inputs)
+		foreach (NodePort input in Inputs)
 		{
 			if (input.Connection != null)
 			{

@@ -72,6 +72,6 @@ public class RWGTerrainRuleGraph : NodeGraph
 
 	private void ExportXML()
 	{
-		new StringBuilder().AppendLine($"<terrain_generator name=\"{base.name}\" base_height=\"{BaseHeight}\" water_level=\"{WaterLevel}\">");
+		new StringBuilder().AppendLine($"<terrain_generator name=\"{name}\" base_height=\"{BaseHeight}\" water_level=\"{WaterLevel}\">");
 	}
 }

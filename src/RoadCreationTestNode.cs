@@ -25,7 +25,7 @@ public class RoadCreationTestNode : BaseRWGNode
 	/// </summary>
 	public override void UpdateValues()
 	{
-		foreach (NodePort input in base.Inputs)
+		foreach (NodePort input in Inputs)
 		{
 			if (input.Connection != null && input.fieldName == "Module")
 			{

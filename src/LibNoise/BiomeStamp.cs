@@ -33,7 +33,7 @@ namespace LibNoise
                     cachedHeightMap = new float[1024, 1024];
                     lastBlurRadius = 0;
 
-                    float[,] biomeMap = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate(seed, 1024, 1024);
 
                     for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
                     {
@@ -44,7 +44,7 @@ namespace LibNoise
                     }
                     // The blur runs once on each fresh map, which holds it unblurred (lastBlurRadius
                     // 0).
-                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))
+                    if (BlurRadius > 0 && lastBlurRadius != BlurRadius)
                     {
                         lastBlurRadius = BlurRadius;
                         for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
@@ -103,16 +103,16 @@ namespace LibNoise
                 else
                 {
 
-                    float[,] biomeMap = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate(seed, 1024, 1024);
 
                     stampDataGPU = new float[biomeMap.GetLength(0) * biomeMap.GetLength(1)];
                     int index = 0;
-                    for (int y = 0; y < (biomeMap.GetLength(1)); y++)
+                    for (int y = 0; y < biomeMap.GetLength(1); y++)
                     {
-                        for (int x = 0; x < (biomeMap.GetLength(0)); x++)
+                        for (int x = 0; x < biomeMap.GetLength(0); x++)
                         {
 
-                            stampDataGPU[index] = ((biomeMap[x, y]));
+                            stampDataGPU[index] = biomeMap[x, y];
                             index++;
 
                         }
@@ -157,7 +157,7 @@ namespace LibNoise
         {
             if (supportsComputeShaders && cachedHeightOutput != null && _x >= 0 && _y >= 0 && (int)_y < WorldSize && (int)_x < WorldSize)
             {
-                return GetValue((int)(_x), (int)(_y));
+                return GetValue((int)_x, (int)_y);
             }
 
             float finalOutput = float.NaN;

@@ -541,7 +541,7 @@ namespace LibNoise
                 // shared data held by StampManager.
                 if (!supportsComputeShaders && lastStampName!=stampName && StampManager.AllStamps!=null && StampManager.AllStamps.ContainsKey(stampName.ToLower()))
                 {
-                    hmCache = StampManager.AllStamps[(stampName.ToLower())];
+                    hmCache = StampManager.AllStamps[stampName.ToLower()];
                     if (hmCache != null)
                     {
                         lastBlurRadius = 0;
@@ -561,7 +561,7 @@ namespace LibNoise
                     //if no stamp is cached yet, or another stamp is picked, then look it up
                     if((hmCache == null || lastStampName != stampName) && StampManager.AllStamps != null && StampManager.AllStamps.ContainsKey(stampName.ToLower()))
                     {
-                        hmCache = StampManager.AllStamps[(stampName.ToLower())];
+                        hmCache = StampManager.AllStamps[stampName.ToLower()];
                     }
                     //skip if the cached stamp has no data
                     if (hmCache != null && hmCache.Data != null)
@@ -569,14 +569,14 @@ namespace LibNoise
                         // The stamp is flattened row by row with x varying fastest, so index = x +
                         // y * width. This is the same order used for the output grid in
                         // GetValue(int, int).
-                        stampDataGPU = new float[(hmCache.Data.GetLength(0)) * (hmCache.Data.GetLength(1))];
+                        stampDataGPU = new float[hmCache.Data.GetLength(0) * hmCache.Data.GetLength(1)];
 
                         int index = 0;
-                        for (int y = 0; y < (hmCache.Data.GetLength(1)); y++)
+                        for (int y = 0; y < hmCache.Data.GetLength(1); y++)
                         {
-                            for (int x = 0; x < (hmCache.Data.GetLength(0)); x++)
+                            for (int x = 0; x < hmCache.Data.GetLength(0); x++)
                             {
-                                stampDataGPU[index] = ((hmCache.Data[x, y]));
+                                stampDataGPU[index] = hmCache.Data[x, y];
                                 index++;
                             }
                         }
@@ -606,7 +606,7 @@ namespace LibNoise
                     // holds the stamp unblurred (lastBlurRadius 0).
                     // With a radius of 1, BlurRadius/2 is 0, so those four taps add the cell to
                     // itself.
-                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius && cachedHeightMap != null))
+                    if (BlurRadius > 0 && lastBlurRadius != BlurRadius && cachedHeightMap != null)
                     {
                         lastBlurRadius = BlurRadius;
                         for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
@@ -737,7 +737,7 @@ namespace LibNoise
             // including negative ones, fall through to per-point CPU sampling.
             if (supportsComputeShaders && cachedHeightOutput != null && _x >= 0 && _y >= 0 && (int)_y < WorldSize && (int)_x < WorldSize)
             {
-                return GetValue((int)(_x), (int)(_y));
+                return GetValue((int)_x, (int)_y);
             }
 
             if(stampGridData==null)
@@ -827,8 +827,8 @@ namespace LibNoise
 
                         if (Upscale == UpscaleStyle.Closest)
                         {
-                            localPos.x = (Mathf.Clamp(Mathf.RoundToInt(localPos.x), 0, heightMap.GetLength(0) - 1));
-                            localPos.y = (Mathf.Clamp(Mathf.RoundToInt(localPos.y), 0, heightMap.GetLength(1) - 1));
+                            localPos.x = Mathf.Clamp(Mathf.RoundToInt(localPos.x), 0, heightMap.GetLength(0) - 1);
+                            localPos.y = Mathf.Clamp(Mathf.RoundToInt(localPos.y), 0, heightMap.GetLength(1) - 1);
                             res = heightMap[(int)localPos.x, (int)localPos.y] * cellData.OutputMultiplier;
                         }
                         else if (Upscale == UpscaleStyle.Lerp)

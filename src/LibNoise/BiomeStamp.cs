@@ -161,23 +161,23 @@ namespace LibNoise
             }
 
             float finalOutput = float.NaN;
-            Vector2 QueryPosition;
+            Vector2 queryPosition;
             // The biome map is only scaled by MinScale. It has no tiling, rotation, offset or
             // flipping, and MinScale 0 would give infinite coordinates.
-            QueryPosition.x = _x/MinScale;
-            QueryPosition.y = _y / MinScale;
+            queryPosition.x = _x/MinScale;
+            queryPosition.y = _y / MinScale;
             if (WorldSize != heightMap.GetLength(0) || WorldSize != heightMap.GetLength(1))
             {
-                QueryPosition /= WorldSize;
-                QueryPosition.x *= heightMap.GetLength(0)-1;
-                QueryPosition.y *= heightMap.GetLength(1)-1;
+                queryPosition /= WorldSize;
+                queryPosition.x *= heightMap.GetLength(0)-1;
+                queryPosition.y *= heightMap.GetLength(1)-1;
             }
-            if (QueryPosition.x >= 0 && QueryPosition.y >= 0 && QueryPosition.x < heightMap.GetLength(0) && QueryPosition.y < heightMap.GetLength(1))
+            if (queryPosition.x >= 0 && queryPosition.y >= 0 && queryPosition.x < heightMap.GetLength(0) && queryPosition.y < heightMap.GetLength(1))
             {
 
-                QueryPosition.x = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.x), 0, heightMap.GetLength(0) - 1);
-                QueryPosition.y = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.y), 0, heightMap.GetLength(1) - 1);
-                finalOutput = heightMap[(int)QueryPosition.x, (int)QueryPosition.y];
+                queryPosition.x = Mathf.Clamp(Mathf.RoundToInt(queryPosition.x), 0, heightMap.GetLength(0) - 1);
+                queryPosition.y = Mathf.Clamp(Mathf.RoundToInt(queryPosition.y), 0, heightMap.GetLength(1) - 1);
+                finalOutput = heightMap[(int)queryPosition.x, (int)queryPosition.y];
             }
 
             // Points outside the map return NaN rather than 0, unlike the base class.

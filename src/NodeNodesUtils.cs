@@ -92,13 +92,13 @@ public class SocketGridNode : BaseRWGNode
 	public override void UpdateValues()
 	{
 		base.UpdateValues();
-		foreach (NodePort input in base.Inputs)
+		foreach (NodePort input in Inputs)
 		{
 			if (input.Connection != null)
 			{
 				if (input.fieldName == "WorldSize")
 				{
-					WorldSize = (int)(object)input.Connection.node.GetValue(input.Connection);
+					WorldSize = (int)input.Connection.node.GetValue(input.Connection);
 				}
 				else if (input.fieldName == "TerrainInput")
 				{

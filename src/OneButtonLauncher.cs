@@ -49,15 +49,15 @@ public class OneButtonLauncher : BaseRWGNode
 	/// </summary>
 	public override void UpdateValues()
 	{
-		foreach (NodePort input in base.Inputs)
+		foreach (NodePort input in Inputs)
 		{
 			if (input.Connection != null)
 			{
 				if (input.fieldName == "WorldSize")
 				{
-					// The double cast unboxes the port value, so the connected output must supply
+					// The cast unboxes the port value, so the connected output must supply
 					// a boxed int or the cast throws.
-					WorldSize = (int)(object)input.Connection.node.GetValue(input.Connection);
+					WorldSize = (int)input.Connection.node.GetValue(input.Connection);
 				}
 				else if (input.fieldName == "TerrainModule")
 				{
@@ -92,7 +92,7 @@ public class OneButtonLauncher : BaseRWGNode
 			return "";
 		}
 		float elapsedSeconds = (float)processTimer.Elapsed.TotalSeconds;
-		float percent = (float)currentComplete / (float)totalSize * 100f;
+		float percent = (float)currentComplete / totalSize * 100f;
 		// Remaining time is extrapolated from the rate so far; at 0% this is an infinity or NaN,
 		// which is why each displayed part is clamped by the elapsed-time check.
 		float secondsLeft = elapsedSeconds / percent * (100f - percent);
@@ -189,11 +189,11 @@ public class OneButtonLauncher : BaseRWGNode
 				// Only the third column widens. The lambdas capture the variables blockSizeX and
 				// blockSizeY themselves, not their current values, so a task may read a later
 				// size; the bounds check below keeps indices inside the map.
-				if (columnCounter == 3)
+				if (columnCounter == blockCount)
 				{
 					blockSizeX = WorldSize - j;
 				}
-				if (rowCounter == 3)
+				if (rowCounter == blockCount)
 				{
 					blockSizeY = WorldSize - i;
 				}
@@ -202,42 +202,42 @@ public class OneButtonLauncher : BaseRWGNode
 					Vector2i blockStart = (Vector2i)_taskInfo.parameter;
 					List<Vector2i> visitedCells = new List<Vector2i>();
 					List<WaterInfo> waterInfos = new List<WaterInfo>();
-					for (int k = blockStart.y; k < blockStart.y + blockSizeY; k++)
+					for (int z = blockStart.y; z < blockStart.y + blockSizeY; z++)
 					{
-						for (int l = blockStart.x; l < blockStart.x + blockSizeX; l++)
+						for (int x = blockStart.x; x < blockStart.x + blockSizeX; x++)
 						{
-							if (l >= WorldSize || k >= WorldSize)
+							if (x >= WorldSize || z >= WorldSize)
 							{
 								continue;
 							}
 							// Height is noise clamped to 0..1 and scaled to 0..255, with a floor
 							// of 4.
-							heightDataCopy[l + k * WorldSize] = Mathf.Max(4f, Mathf.Clamp01((float)terrainModule.GetValue(l, 0.0, k)) * 255f);
+							heightDataCopy[x + z * WorldSize] = Mathf.Max(4f, Mathf.Clamp01((float)terrainModule.GetValue(x, 0.0, z)) * 255f);
 							// The biome value is truncated to a byte key; keys missing from
 							// BiomeColors are painted red.
-							byte key = (byte)biomeModule.GetValue(l, 0.0, k);
+							byte key = (byte)biomeModule.GetValue(x, 0.0, z);
 							if (PreviewNodeBiome.BiomeColors.ContainsKey(key))
 							{
-								biomeDataCopy[l + k * WorldSize] = PreviewNodeBiome.BiomeColors[key];
+								biomeDataCopy[x + z * WorldSize] = PreviewNodeBiome.BiomeColors[key];
 							}
 							else
 							{
-								biomeDataCopy[l + k * WorldSize] = Color.red;
+								biomeDataCopy[x + z * WorldSize] = Color.red;
 							}
 							// Splats are cleared here so maps stay clear when the splat pass does
 							// not run; when it runs, it alone writes them (it runs alongside).
 							if (splat1Module == null && splat2Module == null && splat3Module == null)
 							{
-								splat1DataCopy[l + k * WorldSize] = Color.clear;
-								splat2DataCopy[l + k * WorldSize] = Color.clear;
-								splat3DataCopy[l + k * WorldSize] = Color.clear;
+								splat1DataCopy[x + z * WorldSize] = Color.clear;
+								splat2DataCopy[x + z * WorldSize] = Color.clear;
+								splat3DataCopy[x + z * WorldSize] = Color.clear;
 							}
 							// Water is sampled once per 8x8 cell at its corner; the position is
 							// shifted so the world centre is 0,0 and spans 16 blocks each way.
-							int gridX = Mathf.FloorToInt(l / 8);
-							int gridZ = Mathf.FloorToInt(k / 8);
+							int gridX = Mathf.FloorToInt(x / 8);
+							int gridZ = Mathf.FloorToInt(z / 8);
 							Vector3i waterPos = new Vector3i(gridX * 8 - WorldSize / 2, WaterLevelGlobal, gridZ * 8 - WorldSize / 2);
-							if (l % 8 == 0 && k % 8 == 0 && heightDataCopy[l + k * WorldSize] <= (float)WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
+							if (x % 8 == 0 && z % 8 == 0 && heightDataCopy[x + z * WorldSize] <= WaterLevelGlobal && !visitedCells.Contains(new Vector2i(gridX, gridZ)))
 							{
 								waterInfos.Add(new WaterInfo
 								{
@@ -269,23 +269,23 @@ public class OneButtonLauncher : BaseRWGNode
 				ThreadManager.AddSingleTask(delegate(ThreadManager.TaskInfo _taskInfo)
 				{
 					Vector2i blockStart = (Vector2i)_taskInfo.parameter;
-					for (int m = blockStart.y; m < blockStart.y + blockSizeY; m++)
+					for (int z = blockStart.y; z < blockStart.y + blockSizeY; z++)
 					{
-						for (int n = blockStart.x; n < blockStart.x + blockSizeX; n++)
+						for (int x = blockStart.x; x < blockStart.x + blockSizeX; x++)
 						{
-							if (n < WorldSize && m < WorldSize)
+							if (x < WorldSize && z < WorldSize)
 							{
 								if (splat1Module != null)
 								{
-									splat1DataCopy[n + m * WorldSize] = splat1Module.GetColor(n, m);
+									splat1DataCopy[x + z * WorldSize] = splat1Module.GetColor(x, z);
 								}
 								if (splat2Module != null)
 								{
-									splat2DataCopy[n + m * WorldSize] = splat2Module.GetColor(n, m);
+									splat2DataCopy[x + z * WorldSize] = splat2Module.GetColor(x, z);
 								}
 								if (splat3Module != null)
 								{
-									splat3DataCopy[n + m * WorldSize] = splat3Module.GetColor(n, m);
+									splat3DataCopy[x + z * WorldSize] = splat3Module.GetColor(x, z);
 								}
 								System.Threading.Interlocked.Increment(ref currentComplete);
 							}
@@ -393,7 +393,7 @@ public class OneButtonLauncher : BaseRWGNode
 					WorldGenerationEngine.GenerationRules.PlayerSpawn playerSpawn = PlayerSpawns[i];
 					// Spawn positions are shifted by half the world size so the output is centred
 					// on 0,0; the invariant formatting keeps decimal points independent of locale.
-					streamWriter.WriteLine($"    <spawnpoint position=\"{(playerSpawn.Position.x - (float)WorldSize / 2f).ToCultureInvariantString()},{playerSpawn.Position.y.ToCultureInvariantString()},{(playerSpawn.Position.z - (float)WorldSize / 2f).ToCultureInvariantString()}\" rotation=\"0,{playerSpawn.Rotation},0\"/>");
+					streamWriter.WriteLine($"    <spawnpoint position=\"{(playerSpawn.Position.x - WorldSize / 2f).ToCultureInvariantString()},{playerSpawn.Position.y.ToCultureInvariantString()},{(playerSpawn.Position.z - WorldSize / 2f).ToCultureInvariantString()}\" rotation=\"0,{playerSpawn.Rotation},0\"/>");
 				}
 			}
 			streamWriter.WriteLine("</spawnpoints>");
@@ -420,7 +420,7 @@ public class OneButtonLauncher : BaseRWGNode
 	{
 		// One radiation pixel per 16 cells, rounded down; border pixels are red, the rest black.
 		// Example: 8192 / 16 = 512 pixels per side.
-		RadiationMap = new Texture2D(Mathf.FloorToInt((float)WorldSize / 16f), Mathf.FloorToInt((float)WorldSize / 16f), TextureFormat.RGBA32, mipChain: false);
+		RadiationMap = new Texture2D(Mathf.FloorToInt(WorldSize / 16f), Mathf.FloorToInt(WorldSize / 16f), TextureFormat.RGBA32, mipChain: false);
 		for (int i = 0; i < RadiationMap.width; i++)
 		{
 			for (int j = 0; j < RadiationMap.height; j++)
@@ -440,14 +440,14 @@ public class OneButtonLauncher : BaseRWGNode
 
 	private void saveSplatMap3Data(string _worldPath)
 	{
-		Texture2D texture2D = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, mipChain: false);
-		for (int i = 0; i < texture2D.width; i++)
+		Texture2D splatMap = new Texture2D(WorldSize, WorldSize, TextureFormat.RGBA32, mipChain: false);
+		for (int i = 0; i < splatMap.width; i++)
 		{
-			for (int j = 0; j < texture2D.height; j++)
+			for (int j = 0; j < splatMap.height; j++)
 			{
-				texture2D.SetPixel(i, j, new Color(0f, 0f, 0f, 0f));
+				splatMap.SetPixel(i, j, new Color(0f, 0f, 0f, 0f));
 			}
 		}
-		File.WriteAllBytes(_worldPath + "/splat3.png", texture2D.EncodeToPNG());
+		File.WriteAllBytes(_worldPath + "/splat3.png", splatMap.EncodeToPNG());
 	}
 }

@@ -33,18 +33,18 @@ namespace LibNoise
                     cachedHeightMap = new float[1024, 1024];
                     lastBlurRadius = 0;
 
-                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate(seed, 1024, 1024);
 
                     for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
                     {
                         for (int y = 0; y < cachedHeightMap.GetLength(1); y++)
                         {
-                            cachedHeightMap[x, y] = p[x, y];
+                            cachedHeightMap[x, y] = biomeMap[x, y];
                         }
                     }
                     // The blur runs once on each fresh map, which holds it unblurred (lastBlurRadius
                     // 0).
-                    if ((BlurRadius > 0 && lastBlurRadius != BlurRadius))
+                    if (BlurRadius > 0 && lastBlurRadius != BlurRadius)
                     {
                         lastBlurRadius = BlurRadius;
                         for (int x = 0; x < cachedHeightMap.GetLength(0); x++)
@@ -103,16 +103,16 @@ namespace LibNoise
                 else
                 {
 
-                    float[,] p = BiomeMapGenerator.Generate((seed), 1024, 1024);
+                    float[,] biomeMap = BiomeMapGenerator.Generate(seed, 1024, 1024);
 
-                    stampDataGPU = new float[p.GetLength(0) * p.GetLength(1)];
+                    stampDataGPU = new float[biomeMap.GetLength(0) * biomeMap.GetLength(1)];
                     int index = 0;
-                    for (int y = 0; y < (p.GetLength(1)); y++)
+                    for (int y = 0; y < biomeMap.GetLength(1); y++)
                     {
-                        for (int x = 0; x < (p.GetLength(0)); x++)
+                        for (int x = 0; x < biomeMap.GetLength(0); x++)
                         {
 
-                            stampDataGPU[index] = ((p[x, y]));
+                            stampDataGPU[index] = biomeMap[x, y];
                             index++;
 
                         }
@@ -157,27 +157,27 @@ namespace LibNoise
         {
             if (supportsComputeShaders && cachedHeightOutput != null && _x >= 0 && _y >= 0 && (int)_y < WorldSize && (int)_x < WorldSize)
             {
-                return GetValue((int)(_x), (int)(_y));
+                return GetValue((int)_x, (int)_y);
             }
 
             float finalOutput = float.NaN;
-            Vector2 QueryPosition;
+            Vector2 queryPosition;
             // The biome map is only scaled by MinScale. It has no tiling, rotation, offset or
             // flipping, and MinScale 0 would give infinite coordinates.
-            QueryPosition.x = _x/MinScale;
-            QueryPosition.y = _y / MinScale;
+            queryPosition.x = _x/MinScale;
+            queryPosition.y = _y / MinScale;
             if (WorldSize != heightMap.GetLength(0) || WorldSize != heightMap.GetLength(1))
             {
-                QueryPosition /= 8192;
-                QueryPosition.x *= heightMap.GetLength(0)-1;
-                QueryPosition.y *= heightMap.GetLength(1)-1;
+                queryPosition /= WorldSize;
+                queryPosition.x *= heightMap.GetLength(0)-1;
+                queryPosition.y *= heightMap.GetLength(1)-1;
             }
-            if (QueryPosition.x >= 0 && QueryPosition.y >= 0 && QueryPosition.x < heightMap.GetLength(0) && QueryPosition.y < heightMap.GetLength(1))
+            if (queryPosition.x >= 0 && queryPosition.y >= 0 && queryPosition.x < heightMap.GetLength(0) && queryPosition.y < heightMap.GetLength(1))
             {
 
-                QueryPosition.x = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.x), 0, heightMap.GetLength(0) - 1);
-                QueryPosition.y = Mathf.Clamp(Mathf.RoundToInt(QueryPosition.y), 0, heightMap.GetLength(1) - 1);
-                finalOutput = heightMap[(int)QueryPosition.x, (int)QueryPosition.y];
+                queryPosition.x = Mathf.Clamp(Mathf.RoundToInt(queryPosition.x), 0, heightMap.GetLength(0) - 1);
+                queryPosition.y = Mathf.Clamp(Mathf.RoundToInt(queryPosition.y), 0, heightMap.GetLength(1) - 1);
+                finalOutput = heightMap[(int)queryPosition.x, (int)queryPosition.y];
             }
 
             // Points outside the map return NaN rather than 0, unlike the base class.

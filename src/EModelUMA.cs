@@ -248,7 +248,7 @@ public class EModelUMA : EModelPlayer
 		base.SetVisible(_bVisible, isOnlyMesh);
 		// A mesh-only hide leaves the model GameObject active so that its transforms keep
 		// updating.
-		if (isOnlyMesh == true && _bVisible == false)
+		if (isOnlyMesh && !_bVisible)
 		{
 			return;
 		}

@@ -233,7 +233,7 @@ namespace WorldGenerationEngine
                             }
                         }
                     }
-                    if (nothingGrew == true)
+                    if (nothingGrew)
                     {
                         idleRounds++;
                     }
@@ -261,7 +261,7 @@ namespace WorldGenerationEngine
                             {
                                 continue;
                             }
-                            if (BiomeCounts[biome] > 0 || allowAnything == true)
+                            if (BiomeCounts[biome] > 0 || allowAnything)
                             {
                                 dataArray[i, j] = biome;
                                 BiomeCounts[biome]--;
@@ -345,7 +345,7 @@ namespace WorldGenerationEngine
                     if (_x == i && _y == j) continue;
                     if (i >= 0 && j >= 0 && i < dataArray.GetLength(0) && j < dataArray.GetLength(1))
                     {
-                        if (neighborCounts.ContainsKey(dataArray[i, j]) == true)
+                        if (neighborCounts.ContainsKey(dataArray[i, j]))
                         {
                             neighborCounts[dataArray[i, j]]++;
                         }

@@ -102,7 +102,7 @@ namespace WorldGenerationEngine
                     if (_x == i && _y == j) continue;
                     if (i >= 0 && j >= 0 && i < dataArray.GetLength(0) && j < dataArray.GetLength(1))
                     {
-                        if (biomeCounts.ContainsKey(dataArray[i, j]) == true)
+                        if (biomeCounts.ContainsKey(dataArray[i, j]))
                         {
                             biomeCounts[dataArray[i, j]]++;
                         }
@@ -148,7 +148,7 @@ namespace WorldGenerationEngine
                     if (_x == i && _y == j) continue;
                     if (i >= 0 && j >= 0 && i < dataArray.GetLength(0) && j < dataArray.GetLength(1) && ignoreList.Contains(dataArray[i, j]) == false)
                     {
-                        if (biomeCounts.ContainsKey(dataArray[i, j]) == true)
+                        if (biomeCounts.ContainsKey(dataArray[i, j]))
                         {
                             biomeCounts[dataArray[i, j]]++;
                         }

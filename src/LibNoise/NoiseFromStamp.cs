@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using WorldGenerationEngine.Utils;
 
@@ -530,6 +531,9 @@ namespace LibNoise
         }
         
         
+        // GetValue calls this from the preview's worker threads too; one init at a time keeps a
+        // worker from taking over a dirty init and leaving a half-copied stamp to the next render.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual void InitNoCoroutine(bool _force = false)
         {
             if (isDirty||_force)
